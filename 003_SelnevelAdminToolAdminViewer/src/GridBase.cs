@@ -1,0 +1,34 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Selnevel.AdminTool.AdminViewer
+{
+	/// <summary>
+	/// Keeps any child whose Uid is "TopMost" last in the collection, so it draws above its
+	/// siblings.
+	/// </summary>
+	public class GridBase : Grid
+	{
+		protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
+		{
+			if (base.Children != null)
+			{
+				for (int i = 0; i < base.Children.Count; i++)
+				{
+					FrameworkElement element = base.Children[i] as FrameworkElement;
+					// Moving an element to the end shifts later children down one slot, so the
+					// loop may see some twice; the last-index check stops endless swapping.
+					if (element != null && element.Uid == "TopMost" && i != base.Children.Count - 1)
+					{
+						base.Children.RemoveAt(i);
+						base.Children.Add(element);
+					}
+				}
+			}
+			base.OnVisualChildrenChanged(visualAdded, visualRemoved);
+		}
+	}
+}

@@ -1,0 +1,39 @@
+namespace Selnevel.Intelligent.View
+{
+    /// <summary>
+    /// ルールタブのコモングリッドの[詳細設定]位置
+    /// </summary>
+    public static class RuleTabCommonGridDetectionDetailPos
+    {
+        #region[プロパティ(日本語時)]
+        /// <summary>
+        /// マージン[左]
+        /// </summary>
+        public const int MARGIN_LEFT = 0;
+
+        /// <summary>
+        /// マージン[上]
+        /// </summary>
+        public const int MARGIN_TOP_EN = 93;
+        #endregion
+
+        #region[プロパティ(日本語以外の言語時)]
+        /// <summary>
+        /// マージン[上]
+        /// </summary>
+        public const int MARGIN_TOP_OTHER = 127;
+        #endregion
+
+        #region[プロパティ]
+        /// <summary>
+        /// マージン[右]
+        /// </summary>
+        public const int MARGIN_RIGHT = 0;
+
+        /// <summary>
+        /// マージン[下]
+        /// </summary>
+        public const int MARGIN_BOTTOM = 0;
+        #endregion
+    }
+}
