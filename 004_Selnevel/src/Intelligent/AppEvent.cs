@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Selnevel.Intelligent.Control;
 using Selnevel.Intelligent.Model;
 using Selnevel.Intelligent.NetWork.AdminSet;
-using Selnevel.Intelligent.NetWork.Camera;
 
 namespace Selnevel.Intelligent
 {

@@ -5,8 +5,6 @@ using System.Windows.Threading;
 using Selnevel.Intelligent.Util;
 using Selnevel.Intelligent.Model;
 
-using Selnevel.Common.Constants;
-using Selnevel.Common.Logger;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
@@ -32,7 +30,7 @@ namespace Selnevel.Intelligent
         private static System.Windows.Media.SolidColorBrush eventSelectedColorBrush = (System.Windows.Media.SolidColorBrush)System.Windows.Application.Current.FindResource("EventSelectedColor");
       
         private TextBlock[] intelligentImageDetectionName = new TextBlock[INTELLIGENT_DETECTION_NUMBER];
-        private Image[] intelligentImageDetectionStatusImages = new Image[INTELLIGENT_DETECTION_NUMBER];
+        private System.Windows.Controls.Image[] intelligentImageDetectionStatusImages = new System.Windows.Controls.Image[INTELLIGENT_DETECTION_NUMBER];
         private static System.Windows.Media.Color eventSelectedColor;
 
         /// <summary>
@@ -97,7 +95,7 @@ namespace Selnevel.Intelligent
                     TextWrapping = System.Windows.TextWrapping.Wrap,                   
                 };
 
-                intelligentImageDetectionStatusImages[i] = new Image()
+                intelligentImageDetectionStatusImages[i] = new System.Windows.Controls.Image()
                 {
                     Margin = new Thickness(0, 0, 11, 0),
                     HorizontalAlignment = HorizontalAlignment.Right,
@@ -159,7 +157,7 @@ namespace Selnevel.Intelligent
         /// <summary>
         /// 各機能のステータスイメージオブジェクト
         /// </summary>
-        public Image[] IntelligentImageDetectionStatusImages
+        public System.Windows.Controls.Image[] IntelligentImageDetectionStatusImages
         {
             get
             {

@@ -1285,7 +1285,7 @@ namespace Selnevel.Intelligent
 			this.Control_TextBox_UtfName.Text = rule.NameUnicode;
 			// Clear stays disabled for a rectangle; for a polygon it depends on whether the drawn
 			// region is valid.
-			if (rule.SettingToolInfo == IntelligentSettingToolValue.SettingToolInfo.Rect)
+			if (rule.SettingToolInfo == IntelligentSettingToolValue.DrawMode.Rect)
 			{
 				this.Control_RadioButton_Rect.IsChecked = new bool?(true);
 				this.Control_Button_Clear.IsEnabled = false;

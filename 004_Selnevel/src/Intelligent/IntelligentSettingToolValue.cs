@@ -57,11 +57,14 @@ namespace Selnevel.Intelligent
             /// follow on.
             /// </summary>
             None,
+            RuleTypeNone = None,
             ObjectPresence,
             AbandonedObject,
             ObjectRemoval,
             TamperDetection,
             PassingDetection,
+            /// <summary>The first value past the valid types (IsRuleTypeValid's upper bound).</summary>
+            ErrorRuleType,
             RuleTypeMax = 16,
         }
 
@@ -117,6 +120,8 @@ namespace Selnevel.Intelligent
         /// </summary>
         public enum DrawMode
         {
+            /// <summary>No drawing mode (unset).</summary>
+            None = -1,
             Rect = 0,
             Polygon,
             Line,
@@ -142,6 +147,21 @@ namespace Selnevel.Intelligent
         ///   Detect  = 2 //「検知」状態
         ///   None      = 3 //表示しない
         /// </summary>
+        /// <summary>表示モード: the ShowMode/ShowObject combo index (SelectRule, AllRule, Detect, None)</summary>
+        public static class DisplayMode
+        {
+            public const int Selected = (int)ShowMode.SelectRule;
+            public const int All = (int)ShowMode.AllRule;
+            public const int SameKind = (int)ShowMode.Detect;
+            public const int NotDisplay = (int)ShowMode.None;
+        }
+
+        /// <summary>アップロード設定 (ja03): 0 = しない</summary>
+        public static class UploadAction
+        {
+            public const int None = 0;
+        }
+
         public enum ShowObject
         {
             SelectRule = 0,

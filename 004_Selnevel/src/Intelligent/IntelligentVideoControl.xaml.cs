@@ -18,10 +18,8 @@ using Selnevel.Intelligent;
 using Selnevel.Intelligent.Control;
 using Selnevel.Intelligent.Image;
 using Selnevel.Intelligent.Model;
-using Selnevel.Intelligent.Model.Setting;
 using Selnevel.Intelligent.Util;
 using Selnevel.Intelligent.View;
-using IHTTPIntelligentControlLib;
 
 namespace Selnevel.Intelligent
 {

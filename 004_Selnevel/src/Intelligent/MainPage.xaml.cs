@@ -18,7 +18,6 @@ using Selnevel.Common.Control;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.AdminSet;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.View;
 using Selnevel.Common.Tools;
 using Selnevel.Intelligent.AutoSetting;
 using Selnevel.Intelligent.Control;
@@ -1373,7 +1372,7 @@ namespace Selnevel.Intelligent
                 {
                     warningMsg += string.Format(
                        ((App)System.Windows.Application.Current).MessageStatusList[
-                           (int)IntelligentSettingToolMessageBox.MessageCodeToText.Warning_InputRuleNameOverlap],
+                           (int)IntelligentSettingToolMessageBox.StatusMessageCode.Warning_DuplicateRuleName],
                        ((string)this.Control_UserControl_Rule.Control_Label_Name.Content).Replace(":", "").Replace("：", "").TrimEnd(),
                        selectedRuleNo.ToString(),
                        selectedRuleListIndex.ToString());
@@ -1388,7 +1387,7 @@ namespace Selnevel.Intelligent
                 {
                     warningMsg += string.Format(
                     ((App)System.Windows.Application.Current).MessageStatusList[
-                        (int)IntelligentSettingToolMessageBox.MessageCodeToText.Warning_InputRuleNameOverlap],
+                        (int)IntelligentSettingToolMessageBox.StatusMessageCode.Warning_DuplicateRuleName],
                     ((string)this.Control_UserControl_Rule.Control_Label_UtfName.Content).Replace(":", "").TrimEnd(),
                     selectedRuleNo.ToString(),
                     selectedRuleListIndex.ToString());
@@ -1400,7 +1399,7 @@ namespace Selnevel.Intelligent
                 if (isInvalid = ruleManager.CheckInvalidMailSetting(allParameters, out selectedRuleListIndex))
                 {
                     // メール設定の画面遷移
-                    warningMsg += ((App)System.Windows.Application.Current).MessageStatusList[(int)IntelligentSettingToolMessageBox.MessageCodeToText.Warning_MailInvalidSettingNotRegist];
+                    warningMsg += ((App)System.Windows.Application.Current).MessageStatusList[(int)IntelligentSettingToolMessageBox.StatusMessageCode.Warning_Mail];
 
                     return;
                 }
@@ -1409,7 +1408,7 @@ namespace Selnevel.Intelligent
                 if (isInvalid = ruleManager.CheckInvalidRecordingSetting(allParameters, out selectedRuleListIndex))
                 {
                     // 記録設定の画面遷移
-                    warningMsg += ((App)System.Windows.Application.Current).MessageStatusList[(int)IntelligentSettingToolMessageBox.MessageCodeToText.Warning_RecordingInvalidSettingNotRegist];
+                    warningMsg += ((App)System.Windows.Application.Current).MessageStatusList[(int)IntelligentSettingToolMessageBox.StatusMessageCode.Warning_Upload];
 
                     return;
                 }
@@ -2126,7 +2125,7 @@ namespace Selnevel.Intelligent
             if (isFirstLoaded == false && IntelligentAllParameters.IsPTEnabled())
             {
                 PresetMismatchCheckResult checkResult = presetManager.CheckMismatch(ruleManager.Preset);
-                if (PresetMismatchCheckResult.None != checkResult)
+                if (PresetMismatchCheckResult.OK != checkResult)
                 {
                     ((App)System.Windows.Application.Current).AllParameters.RuleManager.Preset = 0;
                     showMismatchMessage(checkResult);
@@ -2526,7 +2525,7 @@ namespace Selnevel.Intelligent
                             =
                             allParameters.PresetManager.CheckMismatch(allParameters.RuleManager.Preset);
 
-                        if (PresetMismatchCheckResult.None != checkResult)
+                        if (PresetMismatchCheckResult.OK != checkResult)
                         {
                             ((App)System.Windows.Application.Current).AllParameters.RuleManager.Preset = 0;
                             setEnableSaveButton();
@@ -2593,7 +2592,7 @@ namespace Selnevel.Intelligent
             string message;
             switch (checkResult)
             {
-                case PresetMismatchCheckResult.None:
+                case PresetMismatchCheckResult.OK:
                     return;
 
                 case PresetMismatchCheckResult.I_11A:
@@ -3976,15 +3975,15 @@ namespace Selnevel.Intelligent
             //RadioButiton状況を取得
             if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_DirectionOfPassing_LeftToRight.IsChecked))
             {
-                ruleInfo.DirectionOfPassing = (int)IntelligentDirectionOfPassing.IntelligentDirectionOfPassingValue.LeftToRight;
+                ruleInfo.DirectionOfPassing = (int)IntelligentSettingToolValue.DirectionOfPassingMode.LeftToRight;
             }
             else if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_DirectionOfPassing_RightToLeft.IsChecked))
             {
-                ruleInfo.DirectionOfPassing = (int)IntelligentDirectionOfPassing.IntelligentDirectionOfPassingValue.RightToLeft;
+                ruleInfo.DirectionOfPassing = (int)IntelligentSettingToolValue.DirectionOfPassingMode.RightToLeft;
             }
             else if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_DirectionOfPassing_Both.IsChecked))
             {
-                ruleInfo.DirectionOfPassing = (int)IntelligentDirectionOfPassing.IntelligentDirectionOfPassingValue.CenterToCenter;
+                ruleInfo.DirectionOfPassing = (int)IntelligentSettingToolValue.DirectionOfPassingMode.Both;
             }
 
             Control_UserControl_Video.ClearArrow();
@@ -4015,23 +4014,23 @@ namespace Selnevel.Intelligent
             if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_PositionOfPassingCriteria_Center.IsChecked))
             {
 
-                ruleInfo.PositionOfPassingCriteria = (int)IntelligentPositionOfPassingCriteria.IntelligentPositionOfPassingCriteriaValue.Center;
+                ruleInfo.PositionOfPassingCriteria = (int)IntelligentSettingToolValue.PositionOfPassingCriteriaMode.Center;
             }
             else if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_PositionOfPassingCriteria_TopLine_Center.IsChecked))
             {
-                ruleInfo.PositionOfPassingCriteria = (int)IntelligentPositionOfPassingCriteria.IntelligentPositionOfPassingCriteriaValue.TopLine_Center;
+                ruleInfo.PositionOfPassingCriteria = (int)IntelligentSettingToolValue.PositionOfPassingCriteriaMode.TopLine_Center;
             }
             else if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_PositionOfPassingCriteria_RightLine_Center.IsChecked))
             {
-                ruleInfo.PositionOfPassingCriteria = (int)IntelligentPositionOfPassingCriteria.IntelligentPositionOfPassingCriteriaValue.RightLine_Center;
+                ruleInfo.PositionOfPassingCriteria = (int)IntelligentSettingToolValue.PositionOfPassingCriteriaMode.RightLine_Center;
             }
             else if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_PositionOfPassingCriteria_BottomLine_Center.IsChecked))
             {
-                ruleInfo.PositionOfPassingCriteria = (int)IntelligentPositionOfPassingCriteria.IntelligentPositionOfPassingCriteriaValue.BottomLine_Center;
+                ruleInfo.PositionOfPassingCriteria = (int)IntelligentSettingToolValue.PositionOfPassingCriteriaMode.BottomLine_Center;
             }
             else if (UtilConverter.ConvertToBool(Control_UserControl_Rule.Control_RadioButton_PositionOfPassingCriteria_LeftLine_Center.IsChecked))
             {
-                ruleInfo.PositionOfPassingCriteria = (int)IntelligentPositionOfPassingCriteria.IntelligentPositionOfPassingCriteriaValue.LeftLine_Center;
+                ruleInfo.PositionOfPassingCriteria = (int)IntelligentSettingToolValue.PositionOfPassingCriteriaMode.LeftLine_Center;
             }
             this.StartPreview();
             this.setEnableSaveButton();

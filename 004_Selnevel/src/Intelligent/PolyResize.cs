@@ -7,11 +7,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using System.Windows.Input;
 using System.Windows.Media;
-using Selnevel.Intelligent.ExceptionHandling;
 using Selnevel.Intelligent.Model;
 using Selnevel.Intelligent.Util;
 
-using Selnevel.Intelligent.Log;
 #endregion
 
 namespace Selnevel.Intelligent

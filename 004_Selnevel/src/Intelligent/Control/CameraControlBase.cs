@@ -1,5 +1,4 @@
 using Selnevel.Intelligent.Control;
-using Selnevel.Intelligent.NetWork.Camera;
 using Selnevel.Intelligent.NetWork.AdminSet;
 using Selnevel.Common.NetWork.AdminSet;
 using System;

@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Threading;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.NetWork.HttpProtocol;
-using Selnevel.Common.NetWork.WVHttp.ExtraCommand;
-using Selnevel.Common.NetWork.WVHttp.Communication;
-using Selnevel.Common.NetWork.WVHttp.Control;
 using Selnevel.Intelligent.NetWork.WVHttp;
 
 namespace Selnevel.Intelligent.Control

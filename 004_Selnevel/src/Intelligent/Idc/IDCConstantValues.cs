@@ -1,5 +1,5 @@
-using Selnevel.Common.NetWork.ConnectionData;
-using Selnevel.Common.Tools.ImageSizeForVBAdminTools;
+using static Selnevel.Common.NetWork.ConnectionData;
+using static Selnevel.Common.Tools.ImageSizeForVBAdminTools;
 
 namespace Selnevel.Intelligent.Idc
 {

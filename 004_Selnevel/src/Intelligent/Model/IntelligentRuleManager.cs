@@ -5,8 +5,6 @@ namespace Selnevel.Intelligent.Model
     using System.Windows;
     using System.Windows.Controls;
 
-    using Selnevel.Intelligent.Common;
-    using Selnevel.Intelligent.Common.Utility;
     using Selnevel.Intelligent.NetWork.AdminSet;
 
     /// <summary>

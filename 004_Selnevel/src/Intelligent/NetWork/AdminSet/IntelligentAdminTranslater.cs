@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Selnevel.Common.NetWork.ConnectionData;
-using Selnevel.Common.NetWork.NetworkCamera;
+using static Selnevel.Common.NetWork.ConnectionData;
 using Selnevel.Common.Tools;
 using Selnevel.Intelligent.Model;
 using Selnevel.Intelligent.Util;
