@@ -174,7 +174,7 @@ internal class FOP_TrackDecoder
 				return false;
 			}
 			byte type = jpegData[offset++];
-			byte rec_length = jpegData[offset++];
+			int rec_length = jpegData[offset++];
 
 			switch ( type )
 			{

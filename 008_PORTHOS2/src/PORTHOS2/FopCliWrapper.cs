@@ -56,8 +56,14 @@ namespace PORTHOS2
                 int _bitmapWidth = 80;
                 int _bitmapHeight = 60;
 
-                // The buffer size picks the grid. 80x60 needs 4800 / 8 = 600 bytes; any smaller
-                // buffer selects 40x30, which fills 150 bytes.
+                // The buffer size picks the grid. 80x60 needs 4800 / 8 = 600 bytes and 60x34
+                // needs 2040 / 8 = 255 bytes; any smaller buffer selects 40x30, which fills 150
+                // bytes.
+                if (shapes.Length < (int)(_bitmapWidth * _bitmapHeight) / 8)
+                {
+                    _bitmapWidth = 60;
+                    _bitmapHeight = 34;
+                }
                 if (shapes.Length < (int)(_bitmapWidth * _bitmapHeight) / 8)
                 {
                     _bitmapWidth = 40;

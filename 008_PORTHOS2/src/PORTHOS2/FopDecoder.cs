@@ -29,6 +29,10 @@ namespace PORTHOS2
         /// </summary>
         FOP_Decoder m_native;
         /// <summary>
+        /// Track decoder of the current frame
+        /// </summary>
+        FOP_TrackDecoder m_track;
+        /// <summary>
         /// Objects
         /// </summary>
         List<ObjectData> m_objects;
@@ -139,6 +143,7 @@ namespace PORTHOS2
                 m_mask = null;
                 m_objects = null;
                 m_native = null;
+                m_track = null;
                 #endregion
 
                 #region Init
@@ -149,9 +154,19 @@ namespace PORTHOS2
                 m_isInitialized = false;
                 #endregion
 
+                // The 0x50 sections end with 0x50 0x00; a track section may follow them.
+                int fopLength = GetFopSectionLength(jpegData);
+
                 var decodeStatus = m_native.SetFopData(
                     ref jpegData,
-                    (uint)jpegData.Length);
+                    (uint)fopLength);
+
+                if (fopLength < jpegData.Length)
+                {
+                    int trackEnd;
+                    m_track = new FOP_TrackDecoder();
+                    m_track.SetTrackData(ref jpegData, fopLength, out trackEnd);
+                }
 
                 // Only PTS_Error from the native decode is rejected; any other status still has to
                 // pass IsValid.
@@ -182,6 +197,48 @@ namespace PORTHOS2
             catch (Exception)
             {
                 return (uint)ResultCode.PTS_SystemNotExpected;
+            }
+        }
+        /// <summary>
+        /// Get the IDs of the tracks in the frame
+        /// </summary>
+        /// <returns>Track IDs, empty when the frame has no valid track section</returns>
+        public List<UInt32> GetTrackIDList()
+        {
+            if (!m_isInitialized || m_track == null || !m_track.IsValid())
+            {
+                return new List<UInt32>();
+            }
+
+            return new List<UInt32>(m_track.GetTrackIDList());
+        }
+        /// <summary>
+        /// Get a track of the frame
+        /// </summary>
+        /// <param name="trackID">Track ID</param>
+        /// <param name="trackData">Copy of the track</param>
+        /// <returns>PTS_Success if found, otherwise non PTS_Success</returns>
+        public UInt32 GetTrack(UInt32 trackID, ref TrackData trackData)
+        {
+            try
+            {
+                if (!m_isInitialized)
+                {
+                    return (uint)ResultCode.PTS_NotInitialized;
+                }
+
+                TrackData track = (m_track != null && m_track.IsValid()) ? m_track.GetTrackData(trackID) : null;
+                if (track == null)
+                {
+                    return (uint)ResultCode.PTS_ValidationInvalidInput;
+                }
+
+                trackData = track;
+                return (uint)ResultCode.PTS_Success;
+            }
+            catch (Exception)
+            {
+                return (uint)ResultCode.PTS_Error;
             }
         }
         /// <summary>
@@ -680,6 +737,27 @@ namespace PORTHOS2
             }
 
             m_mask = new List<int>(mask.ToArray());
+        }
+        /// <summary>
+        /// Length of the 0x50 sections up to and including their 0x50 0x00 end marker, or the
+        /// whole buffer when they can't be walked
+        /// </summary>
+        private static int GetFopSectionLength(byte[] data)
+        {
+            int index = PORTHOS2_Constants.METADATA_START_MARKER_FORMAT_LENGTH;
+            while (index + 1 < data.Length && data[index] == PORTHOS2_Constants.VOP_APPN_SEGMENT_MAGIC_NUM_1)
+            {
+                if (data[index + 1] == PORTHOS2_Constants.VOP_APPN_SEGMENT_MAGIC_NUM_END_2)
+                {
+                    return index + 2;
+                }
+                if (index + 3 >= data.Length)
+                {
+                    break;
+                }
+                index += PORTHOS2_Constants.IMAGE_TAG_AND_LENGTH + ((data[index + 2] << 8) | data[index + 3]);
+            }
+            return data.Length;
         }
         #endregion
     }

@@ -201,6 +201,20 @@ namespace PORTHOS2
                     return jpegData;
                 }
 
+                // The track section [0x51][0xDA] ... [0x51][0x00] follows the frame remainder
+                // inside the same segment, whose big-endian length follows its marker.
+                int segmentEndIdx = Math.Min(jpegData.Length, vopStartIndex + 2 + ((jpegData[vopStartIndex + 2] << 8) | jpegData[vopStartIndex + 3]));
+                int trackStartIdx = segmentEndIdx;
+                for (int j = frameRemainderEndIdx + 1; j + 1 < segmentEndIdx; j++)
+                {
+                    if (jpegData[j] == 0x51 && jpegData[j + 1] == 0xDA)
+                    {
+                        trackStartIdx = j;
+                        break;
+                    }
+                }
+                int trackLen = segmentEndIdx - trackStartIdx;
+
                 #endregion
 
                 #region Porthos metadata section copyover
@@ -214,7 +228,8 @@ namespace PORTHOS2
                     bitmapLen) +
                     (PORTHOS2_Constants.IMAGE_TAG_AND_LENGTH +  // len of frameremainder section
                     frameRemainderLen) +
-                    2;                                          // len of end marker
+                    2 +                                         // len of end marker
+                    trackLen;                                   // len of track section
 
                 // Done with original jpg, make smaller array
                 byte[] tempJpeg = new byte[finalArrayLen];
@@ -222,8 +237,7 @@ namespace PORTHOS2
                 // insert frame section
                 arrayIndex = 0;
                 // The copy order fixes the output layout as frame, object, bitmap, frame
-                // remainder. The four copied lengths add up to finalArrayLen minus 2, which leaves
-                // exactly the last two bytes for the 0x50 0x00 end marker.
+                // remainder, the 0x50 0x00 end marker, then the track section if there is one.
                 System.Array.Copy(jpegData, frameStartIdx, tempJpeg, arrayIndex, frameEndIdx - frameStartIdx + 1);
                 arrayIndex = arrayIndex + (frameEndIdx - frameStartIdx + 1);
 
@@ -244,6 +258,9 @@ namespace PORTHOS2
                 // These two bytes match VOP_APPN_SEGMENT_MAGIC_NUM_END_1 and
                 // VOP_APPN_SEGMENT_MAGIC_NUM_END_2.
                 tempJpeg[arrayIndex+1] = 0x00;
+
+                // insert track section
+                System.Array.Copy(jpegData, trackStartIdx, tempJpeg, arrayIndex + 2, trackLen);
 
                 #endregion
 
