@@ -3070,7 +3070,7 @@ namespace Selnevel.Intelligent
             // gives 15.
             if (!Control_UserControl_Rule.IsMouseMove)
             {
-                Slider slider = sender as Slider;
+                System.Windows.Controls.Slider slider = sender as System.Windows.Controls.Slider;
                 if (slider == null)
                 {
                     return;
@@ -4072,7 +4072,7 @@ namespace Selnevel.Intelligent
         /// The text is a two-decimal value and the slider is hundredths. Example: "0.35" becomes
         /// 35. The result is clamped to the slider range; unparsable text gives the minimum.
         /// </summary>
-        private void RoundTextBoxValue(TextBox targetTextBox, Slider targetSlider, out int value)
+        private void RoundTextBoxValue(TextBox targetTextBox, System.Windows.Controls.Slider targetSlider, out int value)
         {
             value = 0;
             int roundMin = (int)targetSlider.Minimum;
