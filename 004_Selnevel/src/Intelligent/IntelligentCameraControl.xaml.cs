@@ -605,8 +605,13 @@ namespace Selnevel.Intelligent
             ShowFloatingWindow(adminControlWindow, Control_ToggleButton_AdminCtrl, isOpen);
         }
 
+        /// <summary>
+        /// Called on every (re)start of the communication: the next camera information is the
+        /// first of the new connection again.
+        /// </summary>
         public void SetAdminControlFirstStatus(bool isOpen)
         {
+            isFirstCameraInformation = true;
             ShowFloatingWindow(adminControlWindow, Control_ToggleButton_AdminCtrl, isOpen);
         }
 

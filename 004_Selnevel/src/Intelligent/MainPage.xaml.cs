@@ -426,10 +426,9 @@ namespace Selnevel.Intelligent
             this.Loaded -= new RoutedEventHandler(Page_Loaded);
             this.Focusable = true;
             this.Focus();
-            // Controllers and handlers are built only once. A reconnect after login reuses them,
-            // because Terminate unhooks the handlers but LoginWindowClosed creates new managers on
-            // App.
-            if (isFirstLoaded)
+            // Controllers and handlers are built on the first load and again after a login, when
+            // Terminate has unhooked them and LoginWindowClosed has put new managers on App.
+            if (isFirstLoaded || this.wvHttpController.intelligentWVHttp != ((App)System.Windows.Application.Current).WVHttpManager)
             {
                 InitializeScreenSize(
                     (int)(((App)System.Windows.Application.Current).DisplayImageSize.Width),
@@ -3867,8 +3866,8 @@ namespace Selnevel.Intelligent
 					}
 
 					SetMainPanelEnable(false);
-					// Terminate removes the handlers, and Page_Loaded does not register them again
-					// because isFirstLoaded is already false by then.
+					// Terminate removes the handlers; Page_Loaded builds new controllers on the new
+					// managers and registers them again.
 					this.Terminate();
 
 					( ( App )System.Windows.Application.Current ).ConnectionData = new Selnevel.Common.NetWork.ConnectionData()
