@@ -10,7 +10,7 @@ namespace Selnevel.Tests.Porthos
 
         // A camera JPEG whose APP9 segment holds the frame fields, a 40x30 mask with a 2x2 object
         // at (5,5), one object record triggering rule 2, and a track section with one track.
-        static byte[] BuildFrame()
+        internal static byte[] BuildFrame()
         {
             var fop = new List<byte> { 0x50, 0xDA, 0x01, 0x00 };
             fop.AddRange(new byte[] { 0x50, 0x01, 0x00, 28,
