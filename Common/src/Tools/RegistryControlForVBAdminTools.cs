@@ -49,6 +49,20 @@ namespace Selnevel.Common.Tools
             }
         }
 
+        /// <summary>Deletes a value of the tools' key; a missing value is no error.</summary>
+        internal static void DeleteRegistryValue(string name)
+        {
+            string subKey, valueName;
+            SplitName(name, out subKey, out valueName);
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(subKey, true))
+            {
+                if (key != null)
+                {
+                    key.DeleteValue(valueName, false);
+                }
+            }
+        }
+
         /// <summary>Deletes a sub-key of the tools' key with all it holds; a missing key is no error.</summary>
         internal static void DeleteSubKey(string subKey)
         {
