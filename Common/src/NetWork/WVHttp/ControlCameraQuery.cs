@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+
+namespace Selnevel.Common.NetWork.WVHttp
+{
+    /// <summary>
+    /// カメラ制御パラメータを control.cgi のアイテムにする (未設定の値は送らない)
+    /// </summary>
+    internal static class ControlCameraQuery
+    {
+        internal static string Get(ControlCameraParameter p)
+        {
+            List<string> query = new List<string>();
+            string c = (p.WNumber != int.MinValue) ? "w." + p.WNumber : "c.1";
+            Add(query, c + ".pan", p.Pan);
+            Add(query, c + ".tilt", p.Tilt);
+            Add(query, c + ".zoom", p.Zoom);
+            Add(query, c + ".pan.speed.mode.dir", p.PanSpeedModeDirection);
+            Add(query, c + ".tilt.speed.mode.dir", p.TiltSpeedModeDirection);
+            Add(query, c + ".pan.speed.dir", p.PanSpeedDirection);
+            Add(query, c + ".tilt.speed.dir", p.TiltSpeedDirection);
+            Add(query, c + ".pan.speed.ratio", p.PanSpeedDirectionProportionalToAngle);
+            Add(query, c + ".tilt.speed.ratio", p.TiltSpeedDirectionProportionalToAngle);
+            Add(query, c + ".zoom.speed.dir", p.ZoomSpeedDirection);
+            Add(query, "c.1.exp", p.Exposure);
+            Add(query, "c.1.ae.brightness", p.AEBrightness);
+            Add(query, "c.1.me.shutter", p.MESS);
+            Add(query, "c.1.me.iris", p.MEIris);
+            Add(query, "c.1.me.gain", p.MEGain);
+            Add(query, "c.1.shade", p.Shade);
+            Add(query, "c.1.shade.param", p.ShadeParam);
+            Add(query, "c.1.defog", p.Defog);
+            Add(query, "c.1.defog.param", p.DefogParam);
+            Add(query, "c.1.focus", p.Focus);
+            Add(query, "c.1.focus.value", p.FocusValue);
+            Add(query, "c.1.wb", p.WhiteBlance);
+            if ((p.WhiteBlanceRGain != int.MinValue) && (p.WhiteBlanceBGain != int.MinValue))
+            {
+                Add(query, "c.1.wb.value", p.WhiteBlanceRGain + "-" + p.WhiteBlanceBGain);
+            }
+            Add(query, "c.1.dn", p.DayNight);
+            Add(query, "c.1.dn.mode", p.DayNightChange);
+            Add(query, "c.1.nr", p.NoiseReduction);
+            Add(query, "c.1.ac", p.ApertureCompensation);
+            Add(query, "c.1.saturation", p.Saturation);
+            Add(query, "c.1.camera", p.ChangeCameraNumber);
+            if (p.OutputDeviceNumber != int.MinValue)
+            {
+                Add(query, "o." + p.OutputDeviceNumber, p.OutputDeviceControl);
+            }
+            Add(query, "r.meta", p.RMeta);
+            Add(query, "r.restart", p.RRestart);
+
+            OperateDayNightCameraControlParameter d = p as OperateDayNightCameraControlParameter;
+            if ((d != null) && (d.ParamNum != int.MinValue))
+            {
+                string m = "c.1.memory." + d.ParamNum;
+                Add(query, m, d.Command);
+                Add(query, m + ".exp", d.Exposure);
+                Add(query, m + ".ae.brightness", d.Brightness);
+                Add(query, m + ".me.shutter", d.SS);
+                Add(query, m + ".me.autoshutter", d.AutoSS);
+                Add(query, m + ".photometry", d.Photometry);
+                Add(query, m + ".focus", d.Focus);
+                Add(query, m + ".wb", d.WhiteBlance);
+                Add(query, m + ".shade", d.Shade);
+                Add(query, m + ".defog", d.Defog);
+                Add(query, m + ".dn", d.DayNight);
+                Add(query, m + ".dn.mode", d.DayNightChange);
+            }
+            return (query.Count == 0) ? string.Empty : "&" + string.Join("&", query);
+        }
+
+        private static void Add(List<string> query, string name, string text)
+        {
+            if (!string.IsNullOrEmpty(text) && (text != "None"))
+            {
+                query.Add(name + "=" + Uri.EscapeDataString(text));
+            }
+        }
+
+        private static void Add(List<string> query, string name, int value)
+        {
+            if (value != int.MinValue)
+            {
+                query.Add(name + "=" + value);
+            }
+        }
+
+        private static void Add(List<string> query, string name, Enum mode)
+        {
+            if (Convert.ToInt64(mode) >= 0)
+            {
+                query.Add(name + "=" + WVHttpRequest.CameraText(mode));
+            }
+        }
+    }
+}
