@@ -151,6 +151,14 @@ namespace Selnevel.Common.NetWork
         }
 
         /// <summary>
+        /// 応答の HTTP ステータス
+        /// </summary>
+        protected HttpStatusCode ResponseStatusCode
+        {
+            get { return (this.response == null) ? 0 : this.response.StatusCode; }
+        }
+
+        /// <summary>
         /// 応答の残りをすべて読む
         /// </summary>
         protected byte[] ReadToEnd()

@@ -298,14 +298,18 @@ namespace Selnevel.Common.NetWork.WVHttp
             return this.NewRequest().Start(
                 request =>
                 {
-                    string command = WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + ControlCameraQuery.Get(controlCameraParameter);
-                    string prefix = (controlCameraParameter.WNumber != int.MinValue) ? "w." + controlCameraParameter.WNumber : "c.1";
-                    foreach (KeyValuePair<string, string> item in request.Request(command))
+                    string query = ControlCameraQuery.Get(controlCameraParameter);
+                    lock (this.lastValues)
                     {
-                        lock (this.lastValues)
+                        // この制御で変わるアイテム: 次のカメラ情報で ThisNetwork になる
+                        foreach (string item in query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            this.ownChanges.Add(item.Key);
+                            this.ownChanges.Add(item.Substring(0, item.IndexOf('=')));
                         }
+                    }
+                    string prefix = (controlCameraParameter.WNumber != int.MinValue) ? "w." + controlCameraParameter.WNumber : "c.1";
+                    foreach (KeyValuePair<string, string> item in request.Request(WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + query))
+                    {
                         int value;
                         if (int.TryParse(item.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
                         {

@@ -1,0 +1,112 @@
+// Stand-in camera (see StandInCamera.cs): the admin items (admin/adminset.cgi). One transaction may hold
+// them open at a time; what it sets is kept apart until it saves, and dropped when it closes unsaved.
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+
+namespace Selnevel.Stubs.Camera
+{
+    public partial class StandInCamera
+    {
+        private readonly Dictionary<string, string> adminItems = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> adminPending = new Dictionary<string, string>();
+        private string adminOwner;
+
+        /// <summary>Reads a saved admin item (null if the camera has none).</summary>
+        public string GetAdminItem(string item)
+        {
+            lock (this.adminItems)
+            {
+                string value;
+                return this.adminItems.TryGetValue(item, out value) ? value : null;
+            }
+        }
+
+        /// <summary>Sets a saved admin item, such as the model in "ra00".</summary>
+        public void SetAdminItem(string item, string value)
+        {
+            lock (this.adminItems)
+            {
+                this.adminItems[item] = value;
+            }
+        }
+
+        private void AddPathsAdminSet()
+        {
+            this.Handle("admin/adminset.cgi", this.AdminSet);
+        }
+
+        private void AdminSet(HttpListenerContext context)
+        {
+            var query = Query(context);
+            string id = query["id"];
+            string[] items = string.IsNullOrEmpty(query["el"]) ? new string[0] : query["el"].Split(',');
+            bool isOwner;
+            int returnCode = 0;
+            StringBuilder values = new StringBuilder();
+            lock (this.adminItems)
+            {
+                isOwner = (id != null) && (id == this.adminOwner);
+                switch (query["em"])
+                {
+                    case "1":
+                        if ((this.adminOwner != null) && !isOwner)
+                        {
+                            returnCode = 1;
+                            break;
+                        }
+                        this.adminOwner = id;
+                        this.adminPending.Clear();
+                        break;
+                    case "2":
+                    case "6":
+                        foreach (string item in items)
+                        {
+                            string value;
+                            if ((isOwner && this.adminPending.TryGetValue(item, out value)) || this.adminItems.TryGetValue(item, out value))
+                            {
+                                values.Append("Val" + item + "=" + (query["em"] == "2" ? WebUtility.UrlEncode(value) : string.Empty) + "\n");
+                            }
+                        }
+                        break;
+                    case "3":
+                        if (!isOwner)
+                        {
+                            returnCode = 2;
+                            break;
+                        }
+                        foreach (string item in items)
+                        {
+                            this.adminPending[item] = query[item] ?? string.Empty;
+                        }
+                        break;
+                    case "4":
+                        if (!isOwner)
+                        {
+                            returnCode = 2;
+                            break;
+                        }
+                        foreach (KeyValuePair<string, string> pending in this.adminPending)
+                        {
+                            this.adminItems[pending.Key] = pending.Value;
+                        }
+                        this.adminPending.Clear();
+                        break;
+                    case "5":
+                        if (!isOwner)
+                        {
+                            returnCode = 2;
+                            break;
+                        }
+                        this.adminOwner = null;
+                        this.adminPending.Clear();
+                        break;
+                    default:
+                        Reply(context, "CommandResult=-1\n");
+                        return;
+                }
+            }
+            Reply(context, "CommandResult=0\nReturn=" + returnCode + "\nReboot=0\n" + values);
+        }
+    }
+}

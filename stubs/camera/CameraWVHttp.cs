@@ -1,0 +1,352 @@
+// Stand-in camera (see StandInCamera.cs): the WV-HTTP session, information, control, control right and
+// image paths. It holds the camera information items, applies control requests to them and reports them.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace Selnevel.Stubs.Camera
+{
+    public partial class StandInCamera
+    {
+        private const string WVHTTP = "-wvhttp-01-/";
+
+        /// <summary>Camera information items ("c.1.pan" → "0"); lock it when changing it, then call Changed().</summary>
+        private readonly Dictionary<string, string> info = new Dictionary<string, string>
+        {
+            { "c.1.pan", "0" }, { "c.1.tilt", "0" }, { "c.1.zoom", "6000" },
+            { "c.1.pan.min", "-17000" }, { "c.1.pan.max", "17000" }, { "c.1.pan.limit.min", "-17000" }, { "c.1.pan.limit.max", "17000" },
+            { "c.1.tilt.min", "-9000" }, { "c.1.tilt.max", "1000" }, { "c.1.tilt.limit.min", "-9000" }, { "c.1.tilt.limit.max", "1000" },
+            { "c.1.zoom.min", "300" }, { "c.1.zoom.max", "6000" }, { "c.1.zoom.limit.min", "300" }, { "c.1.zoom.limit.max", "6000" },
+            { "v.list", "jpg:1280x960" }, { "c.1.panorama.1.image", "320x240" },
+        };
+
+        /// <summary>Open sessions: id → version of the information last reported to it.</summary>
+        private readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
+        private readonly Dictionary<string, string> sessionVideo = new Dictionary<string, string>();
+        private int version;
+        private string controlRightHolder;
+
+        /// <summary>Reads an information item (null if the camera has none).</summary>
+        public string GetInfo(string item)
+        {
+            lock (this.info)
+            {
+                string value;
+                return this.info.TryGetValue(item, out value) ? value : null;
+            }
+        }
+
+        /// <summary>Sets an information item, as the camera itself or another client would.</summary>
+        public void SetInfo(string item, string value)
+        {
+            lock (this.info)
+            {
+                this.info[item] = value;
+                this.Changed();
+            }
+        }
+
+        /// <summary>Wakes the sessions waiting for a change; call it holding the info lock.</summary>
+        private void Changed()
+        {
+            this.version++;
+            Monitor.PulseAll(this.info);
+        }
+
+        private void AddPathsWVHttp()
+        {
+            this.Handle(WVHTTP + "open.cgi", context => this.Session(context, true));
+            this.Handle(WVHTTP + "session.cgi", context => this.Session(context, false));
+            this.Handle(WVHTTP + "close.cgi", this.CloseSession);
+            this.Handle(WVHTTP + "info.cgi", this.Information);
+            this.Handle(WVHTTP + "control.cgi", this.Control);
+            this.Handle(WVHTTP + "claim.cgi", context => this.ControlRight(context, true));
+            this.Handle(WVHTTP + "yield.cgi", context => this.ControlRight(context, false));
+            this.Handle(WVHTTP + "image.cgi", context => Reply(context, this.MakeJpeg(Query(context)["v"], "640x480"), "image/jpeg"));
+            this.Handle(WVHTTP + "panorama.cgi", context => Reply(context, this.MakeJpeg(null, this.GetInfo("c.1.panorama.1.image") ?? "320x240"), "image/jpeg"));
+            this.Handle(WVHTTP + "video.cgi", this.Video);
+        }
+
+        /// <summary>The session of a request, or null after answering 404 when it is unknown.</summary>
+        private string GetSession(HttpListenerContext context)
+        {
+            string session = Query(context)["s"];
+            lock (this.info)
+            {
+                if ((session != null) && this.sessions.ContainsKey(session))
+                {
+                    return session;
+                }
+            }
+            Fail(context, 404);
+            return null;
+        }
+
+        private void Session(HttpListenerContext context, bool isOpen)
+        {
+            string session = isOpen ? Guid.NewGuid().ToString("N").Substring(0, 16) : this.GetSession(context);
+            if (session == null)
+            {
+                return;
+            }
+            var query = Query(context);
+            string video;
+            lock (this.info)
+            {
+                if (isOpen)
+                {
+                    this.sessions[session] = -1;
+                    this.sessionVideo[session] = "jpg:480x270:1:30000";
+                }
+                string[] current = this.sessionVideo[session].Split(':');
+                string[] asked = (query["v"] ?? string.Empty).Split(':');
+                if (asked.Length >= 2)
+                {
+                    current[0] = asked[0];
+                    current[1] = asked[1];
+                    current[3] = (asked.Length > 2) ? asked[2] : current[3];
+                }
+                if (query["w"] != null)
+                {
+                    current[2] = query["w"];
+                    current[3] = query["w." + query["w"] + ".frate"] ?? current[3];
+                }
+                video = this.sessionVideo[session] = string.Join(":", current);
+            }
+            string[] parts = video.Split(':');
+            string prefix = "w." + parts[2] + ".";
+            Reply(context, "s:=" + session + "\nv:=" + video + "\nw:=" + parts[2] + "\n" + prefix + "type:=" + parts[0] + "\n"
+                + prefix + "frate:=" + parts[3] + "\n" + prefix + "crop:=" + (Query(context)[prefix + "crop"] ?? "off") + "\n");
+        }
+
+        private void CloseSession(HttpListenerContext context)
+        {
+            string session = this.GetSession(context);
+            if (session == null)
+            {
+                return;
+            }
+            lock (this.info)
+            {
+                this.sessions.Remove(session);
+                this.sessionVideo.Remove(session);
+                if (this.controlRightHolder == session)
+                {
+                    this.controlRightHolder = null;
+                }
+                this.Changed();
+            }
+            Reply(context, string.Empty);
+        }
+
+        private void Information(HttpListenerContext context)
+        {
+            var query = Query(context);
+            string session = null;
+            if ((query["s"] != null) && ((session = this.GetSession(context)) == null))
+            {
+                return;
+            }
+            int timeout;
+            int.TryParse(query["timeout"], out timeout);
+            string[] items = (query["item"] == null) ? null : query["item"].Split(',');
+            StringBuilder reply = new StringBuilder();
+            lock (this.info)
+            {
+                DateTime end = DateTime.UtcNow.AddSeconds(timeout);
+                while ((session != null) && (timeout > 0) && !this.isStopped && this.sessions.ContainsKey(session)
+                    && (this.sessions[session] == this.version) && (DateTime.UtcNow < end))
+                {
+                    Monitor.Wait(this.info, end - DateTime.UtcNow);
+                }
+                if ((session != null) && this.sessions.ContainsKey(session))
+                {
+                    this.sessions[session] = this.version;
+                    this.info["s.control"] = (this.controlRightHolder == session) ? "enabled" : "disabled";
+                }
+                foreach (string item in items ?? new List<string>(this.info.Keys).ToArray())
+                {
+                    string value;
+                    if (this.info.TryGetValue(item, out value))
+                    {
+                        reply.Append(item + ":=" + value + "\n");
+                    }
+                }
+                this.info.Remove("s.control");
+            }
+            Reply(context, reply.ToString());
+        }
+
+        private void ControlRight(HttpListenerContext context, bool isClaim)
+        {
+            string session = this.GetSession(context);
+            if (session == null)
+            {
+                return;
+            }
+            bool isEnabled;
+            lock (this.info)
+            {
+                if (isClaim && (this.controlRightHolder == null))
+                {
+                    this.controlRightHolder = session;
+                }
+                else if (!isClaim && (this.controlRightHolder == session))
+                {
+                    this.controlRightHolder = null;
+                }
+                isEnabled = this.controlRightHolder == session;
+                this.Changed();
+            }
+            Reply(context, "s.control:=" + (isEnabled ? "enabled" : "disabled") + "\n");
+        }
+
+        private void Control(HttpListenerContext context)
+        {
+            string session = this.GetSession(context);
+            if (session == null)
+            {
+                return;
+            }
+            var query = Query(context);
+            StringBuilder reply = new StringBuilder();
+            lock (this.info)
+            {
+                if ((this.controlRightHolder != null) && (this.controlRightHolder != session))
+                {
+                    Fail(context, 403);
+                    return;
+                }
+                foreach (string item in query.AllKeys)
+                {
+                    if ((item == null) || (item == "s"))
+                    {
+                        continue;
+                    }
+                    string value = query[item];
+                    if (item.EndsWith(".pan") || item.EndsWith(".tilt") || item.EndsWith(".zoom"))
+                    {
+                        value = this.Move(item, value, query[item + ".speed.dir"]);
+                    }
+                    this.info[item] = value;
+                    reply.Append(item + ":=" + value + "\n");
+                }
+                this.Changed();
+            }
+            Reply(context, reply.ToString());
+        }
+
+        /// <summary>
+        /// New pan/tilt/zoom (hundredths of a degree) from an absolute number, a direction word (one speed step),
+        /// STOP, or v±n (pan/tilt: n percent of the view angle; zoom: view angle × 100 / n), within the limits.
+        /// </summary>
+        private string Move(string item, string text, string speedText)
+        {
+            int current = Number(item, 0);
+            int view = Number("c.1.zoom", 6000);
+            int speed;
+            if (!int.TryParse(speedText, out speed) || (speed <= 0))
+            {
+                speed = 100;
+            }
+            int value;
+            string word = text.ToUpperInvariant();
+            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+            {
+            }
+            else if (word.StartsWith("V") && int.TryParse(text.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+            {
+                value = item.EndsWith(".zoom") ? ((value == 0) ? current : current * 100 / Math.Abs(value)) : current + value * view / 100;
+            }
+            else if ((word == "LEFT") || (word == "DOWN") || (word == "WIDE"))
+            {
+                value = current + (word == "WIDE" ? speed : -speed);
+            }
+            else if ((word == "RIGHT") || (word == "UP") || (word == "TELE"))
+            {
+                value = current + (word == "TELE" ? -speed : speed);
+            }
+            else
+            {
+                value = current;
+            }
+            int min = Number(item + ".limit.min", Number(item + ".min", int.MinValue));
+            int max = Number(item + ".limit.max", Number(item + ".max", int.MaxValue));
+            return Math.Max(min, Math.Min(max, value)).ToString(CultureInfo.InvariantCulture);
+        }
+
+        private int Number(string item, int fallback)
+        {
+            string text;
+            int value;
+            return this.info.TryGetValue(item, out text) && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : fallback;
+        }
+
+        private void Video(HttpListenerContext context)
+        {
+            string session = this.GetSession(context);
+            if (session == null)
+            {
+                return;
+            }
+            string[] video;
+            lock (this.info)
+            {
+                video = this.sessionVideo[session].Split(':');
+            }
+            int frameRate = Math.Max(1, int.Parse(video[3], CultureInfo.InvariantCulture) / 1000);
+            context.Response.ContentType = "multipart/x-mixed-replace; boundary=frame";
+            context.Response.SendChunked = true;
+            try
+            {
+                // Bounded: at most one minute of frames, and it ends when the client goes away.
+                for (int frame = 0; (frame < frameRate * 60) && !this.isStopped; frame++)
+                {
+                    byte[] jpeg = this.MakeJpeg(null, video[1]);
+                    byte[] header = Encoding.ASCII.GetBytes("--frame\r\nContent-Type: image/jpeg\r\nContent-Length: " + jpeg.Length + "\r\n\r\n");
+                    context.Response.OutputStream.Write(header, 0, header.Length);
+                    context.Response.OutputStream.Write(jpeg, 0, jpeg.Length);
+                    context.Response.OutputStream.Write(new byte[] { 13, 10 }, 0, 2);
+                    context.Response.OutputStream.Flush();
+                    Thread.Sleep(1000 / frameRate);
+                }
+                context.Response.Close();
+            }
+            catch (Exception)
+            {
+                context.Response.Abort();
+            }
+        }
+
+        /// <summary>A JPEG of the asked size ("jpg:WxH" or "WxH") whose colour follows pan, tilt and zoom.</summary>
+        private byte[] MakeJpeg(string size, string fallback)
+        {
+            string[] text = (size ?? fallback).Split(':');
+            string[] numbers = text[text.Length > 1 ? 1 : 0].Split('x');
+            int width, height;
+            if ((numbers.Length != 2) || !int.TryParse(numbers[0], out width) || !int.TryParse(numbers[1], out height))
+            {
+                return this.MakeJpeg(null, "640x480");
+            }
+            Color color;
+            lock (this.info)
+            {
+                color = Color.FromArgb(Math.Abs(this.Number("c.1.pan", 0)) % 256, Math.Abs(this.Number("c.1.tilt", 0)) % 256, Math.Abs(this.Number("c.1.zoom", 0)) % 256);
+            }
+            using (Bitmap bitmap = new Bitmap(width, height))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (MemoryStream memory = new MemoryStream())
+            {
+                graphics.Clear(color);
+                bitmap.Save(memory, ImageFormat.Jpeg);
+                return memory.ToArray();
+            }
+        }
+    }
+}

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Concurrent;
+using System.Net;
+using System.Runtime.InteropServices;
+using Selnevel.Common.NetWork;
+using Selnevel.Common.NetWork.AdminSet;
+using Selnevel.Common.NetWork.WVHttp;
+using Selnevel.Stubs.Camera;
+using Xunit;
+
+namespace Selnevel.Tests.Common
+{
+    // The camera clients against the stand-in camera (stubs/camera).
+    public class CameraClientTests : IDisposable
+    {
+        readonly StandInCamera camera = new StandInCamera();
+
+        public void Dispose() { camera.Dispose(); }
+
+        ConnectionData Connection(string password = "camera", string host = null)
+        {
+            return new ConnectionData { HostName = host ?? camera.HostName, UserName = "root", Password = password };
+        }
+
+        static T Next<T>(BlockingCollection<T> results)
+        {
+            T result;
+            Assert.True(results.TryTake(out result, TimeSpan.FromSeconds(20)), "no reply from the client");
+            return result;
+        }
+
+        // Codes have several spellings per value, so they are compared by value.
+        static string N(AdminSetManager.Code code) { return ((int)code).ToString(); }
+
+        [Fact]
+        public void AdminItemsSetSavedAndReadBack()
+        {
+            var codes = new BlockingCollection<string>();
+            var writer = new AdminSetManager(Connection(), true);
+            writer.OpenCompleted = code => codes.Add("open " + N(code));
+            writer.SetCompleted = (code, items, values) => codes.Add("set " + N(code) + " " + items[1] + "=" + values[1]);
+            writer.SaveCompleted = code => codes.Add("save " + N(code));
+            writer.CloseCompleted = code => codes.Add("close " + N(code));
+            writer.Open();
+            Assert.Equal("open " + N(AdminSetManager.Code.Success), Next(codes));
+            writer.Set(new[] { "ra00", "ea01-2" }, new[] { "VB-M", "gate & door" });
+            writer.Save();
+            writer.Close();
+            Assert.Equal("set " + N(AdminSetManager.Code.Success) + " ea01-2=gate & door", Next(codes));
+            Assert.Equal("save " + N(AdminSetManager.Code.Success), Next(codes));
+            Assert.Equal("close " + N(AdminSetManager.Code.Success), Next(codes));
+
+            // A second client reads what was saved; a set without an open is refused.
+            var reader = new AdminSetManager(Connection());
+            var read = new BlockingCollection<string>();
+            reader.GetCompleted = (code, items, values) => read.Add(N(code) + " " + string.Join("|", values));
+            reader.SetCompleted = (code, items, values) => read.Add(N(code));
+            reader.Get(new[] { "ea01-2", "ra00", "zz99" });
+            Assert.Equal(N(AdminSetManager.Code.Success) + " gate & door|VB-M|", Next(read));
+            reader.Set(new[] { "ra00" }, new[] { "other" });
+            Assert.Equal(N(AdminSetManager.Code.AdminIsNotOpen), Next(read));
+            Assert.Equal("VB-M", camera.GetAdminItem("ra00"));
+        }
+
+        [Fact]
+        public void CameraControlChangesWhatTheInformationStreamReports()
+        {
+            var manager = new WVHttpManager(Connection());
+            var reports = new BlockingCollection<CameraInformation>();
+            var controlled = new BlockingCollection<ControlCameraParameter>();
+            manager.GetCameraInformationStreamCompleted = info => reports.Add(info);
+            manager.ControlCameraCompleted = param => controlled.Add(param);
+            manager.StartGetCameraInformation(new[] { "c.1.pan", "c.1.zoom" }, CameraInformation.CameraInformationType.Info, 30);
+            CameraInformation.CameraOperator op;
+            Assert.Equal(0, Next(reports).GetLastCameraInformation("c.1.pan", typeof(int), out op));
+
+            manager.ControlCamera(new ControlCameraParameter { Pan = "1234", Zoom = "99999" });
+            ControlCameraParameter result = Next(controlled);
+            Assert.Equal(1234, result.ResultPan);
+            Assert.Equal(6000, result.ResultZoom);      // clamped to the zoom limit
+
+            CameraInformation.CameraOperator[] ops;
+            object[] values = Next(reports).GetLastCameraInformationArray(new[] { "c.1.pan", "c.1.zoom" }, new[] { typeof(int), typeof(int) }, out ops);
+            Assert.Equal(new object[] { 1234, 6000 }, values);
+            Assert.Equal(CameraInformation.CameraOperator.ThisNetwork, ops[0]);
+            Assert.Equal(CameraInformation.CameraOperator.UpdateByNoOperation, ops[1]);
+
+            camera.SetInfo("c.1.pan", "-500");          // moved by someone else
+            Assert.Equal(-500, Next(reports).GetLastCameraInformation("c.1.pan", typeof(int), out op));
+            Assert.Equal(CameraInformation.CameraOperator.Other, op);
+            manager.StopGetCameraInformationStream();
+            manager.CloseCameraServer();
+        }
+
+        [Fact]
+        public void ControlRightIsClaimedAndYielded()
+        {
+            var first = new WVHttpManager(Connection());
+            var second = new WVHttpManager(Connection());
+            var replies = new BlockingCollection<string>();
+            first.ClaimCameraControlRightCompleted = reply => replies.Add("first " + reply);
+            first.YieldCameraControlRightCompleted = () => replies.Add("first yielded");
+            second.ClaimCameraControlRightCompleted = reply => replies.Add("second " + reply);
+            second.ControlCameraExcept = e => replies.Add("second " + (int)((HttpWebResponse)((WebException)e).Response).StatusCode);
+
+            first.ClaimCameraControlRight();
+            Assert.Equal("first enabled", Next(replies));
+            second.ClaimCameraControlRight();
+            Assert.Equal("second disabled", Next(replies));
+            second.ControlCamera(new ControlCameraParameter { Tilt = "UP" });
+            Assert.Equal("second 403", Next(replies));
+            first.YieldCameraControlRight();
+            Assert.Equal("first yielded", Next(replies));
+            second.ClaimCameraControlRight();
+            Assert.Equal("second enabled", Next(replies));
+        }
+
+        [Fact]
+        public void ImageIsFetched()
+        {
+            var manager = new WVHttpManager(Connection());
+            var images = new BlockingCollection<byte[]>();
+            manager.GetVideoImageCompletedPassedByPointer = (serial, data, size) =>
+            {
+                var jpeg = new byte[size];
+                Marshal.Copy(data, jpeg, 0, size);
+                Marshal.FreeCoTaskMem(data);
+                images.Add(jpeg);
+            };
+            manager.GetVideoImage(new VideoImageParameter { VidType = new VideoType { Width = 320, Height = 240 } });
+            byte[] image = Next(images);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { image[0], image[1] });
+        }
+
+        [Fact]
+        public void AuthenticationFailureAndUnreachableCameraReachTheExceptHandlers()
+        {
+            var codes = new BlockingCollection<string>();
+            var admin = new AdminSetManager(Connection("wrong"));
+            admin.OpenExcept = code => codes.Add(N(code));
+            admin.Open();
+            Assert.Equal(N(AdminSetManager.Code.AuthenticationAdminFailed), Next(codes));
+
+            var session = new WVHttpManager(Connection("wrong"));
+            session.ControlSessionExcept = e => codes.Add(((HttpWebResponse)((WebException)e).Response).StatusCode.ToString());
+            session.OpenCameraServer(new ControlSessionParameter());
+            Assert.Equal("Unauthorized", Next(codes));
+
+            int port = camera.Port;
+            camera.Dispose();
+            var unreachable = new AdminSetManager(Connection(host: "127.0.0.1:" + port));
+            unreachable.Except = code => codes.Add(N(code));
+            unreachable.Get(new[] { "ra00" });
+            Assert.Equal(N(AdminSetManager.Code.Error), Next(codes));
+            var info = new WVHttpManager(Connection(host: "127.0.0.1:" + port));
+            info.GetCameraInformationExcept = e => codes.Add(((WebException)e).Status.ToString());
+            info.StartGetCameraInformation();
+            Assert.Equal("ConnectFailure", Next(codes));
+        }
+    }
+}
