@@ -237,6 +237,19 @@ namespace Selnevel.Stubs.Camera
                     this.info[item] = value;
                     reply.Append(item + ":=" + value + "\n");
                 }
+                // What is stored under a sent item (e.g. c.1.memory.2.exp under c.1.memory.2) comes back too.
+                foreach (KeyValuePair<string, string> stored in this.info)
+                {
+                    foreach (string item in query.AllKeys)
+                    {
+                        if ((item != null) && (query[stored.Key] == null) && stored.Key.StartsWith(item + ".")
+                            && !item.EndsWith(".pan") && !item.EndsWith(".tilt") && !item.EndsWith(".zoom"))
+                        {
+                            reply.Append(stored.Key + ":=" + stored.Value + "\n");
+                            break;
+                        }
+                    }
+                }
                 this.Changed();
             }
             Reply(context, reply.ToString());

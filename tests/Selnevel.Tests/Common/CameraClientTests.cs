@@ -93,6 +93,27 @@ namespace Selnevel.Tests.Common
         }
 
         [Fact]
+        public void DayNightCustomMemoryIsRegisteredAndReadBack()
+        {
+            var manager = new WVHttpManager(Connection());
+            var done = new BlockingCollection<OperateDayNightCameraControlParameter>();
+            manager.OperateDayNightCameraControlCompleted = param => done.Add(param);
+            manager.ControlCamera(true, new OperateDayNightCameraControlParameter
+            {
+                ParamNum = 2,
+                Command = OperateDayNightCameraControlParameter.CommandList.CustomMemoryRegister,
+                Exposure = OperateDayNightCameraControlParameter.ExposureMode.Flickerless,
+                DayNightChange = OperateDayNightCameraControlParameter.DayNightChangeMode.Manual,
+            });
+            Next(done);
+            manager.ControlCamera(false, new OperateDayNightCameraControlParameter { ParamNum = 2, Command = OperateDayNightCameraControlParameter.CommandList.GetCustomMemory });
+            OperateDayNightCameraControlParameter memory = Next(done);
+            Assert.Equal(OperateDayNightCameraControlParameter.CommandList.GetCustomMemory, memory.Command);
+            Assert.Equal(OperateDayNightCameraControlParameter.ExposureMode.Flickerless, memory.Exposure);
+            Assert.Equal(OperateDayNightCameraControlParameter.DayNightChangeMode.Manual, memory.DayNightChange);
+        }
+
+        [Fact]
         public void ControlRightIsClaimedAndYielded()
         {
             var first = new WVHttpManager(Connection());

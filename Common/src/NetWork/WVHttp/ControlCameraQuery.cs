@@ -52,9 +52,9 @@ namespace Selnevel.Common.NetWork.WVHttp
             Add(query, "r.restart", p.RRestart);
 
             OperateDayNightCameraControlParameter d = p as OperateDayNightCameraControlParameter;
-            if ((d != null) && (d.ParamNum != int.MinValue))
+            if (d != null)
             {
-                string m = "c.1.memory." + d.ParamNum;
+                string m = "c.1.memory" + ((d.ParamNum != int.MinValue) ? "." + d.ParamNum : string.Empty);
                 Add(query, m, d.Command);
                 Add(query, m + ".exp", d.Exposure);
                 Add(query, m + ".ae.brightness", d.Brightness);
@@ -69,6 +69,57 @@ namespace Selnevel.Common.NetWork.WVHttp
                 Add(query, m + ".dn.mode", d.DayNightChange);
             }
             return (query.Count == 0) ? string.Empty : "&" + string.Join("&", query);
+        }
+
+        /// <summary>
+        /// 応答のアイテムを制御結果にする (パン/チルト/ズームと、デイナイトのメモリの内容)
+        /// </summary>
+        internal static void SetResult(ControlCameraParameter p, List<KeyValuePair<string, string>> items)
+        {
+            OperateDayNightCameraControlParameter d = p as OperateDayNightCameraControlParameter;
+            string c = (p.WNumber != int.MinValue) ? "w." + p.WNumber : "c.1";
+            string m = "c.1.memory" + (((d != null) && (d.ParamNum != int.MinValue)) ? "." + d.ParamNum : string.Empty);
+            foreach (KeyValuePair<string, string> item in items)
+            {
+                string name = item.Key.StartsWith(m + ".") ? item.Key.Substring(m.Length) : item.Key.StartsWith(c + ".") ? item.Key.Substring(c.Length) : item.Key;
+                int value;
+                bool isNumber = int.TryParse(item.Value, out value);
+                if (isNumber && (name == ".pan"))
+                {
+                    p.ResultPan = value;
+                }
+                else if (isNumber && (name == ".tilt"))
+                {
+                    p.ResultTilt = value;
+                }
+                else if (isNumber && (name == ".zoom"))
+                {
+                    p.ResultZoom = value;
+                }
+                else if ((d != null) && item.Key.StartsWith(m + "."))
+                {
+                    switch (name)
+                    {
+                        case ".exp": d.Exposure = Parse(item.Value, d.Exposure); break;
+                        case ".ae.brightness": d.Brightness = isNumber ? value : d.Brightness; break;
+                        case ".me.shutter": d.SS = isNumber ? value : d.SS; break;
+                        case ".me.autoshutter": d.AutoSS = isNumber ? value : d.AutoSS; break;
+                        case ".photometry": d.Photometry = Parse(item.Value, d.Photometry); break;
+                        case ".focus": d.Focus = Parse(item.Value, d.Focus); break;
+                        case ".wb": d.WhiteBlance = Parse(item.Value, d.WhiteBlance); break;
+                        case ".shade": d.Shade = Parse(item.Value, d.Shade); break;
+                        case ".defog": d.Defog = Parse(item.Value, d.Defog); break;
+                        case ".dn": d.DayNight = Parse(item.Value, d.DayNight); break;
+                        case ".dn.mode": d.DayNightChange = Parse(item.Value, d.DayNightChange); break;
+                    }
+                }
+            }
+        }
+
+        private static T Parse<T>(string text, T current) where T : struct
+        {
+            T value;
+            return Enum.TryParse(text, true, out value) ? value : current;
         }
 
         private static void Add(List<string> query, string name, string text)

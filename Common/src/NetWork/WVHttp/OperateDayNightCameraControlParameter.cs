@@ -2,7 +2,7 @@ namespace Selnevel.Common.NetWork.WVHttp
 {
     /// <summary>
     /// デイナイト(カスタムメモリ)制御パラメータ
-    /// control.cgi で c.1.memory.番号=コマンド と c.1.memory.番号.アイテム=値 として送る。
+    /// control.cgi で c.1.memory[.番号]=コマンド と c.1.memory[.番号].アイテム=値 として送る。
     /// </summary>
     public class OperateDayNightCameraControlParameter : ControlCameraParameter
     {

@@ -307,26 +307,7 @@ namespace Selnevel.Common.NetWork.WVHttp
                             this.ownChanges.Add(item.Substring(0, item.IndexOf('=')));
                         }
                     }
-                    string prefix = (controlCameraParameter.WNumber != int.MinValue) ? "w." + controlCameraParameter.WNumber : "c.1";
-                    foreach (KeyValuePair<string, string> item in request.Request(WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + query))
-                    {
-                        int value;
-                        if (int.TryParse(item.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-                        {
-                            if (item.Key == prefix + ".pan")
-                            {
-                                controlCameraParameter.ResultPan = value;
-                            }
-                            else if (item.Key == prefix + ".tilt")
-                            {
-                                controlCameraParameter.ResultTilt = value;
-                            }
-                            else if (item.Key == prefix + ".zoom")
-                            {
-                                controlCameraParameter.ResultZoom = value;
-                            }
-                        }
-                    }
+                    ControlCameraQuery.SetResult(controlCameraParameter, request.Request(WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + query));
                     return controlCameraParameter;
                 },
                 result =>
