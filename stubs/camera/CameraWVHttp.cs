@@ -23,7 +23,7 @@ namespace Selnevel.Stubs.Camera
             { "c.1.pan.min", "-17000" }, { "c.1.pan.max", "17000" }, { "c.1.pan.limit.min", "-17000" }, { "c.1.pan.limit.max", "17000" },
             { "c.1.tilt.min", "-9000" }, { "c.1.tilt.max", "1000" }, { "c.1.tilt.limit.min", "-9000" }, { "c.1.tilt.limit.max", "1000" },
             { "c.1.zoom.min", "300" }, { "c.1.zoom.max", "6000" }, { "c.1.zoom.limit.min", "300" }, { "c.1.zoom.limit.max", "6000" },
-            { "v.list", "jpg:1280x960" }, { "c.1.panorama.1.image", "320x240" },
+            { "v.list", "jpg:1280x960" },
         };
 
         /// <summary>Open sessions: id → version of the information last reported to it.</summary>
@@ -31,15 +31,21 @@ namespace Selnevel.Stubs.Camera
         private readonly Dictionary<string, string> sessionVideo = new Dictionary<string, string>();
         private int version;
         private string controlRightHolder;
+        private byte[] panorama;
 
         /// <summary>Reads an information item (null if the camera has none).</summary>
         public string GetInfo(string item)
         {
             lock (this.info)
             {
-                string value;
-                return this.info.TryGetValue(item, out value) ? value : null;
+                return this.GetInfoLocked(item);
             }
+        }
+
+        private string GetInfoLocked(string item)
+        {
+            string value;
+            return this.info.TryGetValue(item, out value) ? value : null;
         }
 
         /// <summary>Sets an information item, as the camera itself or another client would.</summary>
@@ -69,7 +75,7 @@ namespace Selnevel.Stubs.Camera
             this.Handle(WVHTTP + "claim.cgi", context => this.ControlRight(context, true));
             this.Handle(WVHTTP + "yield.cgi", context => this.ControlRight(context, false));
             this.Handle(WVHTTP + "image.cgi", context => Reply(context, this.MakeJpeg(Query(context)["v"], "640x480"), "image/jpeg"));
-            this.Handle(WVHTTP + "panorama.cgi", context => Reply(context, this.MakeJpeg(null, this.GetInfo("c.1.panorama.1.image") ?? "320x240"), "image/jpeg"));
+            this.Handle(WVHTTP + "panorama.cgi", this.Panorama);
             this.Handle(WVHTTP + "video.cgi", this.Video);
         }
 
@@ -115,6 +121,9 @@ namespace Selnevel.Stubs.Camera
                 if (query["w"] != null)
                 {
                     current[2] = query["w"];
+                    // a stream the camera describes (w.<n>.type, w.<n>.size items) sends that form
+                    current[0] = this.GetInfoLocked("w." + current[2] + ".type") ?? current[0];
+                    current[1] = this.GetInfoLocked("w." + current[2] + ".size") ?? current[1];
                     current[3] = query["w." + query["w"] + ".frate"] ?? current[3];
                 }
                 video = this.sessionVideo[session] = string.Join(":", current);
@@ -122,7 +131,7 @@ namespace Selnevel.Stubs.Camera
             string[] parts = video.Split(':');
             string prefix = "w." + parts[2] + ".";
             Reply(context, "s:=" + session + "\nv:=" + video + "\nw:=" + parts[2] + "\n" + prefix + "type:=" + parts[0] + "\n"
-                + prefix + "frate:=" + parts[3] + "\n" + prefix + "crop:=" + (Query(context)[prefix + "crop"] ?? "off") + "\n");
+                + prefix + "frate:=" + parts[3] + "\n" + prefix + "size:=" + parts[1] + "\n" + prefix + "crop:=" + (Query(context)[prefix + "crop"] ?? "off") + "\n");
         }
 
         private void CloseSession(HttpListenerContext context)
@@ -299,6 +308,57 @@ namespace Selnevel.Stubs.Camera
             string text;
             int value;
             return this.info.TryGetValue(item, out text) && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : fallback;
+        }
+
+        /// <summary>
+        /// The registered panorama: POST keeps the JPEG and takes c.1.panorama.1.view ("left,top,width,height")
+        /// and c.1.panorama.1.image ("WxH") from its APP0 header (big-endian 16-bit fields at bytes 6-17),
+        /// DELETE drops it, GET returns it (404 when none).
+        /// </summary>
+        private void Panorama(HttpListenerContext context)
+        {
+            string method = context.Request.HttpMethod;
+            byte[] data = null;
+            if (method == "POST")
+            {
+                using (MemoryStream body = new MemoryStream())
+                {
+                    context.Request.InputStream.CopyTo(body);
+                    data = body.ToArray();
+                }
+                if (data.Length < 18)
+                {
+                    Fail(context, 400);
+                    return;
+                }
+            }
+            lock (this.info)
+            {
+                if (method == "GET")
+                {
+                    data = this.panorama;
+                }
+                else
+                {
+                    this.panorama = data;
+                    this.info.Remove("c.1.panorama.1.view");
+                    this.info.Remove("c.1.panorama.1.image");
+                    if (data != null)
+                    {
+                        this.info["c.1.panorama.1.view"] = (short)(data[6] << 8 | data[7]) + "," + (short)(data[8] << 8 | data[9]) + ","
+                            + (data[10] << 8 | data[11]) + "," + (data[12] << 8 | data[13]);
+                        this.info["c.1.panorama.1.image"] = (data[14] << 8 | data[15]) + "x" + (data[16] << 8 | data[17]);
+                    }
+                    this.Changed();
+                    data = new byte[0];
+                }
+            }
+            if (data == null)
+            {
+                Fail(context, 404);
+                return;
+            }
+            Reply(context, data, "image/jpeg");
         }
 
         private void Video(HttpListenerContext context)

@@ -3,11 +3,13 @@
 //
 // Protocol (one for both sides; chosen from the request and item names the code holds):
 //   -wvhttp-01-/<name>.cgi?s=<session>&...   replies text lines "item:=value"
-//     open.cgi, session.cgi, close.cgi   session; v=jpg:WxH[:fps], w=<stream>; reply s:=, v:=jpg:WxH:<stream>:<fps*1000>
+//     open.cgi, session.cgi, close.cgi   session; v=jpg:WxH[:fps], w=<stream>; reply s:=, v:=jpg:WxH:<stream>:<fps*1000>, w:=<stream>,
+//                                        w.<n>.type|frate|size|crop:=
 //     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change
 //     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n), replies them
 //     claim.cgi / yield.cgi?s=           control right; reply s.control:=enabled|disabled
-//     image.cgi[?v=jpg:WxH], panorama.cgi, video.cgi?s=   JPEG, panorama JPEG, multipart JPEG stream
+//     image.cgi[?v=jpg:WxH], video.cgi?s=   JPEG, multipart JPEG stream
+//     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it
 //   admin/adminset.cgi?id=<transaction>&em=<1 open|2 get|3 set|4 save|5 close|6 exist>&el=a,b&item=value
 //     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>"
 // Authentication: HTTP Basic with UserName/Password (none when UserName is null).

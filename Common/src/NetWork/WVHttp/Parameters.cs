@@ -44,6 +44,11 @@ namespace Selnevel.Common.NetWork.WVHttp
         /// ストリームの画像形式 ("jpg", "h264")
         /// </summary>
         public string ImageType { get; set; } = string.Empty;
+
+        /// <summary>
+        /// ストリームの画像サイズ (応答に無ければ Size.Empty)
+        /// </summary>
+        public System.Windows.Size ImageSize { get; set; } = System.Windows.Size.Empty;
     }
 
     /// <summary>

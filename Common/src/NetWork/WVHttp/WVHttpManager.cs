@@ -478,8 +478,11 @@ namespace Selnevel.Common.NetWork.WVHttp
                 values.TryGetValue(prefix + "frate", out text);
                 int.TryParse(text, out frameRate);
                 values.TryGetValue(prefix + "type", out text);
-                string crop;
+                string crop, size;
                 values.TryGetValue(prefix + "crop", out crop);
+                values.TryGetValue(prefix + "size", out size);
+                string[] sizes = (size ?? string.Empty).Split('x');
+                int width, height;
                 information.VideoStreamInfoParam = new VideoStreamInfoParameter
                 {
                     StreamNumber = number,
@@ -487,6 +490,10 @@ namespace Selnevel.Common.NetWork.WVHttp
                     ImageType = text ?? string.Empty,
                     CropMode = (crop == "on") ? VideoStreamInfoParameter.OnOff.On : VideoStreamInfoParameter.OnOff.Off,
                 };
+                if ((sizes.Length == 2) && int.TryParse(sizes[0], out width) && int.TryParse(sizes[1], out height))
+                {
+                    information.VideoStreamInfoParam.ImageSize = new System.Windows.Size(width, height);
+                }
             }
             return information;
         }
