@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -168,17 +167,7 @@ namespace Selnevel.Common.Control
         /// <summary>Shows the JPEG (null clears it).</summary>
         protected void SetPanoramaImage(byte[] panoramaImageData)
         {
-            panoramaBitmap = null;
-            if ((panoramaImageData != null) && (panoramaImageData.Length > 0))
-            {
-                BitmapImage image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = new MemoryStream(panoramaImageData);
-                image.EndInit();
-                image.Freeze();
-                panoramaBitmap = image;
-            }
+            panoramaBitmap = VideoControl.DecodeJpeg(panoramaImageData);
             InvalidateVisual();
         }
 
