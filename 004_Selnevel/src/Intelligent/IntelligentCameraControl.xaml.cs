@@ -94,7 +94,6 @@ namespace Selnevel.Intelligent
         private bool isCameraFixed;
         private bool isPTZCtrlsEnabled;
         private bool isFirstCameraInformation = true;
-        private Page parentPage;
         #endregion
 
         public IntelligentCameraControl()
@@ -149,23 +148,8 @@ namespace Selnevel.Intelligent
         /// </summary>
         public VideoSeriesType VideoSeries { get; private set; }
 
-        /// <summary>
-        /// The page; the floating windows open over its base grid (GridForFloatingWindow).
-        /// </summary>
-        public Page ParentPage
-        {
-            get { return parentPage; }
-            set
-            {
-                parentPage = value;
-                ScrollViewer viewer = (value == null) ? null : value.Content as ScrollViewer;
-                Grid baseGrid = (viewer == null) ? null : viewer.Content as Grid;
-                if (baseGrid != null)
-                {
-                    baseGrid.Name = "GridForFloatingWindow";
-                }
-            }
-        }
+        /// <summary>The page (the camera setting window takes at most its height).</summary>
+        public Page ParentPage { get; set; }
 
         /// <summary>操作権を持っているか (s.control)</summary>
         public bool IsControl
@@ -638,7 +622,7 @@ namespace Selnevel.Intelligent
         /// </summary>
         public int GetAdminControlMaxHeight()
         {
-            return (parentPage == null) ? 0 : (int)parentPage.ActualHeight;
+            return (ParentPage == null) ? 0 : (int)ParentPage.ActualHeight;
         }
         #endregion
     }
