@@ -4,12 +4,14 @@ using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.Intelligent.Idc;
 using Selnevel.Intelligent.Model;
 using Xunit;
+using VideoSeriesType = Selnevel.Common.Tools.ImageSizeForVBAdminTools.VideoSeriesType;
 
 namespace Selnevel.Tests.Intelligent
 {
     /// <summary>
     /// Preset check: the presets against the camera's limits (adminCommunicationGetComplete,
-    /// ClaimCompleted) and the camera's position against the fixed preset (MainPage.PresetPosMargin).
+    /// ClaimCompleted) and the camera's position against the fixed preset (MainPage.PresetPosMargin),
+    /// with the margins of the camera type and the video series.
     /// </summary>
     public class PresetPositionTests
     {
@@ -21,12 +23,13 @@ namespace Selnevel.Tests.Intelligent
             var idcLogic = new IdcLogic
             {
                 Model = IdcConstantValues.ConvertToModel(ConnectionData.CameraType.PTZ),
-                Aspect = IdcConstantValues.Aspect.Wide,
+                Aspect = IdcConstantValues.ConvertToAspect(VideoSeriesType.BeforeSeries),
             };
             ControlCameraParameter preset = new IntelligentPresetInfo { Pan = 1000, Tilt = -500, Zoom = 4000 }.ToControlCameraParameter();
             int pan = Convert.ToInt32(preset.Pan), tilt = Convert.ToInt32(preset.Tilt), zoom = Convert.ToInt32(preset.Zoom);
 
             Assert.Equal(IdcConstantValues.Model.PTEnable_FocusEnable, idcLogic.Model);
+            Assert.Equal(IdcConstantValues.Aspect.Wide, idcLogic.Aspect);
             Assert.Equal(new[] { Match, Mismatch, Match }, new[] {
                 idcLogic.idc_p_position_comp(1025, pan), idcLogic.idc_p_position_comp(1026, pan), idcLogic.idc_p_position_comp(975, pan) });
             Assert.Equal(new[] { Match, Mismatch }, new[] { idcLogic.idc_t_position_comp(-575, tilt), idcLogic.idc_t_position_comp(-576, tilt) });

@@ -36,10 +36,12 @@ namespace Selnevel.Intelligent.Idc
         public static Aspect ConvertToAspect(VideoSeriesType videoSeriesType)
         {
             Aspect aspect = Aspect.Normal;
-            // Only the two 16:9 series map to Wide. Every other value, including unknown ones,
-            // falls back to Normal.
+            // The 16:9 series (the camera control's 480x270 and 320x180 ones among them) map to
+            // Wide. Every other value, including unknown ones, falls back to Normal.
             switch (videoSeriesType)
             {
+                case VideoSeriesType.BeforeSeries:
+                case VideoSeriesType.AfterSeries:
                 case VideoSeriesType.TYPE_169:
                 case VideoSeriesType.TYPE_169_KAI:
                     aspect = Aspect.Wide;

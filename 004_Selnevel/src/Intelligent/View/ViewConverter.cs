@@ -151,9 +151,9 @@ namespace Selnevel.Intelligent.View
                                    Selnevel.Common.NetWork.ConnectionData.CameraType cameraType)
         {
             int value = 0;
-            // QUAD_VGA video converts from a 16:9-based angle to 4:3; every other series converts
-            // from 4:3 to 16:9.
-            if (CBAT.VideoSeriesType.QUAD_VGA == videoSeries)
+            // QUAD_VGA video (the 4:3 fisheye series, vi40 = 2) converts from a 16:9-based angle to
+            // 4:3; every other series converts from 4:3 to 16:9.
+            if (CBAT.VideoSeriesType.QUAD_VGA == videoSeries || CBAT.VideoSeriesType.FisheyeSeries == videoSeries)
             {
                 // VBP751 uses the VBP510 angle table; every other camera type uses the VBP510R2
                 // table.
