@@ -7,18 +7,18 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Navigation;
 using System.Runtime.InteropServices;
-using Selnevel.SXGATools.Common;
-using Selnevel.SXGATools.Common.NetWork;
-using Selnevel.SXGATools.Common.Tools;
+using Selnevel.Common;
+using Selnevel.Common.NetWork;
+using Selnevel.Common.Tools;
 using System.Collections.Specialized;
 using System.Deployment.Application;
 using System.Web;
 using System.Globalization;
-using Selnevel.SXGATools.Common.Control;
+using Selnevel.Common.Control;
 
 namespace Selnevel.SXGATools.Log
 {
-    public class App : Application
+    public partial class App : Application
     {
         // ダウンロード情報を格納
         public DownloadInfoManagement DownloadInfo;
@@ -33,8 +33,6 @@ namespace Selnevel.SXGATools.Log
         private string acceptedCertHash;
 
         private bool isShowVersion;
-
-        private bool _contentLoaded;
 
         public MessageBoxEx MsgBoxEx { get; set; }
 
@@ -100,7 +98,36 @@ namespace Selnevel.SXGATools.Log
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             // Secure通信が選択できるかどうかチェック
-            isSSLChecked = String.IsNullOrEmpty(Selnevel.SXGATools.Common.NetWork.XbapFTHelper.GetHostName());
+            isSSLChecked = String.IsNullOrEmpty(Selnevel.Common.NetWork.XbapFTHelper.GetHostName());
+
+            ResourceDictionary resDictFromDll;
+            resDictFromDll = (ResourceDictionary)ResourceLoader.LoadResource("log.resources.dll", "LogResources.baml");
+            if (resDictFromDll != null)
+            {
+                this.Resources.MergedDictionaries.Add(resDictFromDll);
+            }
+            else
+            {
+                if (!ViewLanguage.IsGlobalModelTwoLetter(Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName.ToLower()))
+                {
+                    Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(ViewLanguage.EN);
+                }
+                ResourceDictionary resDict = new ResourceDictionary();
+                resDict.Source = new Uri("pack://application:,,,/Log;component/LogResources.xaml");
+                this.Resources.MergedDictionaries.Add(resDict);
+            }
+
+            resDictFromDll = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            if (resDictFromDll != null)
+            {
+                this.Resources.MergedDictionaries.Add(resDictFromDll);
+            }
+            else
+            {
+                ResourceDictionary resDict = new ResourceDictionary();
+                resDict.Source = new Uri("pack://application:,,,/Common;component/CommonResources.xaml");
+                this.Resources.MergedDictionaries.Add(resDict);
+            }
 
             try
             {
@@ -108,7 +135,7 @@ namespace Selnevel.SXGATools.Log
             }
             catch { }
 
-            if (exclusiveStartControl.Start())
+            if (exclusiveStartControl.Start(ExclusiveStartControl.AdminToolsNames.Log))
             {
                 ConnectionData connectionData = new ConnectionData();
                 if (connectionData.CamType == ConnectionData.CameraType.Filter)
@@ -193,7 +220,7 @@ namespace Selnevel.SXGATools.Log
             e.Handled = true;
         }
 
-        private delegate void ShowMessageAndShutdownDelegate(LogMessageBox.MessageCode msgCode);
+        private delegate void ShowMessageAndShutdownDelegate(LogMessageBox.MessageCode msgCode, string errorInfo);
         /// <summary>
         /// メッセージを表示してアプリケーションを終了する
         /// </summary>
@@ -213,7 +240,7 @@ namespace Selnevel.SXGATools.Log
             if(this.Dispatcher.Thread.IsAlive && (Thread.CurrentThread != this.Dispatcher.Thread) && (Thread.CurrentThread.IsBackground))
             {
                 // CurrentThreadがBackgroundThreadの場合、Dispatcher経由で同メソッドを再発行する
-                this.Dispatcher.Invoke(new ShowMessageAndShutdownDelegate(ShowMessageAndShutdown), msgCode);
+                this.Dispatcher.Invoke(new ShowMessageAndShutdownDelegate(ShowMessageAndShutdown), msgCode, errorInfo);
             }
             else
             {
@@ -296,41 +323,6 @@ namespace Selnevel.SXGATools.Log
                 acceptedCertHash = certHash;
             }
             return isSSLChecked;
-        }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-
-            _contentLoaded = true;
-
-            this.Startup += new System.Windows.StartupEventHandler(Application_Startup);
-            this.Exit += new System.Windows.ExitEventHandler(Application_Exit);
-            this.DispatcherUnhandledException += new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(this.Application_DispatcherUnhandledException);
-
-            System.Uri resourceLocater = new System.Uri("/log;component/app.xaml", System.UriKind.Relative);
-
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        /// <summary>
-        /// Application Entry Point.
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.STAThreadAttribute()]
-        public static void Main()
-        {
-            Log.App app = new Log.App();
-            app.InitializeComponent();
         }
 
         #region Windows メッセージ

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Selnevel.SXGATools.Common.NetWork.WVData;
-using Selnevel.SXGATools.Common.NetWork;
+using Selnevel.Common.NetWork.WVData;
+using Selnevel.Common.NetWork;
 using System.Net;
 
 

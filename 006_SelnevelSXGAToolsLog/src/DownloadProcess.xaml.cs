@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Selnevel.SXGATools.Common;
-using Selnevel.SXGATools.Common.NetWork;
-using Selnevel.SXGATools.Common.NetWork.WVData;
+using Selnevel.Common;
+using Selnevel.Common.NetWork;
+using Selnevel.Common.NetWork.WVData;
 
 namespace Selnevel.SXGATools.Log
 {

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Selnevel.SXGATools.Common.NetWork.WVData;
-using Selnevel.SXGATools.Common;
+using Selnevel.Common.NetWork.WVData;
+using Selnevel.Common;
 
 namespace Selnevel.SXGATools.Log
 {
@@ -19,6 +19,7 @@ namespace Selnevel.SXGATools.Log
         public enum DownloadOperEnum
         {
             None,
+            Init = None,
             ReloadFileBtn,
             PreviousFileBtn,
             NextFileBtn,

@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
-using Selnevel.SXGATools.Common.Tools;
+using Selnevel.Common.Tools;
 using System.Collections.Generic;
 
 namespace Selnevel.SXGATools.Log

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Selnevel.SXGATools.Common.Tools;
+using Selnevel.Common.Tools;
 using System.Collections;
 
 namespace Selnevel.SXGATools.Log
@@ -38,6 +38,7 @@ namespace Selnevel.SXGATools.Log
             Warning_LVFileFormatInvalid,
             Warning_UrgedRestart,
             Warning_CouldNotConnect, 
+            Warning_LVMessagesNotFound,
         };
 
         /// <summary>

@@ -178,6 +178,7 @@ namespace Selnevel.SXGATools.Log
     public enum LogDataFromEnum
     {
         FromCameraRAM = 0,
+        FromRAM = FromCameraRAM,
         FromCameraSD = 1,
         FromLocal = 2
     }

@@ -9,10 +9,10 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Runtime.InteropServices;
 using System.Text;
-using Selnevel.SXGATools.Common.NetWork.WVData;
-using Selnevel.SXGATools.Common.Tools; using System.Resources; using System.Reflection;
+using Selnevel.Common.NetWork.WVData;
+using Selnevel.Common.Tools; using System.Resources; using System.Reflection;
 using Microsoft.Win32;
-using Selnevel.SXGATools.Common.NetWork;using Selnevel.SXGATools.Common.Controls;using Selnevel.SXGATools.Common.Formatters;
+using Selnevel.Common.NetWork;
 
 namespace Selnevel.SXGATools.Log
 {
@@ -446,7 +446,7 @@ namespace Selnevel.SXGATools.Log
         {
             LogMessageBox.MessageCode msgCode = LogMessageBox.MessageCode.None;
             string fileContent = String.Empty;
-            bool isFullValid = fileInfoMgm.ReadLogFile(fileName, out fileContent, out msgCode);
+            bool isFullValid = fileInfoMgm.ReadLogFile(fileName, ref fileContent, ref msgCode);
 
             // A file with an invalid format is still shown, with a warning. Any other read failure
             // leaves the current view unchanged.
@@ -677,7 +677,7 @@ namespace Selnevel.SXGATools.Log
             string strForSave = String.Empty;
             // When the list can't be turned into text, the save stops without a message from this
             // page.
-            if (!Control_LogListControl_LogListView.TurnListToStrForSave(out strForSave))
+            if (!Control_LogListControl_LogListView.TurnListToStrForSave(ref strForSave))
             {
                 return;
             }
