@@ -206,5 +206,58 @@ namespace JsXbapIF40
             }
             return true;
         }
+
+        public static bool InitInterfaceForAdminViewer(object callback)
+        {
+            try
+            {
+                BrowserInteropHelper.HostScript.InitInterfaceForAdminViewer(callback);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public static bool OpenWindow(string url)
+        {
+            try
+            {
+                BrowserInteropHelper.HostScript.OpenWindow(url);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public static bool OpenToolWindow(string url)
+        {
+            try
+            {
+                BrowserInteropHelper.HostScript.OpenToolWindow(url);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public static bool SetWindowTitle(bool isConnected, string hostName, string portNumber, bool isSSL)
+        {
+            try
+            {
+                // The page function is named with a lower-case s.
+                BrowserInteropHelper.HostScript.setWindowTitle(isConnected, hostName, portNumber, isSSL);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
     }
 }

@@ -26,7 +26,7 @@ namespace Selnevel.AdminTool.AdminTools
     public partial class App : Application
     {
         #region For Memory releasing leak problem
-        private delegate void ShowMessageAndDisabledDelegate(AdminToolsMessageBox.MessageCode msgCode);
+        private delegate void ShowMessageAndDisabledDelegate(AdminToolsMessageBox.MessageCode msgCode, string errorInfo);
 
         /// <summary>
         /// GetAncestor flag for the root window
@@ -252,7 +252,7 @@ namespace Selnevel.AdminTool.AdminTools
             // for thread
             if (this.Dispatcher.Thread.IsAlive && Thread.CurrentThread != this.Dispatcher.Thread && Thread.CurrentThread.IsBackground)
             {
-                this.Dispatcher.Invoke(new ShowMessageAndDisabledDelegate(ShowMessageAndDisabled), new object[] { msgCode });
+                this.Dispatcher.Invoke(new ShowMessageAndDisabledDelegate(ShowMessageAndDisabled), new object[] { msgCode, errorInfo });
             }
             else
             {

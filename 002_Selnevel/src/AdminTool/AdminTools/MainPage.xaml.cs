@@ -13,7 +13,6 @@ using System.Collections.ObjectModel;
 using System.Net;
 using System.Windows.Threading;
 using System.Reflection;
-using Selnevel.Common;
 using Selnevel.Common.Control;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.AdminSet;
@@ -869,7 +868,7 @@ namespace Selnevel.AdminTool.AdminTools
                 {
                     ConnectionData regConnectionData = ((App)Application.Current).ConnectData;
                     ConnectionData loadConnectionData = new ConnectionData();
-                    if (!String.IsNullOrEmpty(loadConnectionData.UserName) && loadConnectionData.Password.CompareTo(regConnectionData.UserName) != 0)
+                    if (!String.IsNullOrEmpty(loadConnectionData.UserName) && loadConnectionData.UserName.CompareTo(regConnectionData.UserName) != 0)
                     {
                         ((App)Application.Current).ConnectData.UserName = loadConnectionData.UserName;
                     }
@@ -877,11 +876,11 @@ namespace Selnevel.AdminTool.AdminTools
                     {
                         ((App)Application.Current).ConnectData.Password = loadConnectionData.Password;
                     }
-                    if (!String.IsNullOrEmpty(loadConnectionData.ProxyUserName) && loadConnectionData.Password.CompareTo(regConnectionData.ProxyUserName) != 0)
+                    if (!String.IsNullOrEmpty(loadConnectionData.ProxyUserName) && loadConnectionData.ProxyUserName.CompareTo(regConnectionData.ProxyUserName) != 0)
                     {
                         ((App)Application.Current).ConnectData.ProxyUserName = loadConnectionData.ProxyUserName;
                     }
-                    if (!String.IsNullOrEmpty(loadConnectionData.ProxyPassword) && loadConnectionData.Password.CompareTo(regConnectionData.ProxyPassword) != 0)
+                    if (!String.IsNullOrEmpty(loadConnectionData.ProxyPassword) && loadConnectionData.ProxyPassword.CompareTo(regConnectionData.ProxyPassword) != 0)
                     {
                         ((App)Application.Current).ConnectData.ProxyPassword = loadConnectionData.ProxyPassword;
                     }
@@ -903,7 +902,7 @@ namespace Selnevel.AdminTool.AdminTools
             {
                 ConnectionData regConnectionData = ((App)Application.Current).ConnectData;
                 ConnectionData loadConnectionData = new ConnectionData();
-                if (!String.IsNullOrEmpty(loadConnectionData.UserName) && loadConnectionData.Password.CompareTo(regConnectionData.UserName) != 0)
+                if (!String.IsNullOrEmpty(loadConnectionData.UserName) && loadConnectionData.UserName.CompareTo(regConnectionData.UserName) != 0)
                 {
                     ((App)Application.Current).ConnectData.UserName = loadConnectionData.UserName;
                 }
@@ -911,11 +910,11 @@ namespace Selnevel.AdminTool.AdminTools
                 {
                     ((App)Application.Current).ConnectData.Password = loadConnectionData.Password;
                 }
-                if (!String.IsNullOrEmpty(loadConnectionData.ProxyUserName) && loadConnectionData.Password.CompareTo(regConnectionData.ProxyUserName) != 0)
+                if (!String.IsNullOrEmpty(loadConnectionData.ProxyUserName) && loadConnectionData.ProxyUserName.CompareTo(regConnectionData.ProxyUserName) != 0)
                 {
                     ((App)Application.Current).ConnectData.ProxyUserName = loadConnectionData.ProxyUserName;
                 }
-                if (!String.IsNullOrEmpty(loadConnectionData.ProxyPassword) && loadConnectionData.Password.CompareTo(regConnectionData.ProxyPassword) != 0)
+                if (!String.IsNullOrEmpty(loadConnectionData.ProxyPassword) && loadConnectionData.ProxyPassword.CompareTo(regConnectionData.ProxyPassword) != 0)
                 {
                     ((App)Application.Current).ConnectData.ProxyPassword = loadConnectionData.ProxyPassword;
                 }
