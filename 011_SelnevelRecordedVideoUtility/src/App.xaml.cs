@@ -2,15 +2,12 @@ using System;
 using System.Linq;
 using System.Windows;
 using Selnevel.RecordedVideoUtility.Logic;
-using Selnevel.RecordedVideoUtility.Logic.Device;
-using Selnevel.RecordedVideoUtility.Logic.DataDefine;
 using Selnevel.RecordedVideoUtility.UI;
 using System.Threading;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Selnevel.RecordedVideoUtility.Logic.Network;
 using System.Net;
-using Selnevel.RecordedVideoUtility.Properties;
 using System.Management;
 using Microsoft.Win32;
 using System.Security.Cryptography.X509Certificates;
@@ -153,11 +150,18 @@ namespace Selnevel.RecordedVideoUtility
             //stop ack
             backgroundAckWorker.CancelAsync();
 
+            // The version, debug and conflict starts never initialize the camera objects.
             //unlock
-            RiUtilityGlobal.Instance.CameraCommunicator.Unlock();
+            if (RiUtilityGlobal.Instance.CameraCommunicator != null)
+            {
+                RiUtilityGlobal.Instance.CameraCommunicator.Unlock();
+            }
 
             //save Index before exit
-            RiUtilityGlobal.Instance.IndexMng.SaveIndex(RiUtilityGlobal.Instance.HostDownloadFolderPath);
+            if (RiUtilityGlobal.Instance.IndexMng != null)
+            {
+                RiUtilityGlobal.Instance.IndexMng.SaveIndex(RiUtilityGlobal.Instance.HostDownloadFolderPath);
+            }
 
             //save recent download list[contains filters]
             if (MainWindow != null)
