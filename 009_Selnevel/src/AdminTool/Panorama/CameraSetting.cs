@@ -6,6 +6,26 @@ namespace Selnevel.AdminTool.Panorama
     /// </summary>
     public class CameraSetting
     {
+        /// <summary>
+        /// Values of c.1.exp that App tells apart
+        /// </summary>
+        public static class ExposureMode
+        {
+            public const string auto = "auto";
+            public const string flickerfree = "flickerfree";
+            public const string flickerfree2 = "flickerfree2";
+            public const string tv = "tv";
+            public const string manual = "manual";
+        }
+
+        /// <summary>
+        /// Values of c.1.focus that App tells apart
+        /// </summary>
+        public static class FocusMode
+        {
+            public const string auto = "auto";
+            public const string infinity = "infinity";
+        }
 
         /// <summary>
         /// Exposure

@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.ComponentModel; 
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common;
 
 namespace Selnevel.AdminTool.Panorama
 {
@@ -32,6 +31,7 @@ namespace Selnevel.AdminTool.Panorama
         public enum PanoramaTakeParameter
         {
             Unlock = 0,
+            NONE = Unlock,
             Center = 1,
             Current = 2
         }
