@@ -19,6 +19,9 @@ namespace Selnevel.AdminTool.Panorama
         private List<WVPanoScheduleData> scheduleData = new List<WVPanoScheduleData>();
         private int takeCountWidth;
         private int takeCountHeight;
+        private int bandTop;
+        private int bandBottom;
+        private double frameRate = 1;
 
         /// <summary>Width in pixels of one frame as it is merged.</summary>
         public int TakeImageWidth { get; set; }
@@ -36,9 +39,18 @@ namespace Selnevel.AdminTool.Panorama
         /// </summary>
         public WvPanoRect Areamax { get; private set; }
 
-        /// <summary>Dome mode: canvas pixels of black band above or below Areamax, up to the other pole.</summary>
-        public int ImageTop;
-        public int ImageBottom;
+        /// <summary>
+        /// Dome mode: height of the black band above or below Areamax, up to the other pole, in the
+        /// scale of the last GetFrameData (the grid's pixels); in canvas pixels before it.
+        /// </summary>
+        public int ImageTop
+        {
+            get { return (int)Math.Round(this.bandTop * this.frameRate); }
+        }
+        public int ImageBottom
+        {
+            get { return (int)Math.Round(this.bandBottom * this.frameRate); }
+        }
 
         public WVOmniImage OmniImg { get; private set; }
 
@@ -111,8 +123,9 @@ namespace Selnevel.AdminTool.Panorama
             }
 
             this.Areamax = new WvPanoRect(this.Takearea);
-            this.ImageTop = 0;
-            this.ImageBottom = 0;
+            this.frameRate = 1;
+            this.bandTop = 0;
+            this.bandBottom = 0;
             if (addMargin)
             {
                 if (this.Takearea.Width() < FULL_TURN)
@@ -135,11 +148,11 @@ namespace Selnevel.AdminTool.Panorama
                     // A dome shows the whole height; the side without the margin gets the band.
                     if (marginOnTop)
                     {
-                        this.ImageBottom = ToPixel(this.Areamax.Bottom + POLE, scale);
+                        this.bandBottom = ToPixel(this.Areamax.Bottom + POLE, scale);
                     }
                     else
                     {
-                        this.ImageTop = ToPixel(POLE - this.Areamax.Top, scale);
+                        this.bandTop = ToPixel(POLE - this.Areamax.Top, scale);
                     }
                 }
             }
@@ -184,11 +197,11 @@ namespace Selnevel.AdminTool.Panorama
             {
                 return false;
             }
-            double rate = (double)ctrlWidth / this.Twidth;
-            rect.Left = (int)Math.Round(data.Pos.Left * rate);
-            rect.Right = (int)Math.Round(data.Pos.Right * rate);
-            rect.Top = (int)Math.Round(data.Pos.Top * rate);
-            rect.Bottom = (int)Math.Round(data.Pos.Bottom * rate);
+            this.frameRate = (double)ctrlWidth / this.Twidth;
+            rect.Left = (int)Math.Round(data.Pos.Left * this.frameRate);
+            rect.Right = (int)Math.Round(data.Pos.Right * this.frameRate);
+            rect.Top = (int)Math.Round(data.Pos.Top * this.frameRate);
+            rect.Bottom = (int)Math.Round(data.Pos.Bottom * this.frameRate);
             return true;
         }
 
