@@ -298,31 +298,16 @@ namespace Selnevel.Common.NetWork.WVHttp
             return this.NewRequest().Start(
                 request =>
                 {
-                    string command = WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + ControlCameraQuery.Get(controlCameraParameter);
-                    string prefix = (controlCameraParameter.WNumber != int.MinValue) ? "w." + controlCameraParameter.WNumber : "c.1";
-                    foreach (KeyValuePair<string, string> item in request.Request(command))
+                    string query = ControlCameraQuery.Get(controlCameraParameter);
+                    lock (this.lastValues)
                     {
-                        lock (this.lastValues)
+                        // この制御で変わるアイテム: 次のカメラ情報で ThisNetwork になる
+                        foreach (string item in query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            this.ownChanges.Add(item.Key);
-                        }
-                        int value;
-                        if (int.TryParse(item.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-                        {
-                            if (item.Key == prefix + ".pan")
-                            {
-                                controlCameraParameter.ResultPan = value;
-                            }
-                            else if (item.Key == prefix + ".tilt")
-                            {
-                                controlCameraParameter.ResultTilt = value;
-                            }
-                            else if (item.Key == prefix + ".zoom")
-                            {
-                                controlCameraParameter.ResultZoom = value;
-                            }
+                            this.ownChanges.Add(item.Substring(0, item.IndexOf('=')));
                         }
                     }
+                    ControlCameraQuery.SetResult(controlCameraParameter, request.Request(WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + query));
                     return controlCameraParameter;
                 },
                 result =>
@@ -493,8 +478,11 @@ namespace Selnevel.Common.NetWork.WVHttp
                 values.TryGetValue(prefix + "frate", out text);
                 int.TryParse(text, out frameRate);
                 values.TryGetValue(prefix + "type", out text);
-                string crop;
+                string crop, size;
                 values.TryGetValue(prefix + "crop", out crop);
+                values.TryGetValue(prefix + "size", out size);
+                string[] sizes = (size ?? string.Empty).Split('x');
+                int width, height;
                 information.VideoStreamInfoParam = new VideoStreamInfoParameter
                 {
                     StreamNumber = number,
@@ -502,6 +490,10 @@ namespace Selnevel.Common.NetWork.WVHttp
                     ImageType = text ?? string.Empty,
                     CropMode = (crop == "on") ? VideoStreamInfoParameter.OnOff.On : VideoStreamInfoParameter.OnOff.Off,
                 };
+                if ((sizes.Length == 2) && int.TryParse(sizes[0], out width) && int.TryParse(sizes[1], out height))
+                {
+                    information.VideoStreamInfoParam.ImageSize = new System.Windows.Size(width, height);
+                }
             }
             return information;
         }
