@@ -21,9 +21,7 @@ using Selnevel.AdminTool.Preset.Tools;
 using Selnevel.Common.Tools;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.AdminSet;
-using Selnevel.Common.NetWork.HTTP;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.Command;
 using System.Globalization;
 using System.Runtime.InteropServices;
 

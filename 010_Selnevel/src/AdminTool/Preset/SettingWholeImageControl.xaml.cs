@@ -11,9 +11,8 @@ using Selnevel.AdminTool.Preset.Tools;
 using Selnevel.Common.Control;
 using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.Common.Tools;
-using Selnevel.Common.Tools.ImageSizeForVBAdminTools;
+using static Selnevel.Common.Tools.ImageSizeForVBAdminTools;
 using System.Linq;
-using Selnevel.Common.Tools.Logger;
 #endregion
 
 namespace Selnevel.AdminTool.Preset

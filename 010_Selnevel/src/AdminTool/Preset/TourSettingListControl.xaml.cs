@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Selnevel.AdminTool.Preset.Tools;
-using Selnevel.Common.NetWork.ConnectionData;
+using static Selnevel.Common.NetWork.ConnectionData;
 
 namespace Selnevel.AdminTool.Preset
 {

@@ -281,7 +281,7 @@ namespace Selnevel.AdminTool.Preset
             }
 
             CameraInformation.CameraOperator camerOp = CameraInformation.CameraOperator.Invalid;
-            Object modeObject = cameraInfo.GetLastCameraInformation("v.list", typeof(String), ref camerOp);
+            Object modeObject = cameraInfo.GetLastCameraInformation("v.list", typeof(String), out camerOp);
             if (modeObject is String)
             {
                 if (Application.Current != null)

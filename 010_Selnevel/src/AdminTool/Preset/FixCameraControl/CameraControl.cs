@@ -10,8 +10,6 @@ using Selnevel.Common;
 using Selnevel.Common.Control;
 
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.EmergencyCommunicationIF;
-using Selnevel.Common.I18N;
 using Selnevel.Common.Tools;
 
 using System.Timers;

@@ -147,7 +147,7 @@ namespace Selnevel.AdminTool.Preset.FixCameraControl
                             }
                             else if (((string)valueObject[i]).Contains("jpg:1280x720"))
                             {
-                                videoSeries = ImageSizeForVBAdminTools.VideoSeriesType.H264;
+                                videoSeries = ImageSizeForVBAdminTools.VideoSeriesType.MobileH264;
                             }
                             else
                             {

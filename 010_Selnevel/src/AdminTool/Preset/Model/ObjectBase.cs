@@ -1,4 +1,4 @@
-using Selnevel.Common.NetWork.ConnectionData;
+using static Selnevel.Common.NetWork.ConnectionData;
 
 namespace Selnevel.AdminTool.Preset.Model
 {
