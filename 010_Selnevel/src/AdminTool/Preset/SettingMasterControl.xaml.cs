@@ -496,7 +496,11 @@ namespace Selnevel.AdminTool.Preset
                     // cleared bit there marks a part that is not saved yet.
                     this.saveStateForSave = this.saveState;
                 }
-                this.SaveSettings();
+                // The pan/tilt drive counts are fetched first; AdminGetCompleted stores them for the
+                // durability check and then runs SaveSettings.
+                Selnevel.Common.NetWork.AdminSet.AdminSetManager adminSetMan = ((App)Application.Current).AdminSetMan;
+                adminSetMan.GetCompleted += this.AdminGetCompleted;
+                adminSetMan.Get(new string[] { SettingMasterControl.PAN_DRIVE_PARAM, SettingMasterControl.TILT_DRIVE_PARAM });
             }
         }
         #endregion
@@ -508,6 +512,8 @@ namespace Selnevel.AdminTool.Preset
         private void AdminGetCompleted(Selnevel.Common.NetWork.AdminSet.AdminSetManager.Code code, 
             string[] items, string[] values)
         {
+            // Subscribed by StartSaveSettings for its one request only.
+            ((App)Application.Current).AdminSetMan.GetCompleted -= this.AdminGetCompleted;
             try
             {
                 if (code != Selnevel.Common.NetWork.AdminSet.AdminSetManager.Code.NoError)

@@ -229,6 +229,96 @@ namespace Selnevel.AdminTool.Preset
                 LoadCRuntimeDLL.LoadDLL();
             }
         }
+        /// <summary>
+        /// 画面ロード：イベント登録後、カメラサーバに接続
+        /// </summary>
+        /// <param name="sender">イベント送信元</param>
+        /// <param name="e">イベントデータ</param>
+        private void Page_Title_Main_Loaded(object sender, RoutedEventArgs e)
+        {
+            AdminSetManager adminSetMan = (Application.Current as App).AdminSetMan;
+            WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
+            // The canvas is enabled again once the session is ready (ChangeSessionCompleted or
+            // GetPanoramaImageCompleted).
+            this.Control_Canvas_Main.IsEnabled = false;
+
+            //カメラ毎で使用されているイベント登録
+            if (this.IsFixCamera)
+            {
+                this.Control_UserControl_CameraControl.ScreenLock += this.Control_CommonControl_VideoCtrl.ScreenLock;
+                this.Control_UserControl_CameraControl.ScreenResize += this.Control_CommonControl_VideoCtrl.ScreenResize;
+                this.Control_UserControl_CameraControl.ScreenResize += (Application.Current as App).ChangeDisplayImageSize; // リサイズ時の画像解像度変更
+                this.Control_CommonControl_VideoCtrl.PreviewMouseWheel += this.Control_UserControl_CameraControl.OnPreviewMouseWheel;
+                this.SetWholeImage += this.Control_UserControl_SettingMasterCtrl.Control_UserControl_WholeImageControl.SetWholeImage;
+                this.Control_UserControl_SettingMasterCtrl.UpdateWholeImage += this.UpdateWholeImage;
+                this.Control_UserControl_CameraControl.ClaimControlRight = wvHttpMan.ClaimCameraControlRightForFixCamera;
+                this.Control_UserControl_CameraControl.YieldControlRight = wvHttpMan.YieldCameraControlRight;
+                this.Control_UserControl_CameraControl.CtrlCamera = this.ControlCamera;
+                this.Control_UserControl_SettingMasterCtrl.ClaimControlRight = wvHttpMan.ClaimCameraControlRightForFixCamera;
+
+                wvHttpMan.GetCameraInformationStreamCompleted += this.Control_UserControl_CameraControl.CameraInformationCompleted;
+                wvHttpMan.GetCameraInformationStreamCompleted += this.Control_UserControl_SettingMasterCtrl.Control_UserControl_WholeImageControl.CameraInformationCompleted;
+                wvHttpMan.ControlCameraCompleted += this.Control_UserControl_CameraControl.ControlCameraCompleted;
+                wvHttpMan.ClaimCameraControlRightCompleted += this.Control_UserControl_CameraControl.ClaimControlRightCompleted;
+                wvHttpMan.ControlRightExcept += this.Control_UserControl_CameraControl.ControlRightExcept;
+                adminSetMan.GetCompleted += this.AdminGetCompletedFix;
+            }
+            else
+            {
+                this.Control_CommonControl_CameraCtrl.ScreenLock += this.Control_CommonControl_VideoCtrl.ScreenLock;
+                this.Control_CommonControl_CameraCtrl.ScreenResize += this.Control_CommonControl_VideoCtrl.ScreenResize;
+                this.Control_CommonControl_CameraCtrl.ScreenResize += (Application.Current as App).ChangeDisplayImageSize; // リサイズ時の画像解像度変更
+                this.Control_CommonControl_VideoCtrl.PreviewMouseWheel += this.Control_CommonControl_CameraCtrl.OnPreviewMouseWheel;
+                this.Control_CommonControl_CameraCtrl.ClaimControlRight = wvHttpMan.ClaimCameraControlRight;
+                this.Control_CommonControl_CameraCtrl.YieldControlRight = wvHttpMan.YieldCameraControlRight;
+                this.Control_CommonControl_CameraCtrl.CtrlCamera = this.ControlCamera;
+                this.Control_CommonControl_CameraCtrl.ChangeSession = wvHttpMan.ChangeSession;
+                this.Control_UserControl_SettingMasterCtrl.ClaimControlRight = wvHttpMan.ClaimCameraControlRight;
+
+                wvHttpMan.GetCameraInformationStreamCompleted += this.Control_CommonControl_CameraCtrl.CameraInformationCompleted;
+                wvHttpMan.GetCameraInformationStreamCompleted += this.Control_UserControl_SettingMasterCtrl.Control_UserControl_PanoramaCtrl.CameraInformationCompleted;
+                wvHttpMan.GetPanoramaImageCompleted += this.Control_UserControl_SettingMasterCtrl.Control_UserControl_PanoramaCtrl.GetPanoramaImageCompleted;
+                wvHttpMan.GetPanoramaImageCompleted += this.GetPanoramaImageCompleted;
+                wvHttpMan.GetPanoramaImageExcept += this.GetPanoramaImageExcept;
+                adminSetMan.GetCompleted += this.AdminGetCompletedPTZ;
+            }
+            //カメラ毎で使用されているイベント登録（ここまで）
+
+            this.Control_UserControl_SettingMasterCtrl.ReloadPresetSetting += this.ReloadPresetSetting;
+            this.Control_UserControl_SettingMasterCtrl.SavePresetSetting += this.SavePresetSetting;
+            this.Control_UserControl_SettingMasterCtrl.SavePresetTourSetting += this.SavePresetTourSetting;
+            this.PreviewKeyDown += this.Control_CommonControl_VideoCtrl.OnKeyDown;
+            this.PreviewKeyUp += this.Control_CommonControl_VideoCtrl.OnKeyUp;
+            this.GotKeyboardFocus += this.Control_CommonControl_VideoCtrl.OnGotKeyboardFocus;
+            this.Control_CommonControl_VideoCtrl.ControlCamera = this.ControlCamera;
+            this.Control_UserControl_SettingMasterCtrl.ControlCamera = this.ControlCamera;
+            this.Control_UserControl_SettingMasterCtrl.AdminException = this.AdminException;
+
+            // カメラ情報・映像・制御の通知
+            wvHttpMan.OpenCameraServerCompleted += this.OpenCameraServerCompleted;
+            wvHttpMan.ControlSessionExcept += this.OpenCameraServerExcept;
+            wvHttpMan.ChangeSessionExcept += this.NetworkExcept;
+            wvHttpMan.GetCameraInformationStreamCompleted += this.CameraInformationCompleted;
+            wvHttpMan.GetCameraInformationStreamCompleted += this.Control_UserControl_SettingMasterCtrl.CameraInformationCompleted;
+            wvHttpMan.GetCameraInformationStreamCompleted += this.Control_CommonControl_VideoCtrl.CameraInformationCompleted;
+            wvHttpMan.GetCameraInformationStreamExcept += this.NetworkExcept;
+            wvHttpMan.ReceiveVideoStreamImageCompleted += this.Control_CommonControl_VideoCtrl.VideoImageCompleted;
+            wvHttpMan.ReceiveVideoStreamExcept += this.NetworkExcept;
+            wvHttpMan.ControlCameraCompleted += this.Control_UserControl_SettingMasterCtrl.CameraControlCompleted;
+            wvHttpMan.ControlCameraExcept += this.NetworkExcept;
+            wvHttpMan.ClaimCameraControlRightCompleted += this.Control_UserControl_SettingMasterCtrl.ClaimControlRightCompleted;
+            wvHttpMan.ControlRightExcept += this.ControlRightExcept;
+
+            // 管理CGIの通知
+            adminSetMan.OpenCompleted += this.AdminSetOpenCompleted;
+            adminSetMan.OpenExcept += this.AdminOpenException;
+            adminSetMan.SetCompleted += this.AdminSetCompleted;
+            adminSetMan.SaveCompleted += this.AdminSaveCompleted;
+            adminSetMan.Except += this.AdminSetException;
+
+            // カメラサーバに接続：完了後 OpenCameraServerCompleted で管理CGIを開く
+            wvHttpMan.OpenCameraServer(new ControlSessionParameter());
+        }
 
         /// <summary>
         /// リモートカメラ制御パラメータリストを指定して、カメラを制御します。（非同期）

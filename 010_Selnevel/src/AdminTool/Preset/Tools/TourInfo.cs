@@ -1,5 +1,6 @@
 using System;
 using static Selnevel.Common.NetWork.ConnectionData;
+using Selnevel.Common.Tools;
 
 namespace Selnevel.AdminTool.Preset.Tools
 {
@@ -87,6 +88,60 @@ namespace Selnevel.AdminTool.Preset.Tools
                 }
             }
             return t;
+        }
+
+        /// <summary>
+        /// Durability rule: whether the tour, run over its day, drives pan or tilt more often than
+        /// the count the camera allows a day (ra15/ra16; 0 or less means no limit). Each move to
+        /// the next stop (the last leads back to the first) counts one pan drive when the pan
+        /// differs and one tilt drive when the tilt differs; one round lasts the sum of the
+        /// pauses, and the day is 24 hours or the tour times. A tour that is not used never runs.
+        /// </summary>
+        /// <param name="presets">Preset settings, indexed by PresetNumber - 1</param>
+        /// <param name="panDriveCount">Pan drives allowed a day</param>
+        /// <param name="tiltDriveCount">Tilt drives allowed a day</param>
+        /// <returns>true when a limit is exceeded</returns>
+        public bool IsOverDriveCount(PTZInfo[] presets, int panDriveCount, int tiltDriveCount)
+        {
+            if (AutoTour == 0 || TourSchedule == null || presets == null)
+            {
+                return false;
+            }
+            long panDrives = 0, tiltDrives = 0, roundSeconds = 0;
+            for (int i = 0; i < TourSchedule.Length; i++)
+            {
+                TourMember from = TourSchedule[i];
+                TourMember to = TourSchedule[(i + 1) % TourSchedule.Length];
+                if (from == null || to == null)
+                {
+                    continue;
+                }
+                // PauseTimeFix and PauseTimePTZ share one value.
+                roundSeconds += from.PauseTimePTZ;
+                PTZInfo fromPreset = GetPreset(presets, from.PresetNumber);
+                PTZInfo toPreset = GetPreset(presets, to.PresetNumber);
+                if (fromPreset != null && toPreset != null)
+                {
+                    panDrives += (fromPreset.Pan != toPreset.Pan) ? 1 : 0;
+                    tiltDrives += (fromPreset.Tilt != toPreset.Tilt) ? 1 : 0;
+                }
+            }
+            long daySeconds = 24 * 60 * 60;
+            if (IsSetupTourTimes)
+            {
+                // Minutes from start to stop, across midnight; equal times mean the whole day.
+                long minutes = ((StopHour * 60 + StopMinute) - (StartHour * 60 + StartMinute) + 24 * 60) % (24 * 60);
+                daySeconds = (minutes == 0) ? daySeconds : minutes * 60;
+            }
+            // drives a day = drives a round * daySeconds / roundSeconds; a round without pauses
+            // drives without rest.
+            return (panDriveCount > 0 && panDrives * daySeconds > panDriveCount * roundSeconds)
+                || (tiltDriveCount > 0 && tiltDrives * daySeconds > tiltDriveCount * roundSeconds);
+        }
+
+        private static PTZInfo GetPreset(PTZInfo[] presets, int presetNumber)
+        {
+            return (0 < presetNumber && presetNumber <= presets.Length) ? presets[presetNumber - 1] : null;
         }
 
         private static TourMember[] ParsePTZ(string[] tourScheduleInfo)
