@@ -4,28 +4,26 @@ using V = Selnevel.Common.Tools.ValueConversionForDigitalPTZ;
 
 namespace Selnevel.Tests.Preset
 {
-    // The fixed camera's crop frame on its 1280x960 whole image (v.list "jpg:1280x960"), which the
-    // tool's files spell Std43 (MainPage), JPEG (PanControl), MegaPixcel (Tilt/ZoomControl) and P4
-    // (SettingWholeImageControl): the 4:3 frame and positions in pixels and back.
+    // The fixed camera's crop frame on its whole image, sized as SettingWholeImageControl does:
+    // the width from the zoom, the height from the series' aspect ratio. The positions in pixels
+    // and back are Common's (Common/DigitalPTZTests).
     public class WholeImageTests
     {
-        const int ZoomMax = 6000;
+        static string Frame(int zoom, VideoSeriesType series)
+        {
+            int width = V.ZoomToWidth(zoom, 6000, series);
+            return width + "x" + (width * V.GetCropImageHeightRatio(series) / V.GetCropImageWidthRatio(series));
+        }
 
         [Fact]
-        public void CropFrameOfTheFourByThreeImageConvertsBothWays()
+        public void CropFrameKeepsTheAspectOfTheWholeImage()
         {
-            int width = V.ZoomToWidth(3000, ZoomMax, VideoSeriesType.P4);
-            int height = width * V.GetCropImageHeightRatio(VideoSeriesType.P4) / V.GetCropImageWidthRatio(VideoSeriesType.P4);
-            Assert.Equal(640, width);
-            Assert.Equal(480, height);
-            Assert.Equal(3000, V.WidthToZoom(width, ZoomMax, VideoSeriesType.MegaPixcel));
-
-            Assert.Equal(640, V.PanToX(1500, width, ZoomMax, VideoSeriesType.JPEG));
-            Assert.Equal(1500, V.XToPan(640, width, ZoomMax, VideoSeriesType.Std43));
-            Assert.Equal(400, V.TiltToY(-750, height, ZoomMax, VideoSeriesType.MegaPixcel));
-            Assert.Equal(-750, V.YToTilt(400, height, ZoomMax, VideoSeriesType.P4));
-            // Frame widths snap up to 32 pixels on this image.
-            Assert.Equal(608, V.RoundWidth(600, VideoSeriesType.P4));
+            // v.list "jpg:1280x960": Std43 (MainPage), JPEG (PanControl), P4 (the whole image).
+            Assert.Equal("640x480", Frame(3000, VideoSeriesType.P4));
+            Assert.Equal("1280x960", Frame(6000, VideoSeriesType.JPEG));
+            // "jpg:1280x720": VBStandard, MobileH264 (PanControl), P3; anything else is 1920x1080.
+            Assert.Equal("640x360", Frame(3000, VideoSeriesType.MobileH264));
+            Assert.Equal("960x540", Frame(3000, VideoSeriesType.YZ));
         }
     }
 }
