@@ -15,7 +15,6 @@ using Selnevel.AdminTool.AdminViewer.Control;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common;
 using Selnevel.Common.Control;
-using Selnevel.Common.Log;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.AdminSet;
 #endregion

@@ -18,9 +18,6 @@ using Selnevel.Common.Tools;
 using Selnevel.AdminTool.AdminViewer.Control;
 using Selnevel.AdminTool.AdminViewer.h264;
 using Selnevel.AdminTool.AdminViewer.Tool;
-using Selnevel.AdminTool.AdminVBNetWork;
-using Selnevel.AdminTool.AdminVBNetWork.VBStatus;
-using Selnevel.AdminTool.AdminVBNetWork.VBNetWorkThread;
 using Selnevel.AdminTool.AdminCommon;
 using Selnevel.AdminTool.AdminViewer;
 

@@ -3,19 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Selnevel.AdminTool.AdminViewer.Control;
-using Selnevel.AdminTool.AdminViewer.Control.AdminSettings;
 using Selnevel.AdminTool.AdminViewer.Network.WVHttp;
-using Selnevel.AdminTool.AdminViewer.UI.Dialog;
 using Selnevel.AdminTool.AdminViewer.Tool;
-using Selnevel.AdminTool.AdminViewer.Util;
 using Selnevel.Common;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.Util;
 using System.Windows.Resources;
 using System.Runtime.CompilerServices;
-using CommonResource = Selnevel.Common.Properties.Resources;
-using ResID = Selnevel.AdminTool.AdminViewer.Resource.ResID;
-using Selnevel.AdminTool.AdminViewer.UI.CourseResistry;
 
 namespace Selnevel.AdminTool.AdminViewer
 {

@@ -15,7 +15,6 @@ using Selnevel.Common.Control;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.Common.Tools;
-using Selnevel.Common.Tools.ServerCert;
 using CommonNetWork = Selnevel.Common.NetWork;
 
 namespace Selnevel.AdminTool.AdminViewer

@@ -11,17 +11,12 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Selnevel.Common.Control;
 using Selnevel.Common.Tools;
-using Selnevel.Common.Tools.Communication;
-using Selnevel.Common.Tools.Communication.Monitor;
 using Selnevel.AdminTool.AdminViewer.Control;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.Tools.Communication.Statistics;
 using Microsoft.Win32;
-using AdminSoft7   = Selnevel.AdminTool.Communication.V7.AdminSoft;    
-using AdminSoft8   = Selnevel.AdminTool.Communication.V8.AdminSoft;
 
 namespace Selnevel.AdminTool.AdminViewer
 {

@@ -6,9 +6,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 
 using Selnevel.AdminTool.AdminViewer.Control;
-using Selnevel.AdminTool.AdminViewer.Control.PTZ;
 using Selnevel.Common.Control;
-using Selnevel.Common.ProxyControl.VCC;
 using Selnevel.Common.Tools;
 
 namespace Selnevel.AdminTool.AdminViewer {

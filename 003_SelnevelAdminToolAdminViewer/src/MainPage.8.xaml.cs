@@ -2,23 +2,16 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Selnevel.AdminTool.AdminViewer.AllControls;
 using Selnevel.AdminTool.AdminViewer.Control;
-using Selnevel.AdminTool.AdminViewer.ViewModels;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common.NetWork;
-using FontAwesome.WPF;
-using log4net;
 using Selnevel.Common;
 using Selnevel.Common.Tools;
 using Selnevel.Common.Control;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.AdminTool.AdminViewer.Control.ZoomPanControl;
-using Selnevel.Common.Tools.WVHttp;
 using System.Windows.Threading;
-using Selnevel.Common.Tools.NetWork;
 using System.Windows.Resources;
 
 namespace Selnevel.AdminTool.AdminViewer

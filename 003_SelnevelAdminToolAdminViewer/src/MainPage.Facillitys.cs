@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Selnevel.AdminTool.AdminViewer.Data;
 using Selnevel.AdminTool.AdminViewer.h264;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common.NetWork.WVHttp;

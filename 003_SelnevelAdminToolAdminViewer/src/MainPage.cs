@@ -15,7 +15,6 @@ using Selnevel.Common.NetWork.AdminSet;
 using Selnevel.Common.NetWork.WVHttp;
 using Microsoft.Win32;
 using DigipthPTZ = Selnevel.Common.Tools.DigitaiPTZStreamParameter;
-using Support = Selnevel.AdminTool.AdminViewer.SupportConfigInformation;
 
 namespace Selnevel.AdminTool.AdminViewer
 {

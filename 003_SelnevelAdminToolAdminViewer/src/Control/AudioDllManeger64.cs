@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.InteropServices;
 
-using CAPIDLL;
 using System.Windows.Threading;
 using Selnevel.AdminTool.AdminViewer.Control;
 namespace Selnevel.AdminTool.AdminViewer.Control

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Selnevel.AdminTool.AdminViewer.Tool;
-using Selnevel.AdminTool.AdminViewer.Tool.CustomMemoryInfomation;
+using static Selnevel.AdminTool.AdminViewer.Tool.CustomMemoryInfomation;
 using Selnevel.Common.Control;
 
 namespace Selnevel.AdminTool.AdminViewer.Control

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Selnevel.AdminTool.AdminViewer.Base;
-using Selnevel.Common.AdminControl;
 using Selnevel.Common.NetWork.WVHttp;
 
 namespace Selnevel.AdminTool.AdminViewer.Control

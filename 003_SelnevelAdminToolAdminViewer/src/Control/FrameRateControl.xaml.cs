@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Selnevel.Common.AdminControl;
 using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common.Tools;

@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using Selnevel.AdminTool.AdminViewer.Tool;
-using Selnevel.AdminTool.AdminViewer.Tool.PTZStateByMovement;
+using static Selnevel.AdminTool.AdminViewer.Tool.PTZStateByMovement;
 using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.Common.Tools;
 

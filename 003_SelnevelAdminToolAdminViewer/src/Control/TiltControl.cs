@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Selnevel.AdminTool.AdminViewer.Tool;
-using Selnevel.AdminTool.AdminViewer.Tool.ReceiveImageSizeInformations;
+using static Selnevel.AdminTool.AdminViewer.Tool.ReceiveImageSizeInformations;
 using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.Common.Tools;
 

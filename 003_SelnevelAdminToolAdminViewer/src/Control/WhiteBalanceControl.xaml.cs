@@ -1,4 +1,3 @@
-using Selnevel.AdminTool.Common.WVHTTP;
 using Selnevel.Common.NetWork.WVHttp;
 using System;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using Selnevel.Common.NetWork;
-using Selnevel.Common.Tools.ImageSizeForVBAdminTools;
+using static Selnevel.Common.Tools.ImageSizeForVBAdminTools;
 using Selnevel.Common.Tools;
 
 namespace Selnevel.AdminTool.AdminViewer.Tool

@@ -1,20 +1,12 @@
 using System;
 using System.Linq;
-using Selnevel.AdminTool.AdminViewer.CameraView;
 using System.Windows.Controls;
 using System.Windows;
 using Selnevel.Common.NetWork.WVHttp;
 using Selnevel.AdminTool.AdminViewer.Tool;
-using Selnevel.AdminTool.AdminViewer.CameraControl;
 using System.Threading;
 using System.Windows.Controls.Primitives;
 using Selnevel.Common.Tools;
-using Selnevel.AdminTool.AdminViewer.Resource;
-using Selnevel.AdminTool.AdminViewer.Event;
-using Selnevel.AdminTool.AdminViewer.ImageSystem;
-using Selnevel.AdminTool.AdminViewer.ErrorAction;
-using VBADmin = Selnevel.AdminTool.AdminViewer.Tool.RegistryViewerSetting.VBAdminTools;
-using Selnevel.AdminTool.AdminViewer.FormatConvert;
 
 namespace Selnevel.AdminTool.AdminViewer.Tool
 {
