@@ -27,7 +27,19 @@ namespace Selnevel.AdminTool.AdminCommon
             /// <summary>
             /// 标签页
             /// </summary>
-            Tab = 2
+            Tab = 2,
+            /// <summary>
+            /// 工具窗口（新窗口）
+            /// </summary>
+            Tool = Window,
+            /// <summary>
+            /// 新窗口
+            /// </summary>
+            New = Window,
+            /// <summary>
+            /// 新标签页
+            /// </summary>
+            NewTab = Tab
         }
 
         private const string REGISTRY_SUB_KEY_NAME_TABBROWSING = @"SOFTWARE\Microsoft\Internet Explorer\TabbedBrowsing";

@@ -567,7 +567,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 			// only when no bit is left. For example, 3 ^ 1 = 2 keeps the session for custom
 			// memory, and a later 2 ^ 2 = 0 closes it. The XOR assumes the bit was set when the
 			// window opened.
-			openWindowStatus ^= 1;
+			openWindowStatus ^= OpenWindow.DayNight;
 			if( openWindowStatus == 0 ) {
 				CloseAdminSession();
 			}
@@ -632,7 +632,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 			customMemorySettingOpenPoint = customMemorySettingWindow.WindowOffset;
 			// Bit 2 of openWindowStatus belongs to the custom memory window; the session closes
 			// only when all admin window bits are clear.
-			openWindowStatus ^= 2;
+			openWindowStatus ^= OpenWindow.CustomMemorySetting;
 			if( openWindowStatus == 0 ) {
 				CloseAdminSession();
 			}
@@ -698,7 +698,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 			customMemoryAutoSettingOpenPoint = customMemoryAutoSettingWindow.WindowOffset;
 			// Bit 4 of openWindowStatus belongs to the custom memory auto window; the session
 			// closes only when all admin window bits are clear.
-			openWindowStatus ^= 4;
+			openWindowStatus ^= OpenWindow.CustomMemoryAutoControl;
 			if( openWindowStatus == 0 ) {
 				CloseAdminSession();
 			}

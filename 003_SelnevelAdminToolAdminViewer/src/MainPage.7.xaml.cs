@@ -393,7 +393,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 
             // If no bit was set, no IsVisibleChanged will come, so the completion check is run
             // here directly instead of waiting for an event.
-            if (floatingWindowPreparationFlag == FloatingWindowPreparationFlag.None) {
+            if (floatingWindowPreparationFlag == FloatingWindowPreparationFlag.Complete) {
                 CheckFloatingWindowPreparationFlag();
             }
 

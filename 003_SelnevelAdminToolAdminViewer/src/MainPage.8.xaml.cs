@@ -26,7 +26,7 @@ namespace Selnevel.AdminTool.AdminViewer
         /// フローティングウィンドウのIsVisibleChangedイベントが終了した際の操作許可状態は
         /// 「真」を代入するのではなくこの値のチェックして判定する
         /// </summary>
-        UInt16 floatingWindowPreparationFlag = 0;
+        FloatingWindowPreparationFlag floatingWindowPreparationFlag = 0;
         /// <summary>
         /// フローティングウィンドウ表示に対する状態のチェックを行う
         /// </summary>

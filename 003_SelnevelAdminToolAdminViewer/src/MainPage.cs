@@ -489,7 +489,7 @@ namespace Selnevel.AdminTool.AdminViewer
                         // openWindowStatus records which admin windows were opened as bits: 1 for
                         // day/night focus, 2 for custom memory setting, 4 for custom memory auto
                         // control.
-                        openWindowStatus |= 1;
+                        openWindowStatus |= OpenWindow.DayNight;
                     }
                     else if (adminRunMode == AdminRunMode.CustomMemoryAutoControl)
                     {
@@ -507,7 +507,7 @@ namespace Selnevel.AdminTool.AdminViewer
                             customMemoryAutoSettingWindow.Open(customMemoryAutoSettingOpenPoint);
                             customMemorySettingControl.IsOpenCustomMemoryAutoControlSetting = true;
                         }));
-                        openWindowStatus |= 4;
+                        openWindowStatus |= OpenWindow.CustomMemoryAutoControl;
                     }
                     else if (adminRunMode == AdminRunMode.CustomMemorySetting)
                     {
@@ -520,7 +520,7 @@ namespace Selnevel.AdminTool.AdminViewer
                             customMemorySettingWindow.Open(customMemorySettingOpenPoint);
                             adminControls.IsOpenCustomMemorySettingControl = true;
                         }));
-                        openWindowStatus |= 2;
+                        openWindowStatus |= OpenWindow.CustomMemorySetting;
                     }
                 }
             }
