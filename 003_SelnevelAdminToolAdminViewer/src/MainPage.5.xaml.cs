@@ -570,7 +570,7 @@ namespace Selnevel.AdminTool.AdminViewer {
                     else if(sdCardInformation.UsingStates != null &&
                             sdCardInformation.UsingStates.Length == 
                             Enum.GetNames(typeof(SDCardInformation.DirectoryList)).Length
-                            && sdCardInformation.UsingStates[(int)SDCardInformation.DirectoryList.MANAGE] == 
+                            && sdCardInformation.UsingStates[(int)SDCardInformation.DirectoryList.Man] == 
                             SDCardInformation.UsingStateList.PreservationImpossible)
                     {
                         statusMessage = StatusMessageControl.StatusMessageCode.Warning_NotArroedRecordSDCard;
@@ -582,7 +582,7 @@ namespace Selnevel.AdminTool.AdminViewer {
                     else if (sdCardInformation.ImageManagementInfoStates != null &&
                             sdCardInformation.ImageManagementInfoStates.Length ==
                             Enum.GetNames(typeof(SDCardInformation.DirectoryList)).Length
-                            && sdCardInformation.ImageManagementInfoStates[(int)SDCardInformation.DirectoryList.MANAGE] ==
+                            && sdCardInformation.ImageManagementInfoStates[(int)SDCardInformation.DirectoryList.Man] ==
                             SDCardInformation.ImageManagementInfoStateList.Abnormal)
                     {
                         statusMessage = StatusMessageControl.StatusMessageCode.Warning_RequiredRecreateImageInfo;

@@ -96,7 +96,7 @@ namespace Selnevel.AdminTool.AdminViewer
                 // case the request follows the combo box's JPEG/H.264 choice.
                 if (receivedVideoMode != ReceiveVideoType.None || receiveVideoRequest != ReceiveVideoType.H264Stream)
                 {
-                    receiveVideoRequest = (Control_UserControl_ReceiveImageSize.IsSelectedJpeg == false) ? ReceiveVideoType.H264Stream : ReceiveVideoType.JpegStream;
+                    receiveVideoRequest = (Control_UserControl_ReceiveImageSize.IsSelectedJpeg == false) ? ReceiveVideoType.H264Stream : ReceiveVideoType.jpegStream;
                 }
 
                 // An empty size means the receive size is switched off, so the session is left

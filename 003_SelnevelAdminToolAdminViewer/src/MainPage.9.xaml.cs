@@ -480,7 +480,7 @@ namespace Selnevel.AdminTool.AdminViewer
                     Control_UserControl_StatusMessage.SetStatusMessage(StatusMessageControl.StatusMessageCode.Information_Video_VectorDrag);
                 }
             }
-            else if ((senderGrid != null && gridName == Control_Grid_Panorama.Name) || sender is PanoramaControl)
+            else if ((senderGrid != null && gridName == Control_Grid_Panorama.Name) || sender is Control.PanoramaControl)
             {
                 // A PanoramaControl matches regardless of its name, unlike the other controls
                 // here.

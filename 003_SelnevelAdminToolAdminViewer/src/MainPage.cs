@@ -148,7 +148,7 @@ namespace Selnevel.AdminTool.AdminViewer
 
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    Control_UserControl_ReceiveImageSize.SetReceiveJpegImageSize(receiveSize);
+                    Control_UserControl_ReceiveImageSize.SetReceiveJpegImageSize(receiveSize, false);
                     // In digital PTZ mode the size selector is re-enabled, and a flag records that
                     // JPEG was chosen because of digital PTZ.
                     if (currentCameraInformation.CropMode == CurrentCameraInformation.CropModeList.DigitalPTZ)
@@ -272,8 +272,8 @@ namespace Selnevel.AdminTool.AdminViewer
                             // isOpenCGI picks a different authentication error code for the admin
                             // open request than for the video session.
                             statusMessageCode = isOpenCGI ?
-                                StatusMessageControl.StatusMessageCode.Error_178 :
-                                StatusMessageControl.StatusMessageCode.Error_167;
+                                StatusMessageControl.StatusMessageCode.Warning_AdminCameraAuthentication :
+                                StatusMessageControl.StatusMessageCode.Information_PasswordChanged;
                             return;
                         case System.Net.HttpStatusCode.Forbidden:
                             statusMessageCode = StatusMessageControl.StatusMessageCode.Warning_InsifficientPrivilege;

@@ -261,7 +261,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
         /// <summary>
         /// 昼夜フォーカス調整画面のボタン
         /// </summary>
-        public System.Windows.Controls.Primitives.ToggleButton DayNightFocusSettingButton
+        public ToggleButton DayNightFocusSettingButton
         {
             get { return Control_UserControl_NightVision.Control_ToggleButton_DayNightFocusSetting; }
             set { Control_UserControl_NightVision.Control_ToggleButton_DayNightFocusSetting = value; }

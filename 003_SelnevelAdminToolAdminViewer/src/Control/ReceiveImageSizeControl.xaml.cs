@@ -128,14 +128,14 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                         {
                                 comboBoxItems[i] = new ComboBoxItem()
                                 {
-                                    Content = string.Format(AdminViewerResource.GetResource("Other_ReceiveImageJpeg"), jpgInfoList[i].ImageSize)
+                                    Content = string.Format((string)AdminViewerResource.GetResource("Other_ReceiveImageJpeg"), jpgInfoList[i].ImageSize)
                                 };
                         }
                         else
                         {
                              comboBoxItems[i] = new ComboBoxItem()
                                 {
-                                    Content = string.Format(AdminViewerResource.GetResource("Other_ReceiveImageH264"), h264InfoList[i - jpgInfoList.Length].ImageSize,
+                                    Content = string.Format((string)AdminViewerResource.GetResource("Other_ReceiveImageH264"), h264InfoList[i - jpgInfoList.Length].ImageSize,
                                                             i - jpgInfoList.Length + 1)
                                 };
                         }

@@ -168,8 +168,8 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 RecordVideoSDCardParameter sdCardRecParam =
                     new RecordVideoSDCardParameter
                     {
-                        SDCardRecManual = (Control_Button_SDCardRec.Style == RECORD_STATE_STYLE[(int)RecordState.Off] ? RecordVideoSDCardParameter.OnOff.On :
-                                                                                                                                                                                    RecordVideoSDCardParameter.OnOff.Off)
+                        SDCardRecManual = (Control_Button_SDCardRec.Style == RECORD_STATE_STYLE[(int)RecordState.Off] ? RecordVideoSDCardParameter.OnOff.on :
+                                                                                                                                                                                    RecordVideoSDCardParameter.OnOff.off)
                     };
                 ControlCamera.Invoke(false, sdCardRecParam);
             }

@@ -226,7 +226,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 				{
 					// Defog Off is sent in the same parameter as any mode other than Off; it is
 					// left out when defog is already off.
-					parameter.Defog = this.currentDefogMode = ControlCameraParameter.DefogMode.Off;
+					this.currentDefogMode = parameter.Defog = ControlCameraParameter.DefogMode.Off;
 				}
 
 				ControlCamera(false, parameter);

@@ -2617,7 +2617,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 {
                     RecordVideoSDCardParameter para = new RecordVideoSDCardParameter()
                     {
-                        SDCardRecManual = ((string)this.Control_MenuItem_RecToSD.Header == (string)AdminViewerResource.GetResource("Other_StartRecToSD")) ? RecordVideoSDCardParameter.OnOff.ON : RecordVideoSDCardParameter.OnOff.OFF
+                        SDCardRecManual = ((string)this.Control_MenuItem_RecToSD.Header == (string)AdminViewerResource.GetResource("Other_StartRecToSD")) ? RecordVideoSDCardParameter.OnOff.on : RecordVideoSDCardParameter.OnOff.off
                     };
 
                     this.ControlCamera(false, para);
