@@ -298,31 +298,16 @@ namespace Selnevel.Common.NetWork.WVHttp
             return this.NewRequest().Start(
                 request =>
                 {
-                    string command = WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + ControlCameraQuery.Get(controlCameraParameter);
-                    string prefix = (controlCameraParameter.WNumber != int.MinValue) ? "w." + controlCameraParameter.WNumber : "c.1";
-                    foreach (KeyValuePair<string, string> item in request.Request(command))
+                    string query = ControlCameraQuery.Get(controlCameraParameter);
+                    lock (this.lastValues)
                     {
-                        lock (this.lastValues)
+                        // この制御で変わるアイテム: 次のカメラ情報で ThisNetwork になる
+                        foreach (string item in query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            this.ownChanges.Add(item.Key);
-                        }
-                        int value;
-                        if (int.TryParse(item.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-                        {
-                            if (item.Key == prefix + ".pan")
-                            {
-                                controlCameraParameter.ResultPan = value;
-                            }
-                            else if (item.Key == prefix + ".tilt")
-                            {
-                                controlCameraParameter.ResultTilt = value;
-                            }
-                            else if (item.Key == prefix + ".zoom")
-                            {
-                                controlCameraParameter.ResultZoom = value;
-                            }
+                            this.ownChanges.Add(item.Substring(0, item.IndexOf('=')));
                         }
                     }
+                    ControlCameraQuery.SetResult(controlCameraParameter, request.Request(WVHTTP + "control.cgi?s=" + this.EnsureSession(request) + query));
                     return controlCameraParameter;
                 },
                 result =>
