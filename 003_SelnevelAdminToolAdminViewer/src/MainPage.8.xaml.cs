@@ -678,12 +678,12 @@ namespace Selnevel.AdminTool.AdminViewer
             if (Control_Button_VectorDragBoxZoom.Style.Equals((Style)FindResource("BoxZoomButton")))
             {
                 Control_Button_VectorDragBoxZoom.Style = (Style)FindResource("VectorDragButton");
-                Control_UserControl_Video.CurrentOperationMode = VideoControl.OperationMode.VectorDrag;
+                Control_UserControl_Video.CurrentOperationMode = Control.VideoControl.OperationMode.VectorDrag;
             }
             else
             {
                 Control_Button_VectorDragBoxZoom.Style = (Style)FindResource("BoxZoomButton");
-                Control_UserControl_Video.CurrentOperationMode = VideoControl.OperationMode.BoxZoom;
+                Control_UserControl_Video.CurrentOperationMode = Control.VideoControl.OperationMode.BoxZoom;
             }
         }
 

@@ -454,7 +454,7 @@ namespace Selnevel.AdminTool.AdminViewer
             {
                 Control_UserControl_StatusMessage.SetStatusMessage(StatusMessageControl.StatusMessageCode.Information_StatusMessage);
             }
-            else if (sender is VideoControl && ((VideoControl)sender).Name == Control_UserControl_Video.Name)
+            else if (sender is Control.VideoControl && ((Control.VideoControl)sender).Name == Control_UserControl_Video.Name)
             {
                 // 映像表示部はカメラ種別と操作状態に応じて説明を切り替える
                 if (!isPTZCamera)
@@ -469,7 +469,7 @@ namespace Selnevel.AdminTool.AdminViewer
                     // does not depend on the drag mode.
                     Control_UserControl_StatusMessage.SetStatusMessage(StatusMessageControl.StatusMessageCode.Information_Video_PTZ);
                 }
-                else if (Control_UserControl_Video.CurrentOperationMode == VideoControl.OperationMode.BoxZoom)
+                else if (Control_UserControl_Video.CurrentOperationMode == Control.VideoControl.OperationMode.BoxZoom)
                 {
                     // With control right, the help text follows the video control's current
                     // operation mode. Any mode other than BoxZoom is described as vector drag.

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Concurrent;
+using Selnevel.AdminTool.AdminViewer.Network.CardCtrl;
+using Selnevel.AdminTool.AdminViewer.Network.WVHttp;
+using Selnevel.Common.NetWork;
+using Selnevel.Common.NetWork.WVHttp;
+using Selnevel.Stubs.Camera;
+using Xunit;
+
+namespace Selnevel.Tests.Viewer
+{
+    // The viewer's own camera requests (SD recording, SD card state) against the stand-in camera.
+    public class ViewerCameraTests : IDisposable
+    {
+        readonly StandInCamera camera = new StandInCamera();
+
+        public void Dispose() { camera.Dispose(); }
+
+        ConnectionData Connection()
+        {
+            return new ConnectionData { HostName = camera.HostName, UserName = "root", Password = "camera" };
+        }
+
+        static T Next<T>(BlockingCollection<T> results)
+        {
+            T result;
+            Assert.True(results.TryTake(out result, TimeSpan.FromSeconds(20)), "no reply from the client");
+            return result;
+        }
+
+        [Fact]
+        public void RecordingToTheSDCardIsSwitchedOnAndOffInTheSession()
+        {
+            // As MainPage.DoControlCamera does: the session's manager sends the SD card parameter.
+            var manager = new WVHttpManagerForAdminViewer(Connection());
+            var opened = new BlockingCollection<bool>();
+            var recorded = new BlockingCollection<RecordVideoSDCardParameter>();
+            manager.OpenCameraServerCompleted = () => opened.Add(true);
+            manager.RecordVideoSDCardCompleted = param => recorded.Add(param);
+            manager.RecordVideoSDCardExcept = e => recorded.Add(null);
+            manager.OpenCameraServer(new ControlSessionParameter { Priority = 40 });
+            Next(opened);
+
+            Assert.True(manager.RecordVideoSDCard(false, new RecordVideoSDCardParameter { SDCardRecManual = RecordVideoSDCardParameter.OnOff.on }));
+            Assert.Equal(RecordVideoSDCardParameter.OnOff.on, Next(recorded).SDCardRecManual);
+            Assert.Equal("on", camera.GetInfo("e.1"));
+
+            Assert.True(manager.RecordVideoSDCard(false, new RecordVideoSDCardParameter { SDCardRecManual = RecordVideoSDCardParameter.OnOff.off }));
+            Assert.Equal(RecordVideoSDCardParameter.OnOff.off, Next(recorded).SDCardRecManual);
+            Assert.Equal("off", camera.GetInfo("e.1"));
+            manager.CloseCameraServer();
+        }
+
+        [Fact]
+        public void RecordingOutsideASessionReportsTheCamerasRefusal()
+        {
+            var recorder = new RecordVideoSDCard(Connection());
+            var results = new BlockingCollection<object>();
+            recorder.RecordVideoSDCardCompleted = param => results.Add(param);
+            recorder.Except = e => results.Add(e);
+            Assert.False(recorder.StartRecordVideoSDCard(null));
+            Assert.True(recorder.StartRecordVideoSDCard(new RecordVideoSDCardParameter { SessionID = "none", SDCardRecManual = RecordVideoSDCardParameter.OnOff.on }));
+            Assert.IsAssignableFrom<Exception>(Next(results));
+            Assert.Null(camera.GetInfo("e.1"));
+        }
+
+        [Fact]
+        public void SDCardStateIsReadFromTheCamera()
+        {
+            camera.SetCardItem("sdst", "2");
+            camera.SetCardItem("sdac", "1");
+            camera.SetCardItem("sdmi", "00001");
+            camera.SetCardItem("sddr", "00001");
+            camera.SetCardItem("sdcc", "30000");
+            camera.SetCardItem("sduc", "12000");
+            var control = new ControlSDCard(Connection());
+            var states = new BlockingCollection<SDCardInformation>();
+            control.ControlSDCardCompleted = info => states.Add(info);
+            Assert.True(control.StartControlSDCard());
+
+            SDCardInformation state = Next(states);
+            Assert.Equal(SDCardInformation.StatusList.Mount, state.Status);
+            Assert.Equal(SDCardInformation.OperatingStateList.ReconstructImageManagementInfo, state.OperatingState);
+            Assert.Equal(SDCardInformation.ImageManagementInfoStateList.Abnormal, state.ImageManagementInfoStates[(int)SDCardInformation.DirectoryList.Man]);
+            Assert.Equal(SDCardInformation.ImageManagementInfoStateList.Normal, state.ImageManagementInfoStates[(int)SDCardInformation.DirectoryList.Rec]);
+            Assert.Equal(SDCardInformation.UsingStateList.PreservationImpossible, state.UsingStates[(int)SDCardInformation.DirectoryList.Man]);
+            Assert.Equal(30000, state.Capacity);
+            Assert.Equal(12000, state.Used);
+        }
+
+        [Fact]
+        public void SDCardLinesOfTheWrongLengthAreLeftUnset()
+        {
+            // One digit per directory: a line for another number of directories is not taken.
+            camera.SetCardItem("sdst", "1");
+            camera.SetCardItem("sdmi", "0000");
+            var control = new ControlSDCard(Connection());
+            var states = new BlockingCollection<SDCardInformation>();
+            control.ControlSDCardCompleted = info => states.Add(info);
+            control.StartControlSDCard();
+
+            SDCardInformation state = Next(states);
+            Assert.Equal(SDCardInformation.StatusList.Unmount, state.Status);
+            Assert.Null(state.ImageManagementInfoStates);
+            Assert.Equal(int.MinValue, state.Capacity);
+        }
+    }
+}
