@@ -311,7 +311,7 @@ namespace Selnevel.AdminTool.AdminViewer
         {
             if (Dispatcher.Thread.IsAlive && !ReferenceEquals(Thread.CurrentThread, Dispatcher.Thread) && Thread.CurrentThread.IsBackground)
             {
-                Dispatcher.Invoke(new ShowMessageAndDisabledDelegate(ShowMessageAndDisabled), msgCode);
+                Dispatcher.Invoke(new ShowMessageAndDisabledDelegate(ShowMessageAndDisabled), msgCode, errorInfo);
                 return;
             }
 
@@ -346,7 +346,7 @@ namespace Selnevel.AdminTool.AdminViewer
                 }
             }
         }
-        private delegate void ShowMessageAndDisabledDelegate(Tool.AdminViewerMessageBox.MessageCode msgCode);
+        private delegate void ShowMessageAndDisabledDelegate(Tool.AdminViewerMessageBox.MessageCode msgCode, string errorInfo);
 
         /// <summary>
         /// 進行不可能な状態を設定
