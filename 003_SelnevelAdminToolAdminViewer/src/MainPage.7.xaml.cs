@@ -6,9 +6,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 
 using Selnevel.AdminTool.AdminViewer.Control;
-using Selnevel.AdminTool.AdminViewer.Control.PTZ;
 using Selnevel.Common.Control;
-using Selnevel.Common.ProxyControl.VCC;
 using Selnevel.Common.Tools;
 
 namespace Selnevel.AdminTool.AdminViewer {
@@ -395,7 +393,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 
             // If no bit was set, no IsVisibleChanged will come, so the completion check is run
             // here directly instead of waiting for an event.
-            if (floatingWindowPreparationFlag == FloatingWindowPreparationFlag.None) {
+            if (floatingWindowPreparationFlag == FloatingWindowPreparationFlag.Complete) {
                 CheckFloatingWindowPreparationFlag();
             }
 

@@ -15,7 +15,6 @@ using Selnevel.Common.NetWork.AdminSet;
 using Selnevel.Common.NetWork.WVHttp;
 using Microsoft.Win32;
 using DigipthPTZ = Selnevel.Common.Tools.DigitaiPTZStreamParameter;
-using Support = Selnevel.AdminTool.AdminViewer.SupportConfigInformation;
 
 namespace Selnevel.AdminTool.AdminViewer
 {
@@ -149,7 +148,7 @@ namespace Selnevel.AdminTool.AdminViewer
 
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    Control_UserControl_ReceiveImageSize.SetReceiveJpegImageSize(receiveSize);
+                    Control_UserControl_ReceiveImageSize.SetReceiveJpegImageSize(receiveSize, false);
                     // In digital PTZ mode the size selector is re-enabled, and a flag records that
                     // JPEG was chosen because of digital PTZ.
                     if (currentCameraInformation.CropMode == CurrentCameraInformation.CropModeList.DigitalPTZ)
@@ -273,8 +272,8 @@ namespace Selnevel.AdminTool.AdminViewer
                             // isOpenCGI picks a different authentication error code for the admin
                             // open request than for the video session.
                             statusMessageCode = isOpenCGI ?
-                                StatusMessageControl.StatusMessageCode.Error_178 :
-                                StatusMessageControl.StatusMessageCode.Error_167;
+                                StatusMessageControl.StatusMessageCode.Warning_AdminCameraAuthentication :
+                                StatusMessageControl.StatusMessageCode.Information_PasswordChanged;
                             return;
                         case System.Net.HttpStatusCode.Forbidden:
                             statusMessageCode = StatusMessageControl.StatusMessageCode.Warning_InsifficientPrivilege;
@@ -490,7 +489,7 @@ namespace Selnevel.AdminTool.AdminViewer
                         // openWindowStatus records which admin windows were opened as bits: 1 for
                         // day/night focus, 2 for custom memory setting, 4 for custom memory auto
                         // control.
-                        openWindowStatus |= 1;
+                        openWindowStatus |= OpenWindow.DayNight;
                     }
                     else if (adminRunMode == AdminRunMode.CustomMemoryAutoControl)
                     {
@@ -508,7 +507,7 @@ namespace Selnevel.AdminTool.AdminViewer
                             customMemoryAutoSettingWindow.Open(customMemoryAutoSettingOpenPoint);
                             customMemorySettingControl.IsOpenCustomMemoryAutoControlSetting = true;
                         }));
-                        openWindowStatus |= 4;
+                        openWindowStatus |= OpenWindow.CustomMemoryAutoControl;
                     }
                     else if (adminRunMode == AdminRunMode.CustomMemorySetting)
                     {
@@ -521,7 +520,7 @@ namespace Selnevel.AdminTool.AdminViewer
                             customMemorySettingWindow.Open(customMemorySettingOpenPoint);
                             adminControls.IsOpenCustomMemorySettingControl = true;
                         }));
-                        openWindowStatus |= 2;
+                        openWindowStatus |= OpenWindow.CustomMemorySetting;
                     }
                 }
             }
