@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Windows;
-using Selnevel.SXGATools.Common.Tools;
+using Selnevel.Common.Tools;
 
-namespace Selnevel.SXGATools.Mask
+namespace Selnevel.AdminTool.Mask
 {
 	/// <summary>
 	/// Message list class for Mask function.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Selnevel.SXGATools.Mask
+namespace Selnevel.AdminTool.Mask
 {
     /// <summary>
     /// カメラのパン・チルト・ズームを元に、マスクの角度指定とピクセル指定を相互に変換する。

@@ -3,10 +3,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Media;
-using Selnevel.SXGATools.Common.Control;
-using Selnevel.SXGATools.Common.NetWork.WVHttp;
+using Selnevel.Common.Control;
+using Selnevel.Common.NetWork.WVHttp;
 
-namespace Selnevel.SXGATools.Mask
+namespace Selnevel.AdminTool.Mask
 {
     /// <summary>
     /// MaskVideoControl.xaml の相互作用ロジック
