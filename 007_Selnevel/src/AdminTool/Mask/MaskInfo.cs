@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-namespace Selnevel.SXGATools.Mask
+namespace Selnevel.AdminTool.Mask
 {
     /// <summary>
     /// Positions are in pixels of the base image size, and angles are in camera pan, tilt and zoom
@@ -49,6 +49,18 @@ namespace Selnevel.SXGATools.Mask
             }
         }
 #endregion Value of image size and position.
+#region Value of mask angle as the camera holds it.
+        /// <summary>Left value of mask by degree, as read from the camera (double.MinValue = empty).</summary>
+        public double DegLeft = double.MinValue;
+        /// <summary>Top value of mask by degree (double.MinValue = empty).</summary>
+        public double DegTop = double.MinValue;
+        /// <summary>Width value of mask by degree (double.MinValue = empty).</summary>
+        public double DegWidth = double.MinValue;
+        /// <summary>Height value of mask by degree (double.MinValue = empty).</summary>
+        public double DegHeight = double.MinValue;
+        /// <summary>Pan, Tilt or Zoom was missing on the camera and substituted by the start position.</summary>
+        public bool isUseSubstituteValue;
+#endregion Value of mask angle as the camera holds it.
 #region Value of camera angle and zoom.
         /// <summary>
         /// Int32.MinValue means unset, like the pixel fields above.
@@ -358,6 +370,11 @@ namespace Selnevel.SXGATools.Mask
             maskInfo.pan = this.pan;
             maskInfo.tilt = this.tilt;
             maskInfo.zoom = this.zoom;
+            maskInfo.DegLeft = this.DegLeft;
+            maskInfo.DegTop = this.DegTop;
+            maskInfo.DegWidth = this.DegWidth;
+            maskInfo.DegHeight = this.DegHeight;
+            maskInfo.isUseSubstituteValue = this.isUseSubstituteValue;
             return maskInfo;
         }
 
