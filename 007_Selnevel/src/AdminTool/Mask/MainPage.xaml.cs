@@ -171,7 +171,11 @@ namespace Selnevel.AdminTool.Mask
         /// </summary>
         private void OpenCameraServerCompleted()
         {
-            (Application.Current as App).WVHttpMan.StartGetCameraInformation((string[])null, CameraInformation.CameraInformationType.Info, 30);
+            WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
+            if (wvHttpMan != null)
+            {
+                wvHttpMan.StartGetCameraInformation((string[])null, CameraInformation.CameraInformationType.Info, 30);
+            }
         }
 
         /// <summary>
@@ -209,7 +213,7 @@ namespace Selnevel.AdminTool.Mask
         private void GetPanoramaImageCompleted(byte[] panoramaImageData)
         {
             (Application.Current as App).IsRegisteredPanorama = (panoramaImageData != null) && (panoramaImageData.Length > 0);
-            Control_UserControl_Panorama.GetPanoramaImageCompleted(panoramaImageData);
+            Dispatcher.Invoke(new Action(() => Control_UserControl_Panorama.GetPanoramaImageCompleted(panoramaImageData)));
         }
 
         /// <summary>
@@ -301,10 +305,14 @@ namespace Selnevel.AdminTool.Mask
             }
             else if (itemList == MASK_DATA_PARAM)
             {
+                WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
+                if (wvHttpMan == null)
+                {
+                    return;
+                }
                 if (isFirstMaskLoading)
                 {
                     isFirstMaskLoading = false;
-                    WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
                     wvHttpMan.StartReceiveVideoStream(new VideoStreamParameter());
                     wvHttpMan.GetPanoramaImage(new PanoramaImageParameter());
                 }
@@ -398,11 +406,12 @@ namespace Selnevel.AdminTool.Mask
                 if (responseValue.Contains("enabled"))
                 {
                     MaskInfo info = maskInfos[maskNum];
-                    if (info != null && !info.IsEmpty)
+                    WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
+                    if (info != null && !info.IsEmpty && wvHttpMan != null)
                     {
                         AngleTable.CameraType? wideCameraType = WideCameraType;
                         int zoom = wideCameraType.HasValue ? AngleConversion.ConvertAngle4_3To16_9(info.Zoom, wideCameraType.Value) : info.Zoom;
-                        (Application.Current as App).WVHttpMan.ControlCamera(new ControlCameraParameter()
+                        wvHttpMan.ControlCamera(new ControlCameraParameter()
                         {
                             Pan = info.Pan.ToString(CultureInfo.InvariantCulture),
                             Tilt = info.Tilt.ToString(CultureInfo.InvariantCulture),
