@@ -120,6 +120,7 @@ namespace Selnevel.AdminTool.Mask
             Control_CommonControl_Camera.ChangeSession = wvHttpMan.ChangeSession;
             Control_UserControl_Video.Control_CommonControl_Video.ControlCamera = wvHttpMan.ControlCamera;
             Control_UserControl_Video.PreviewFrameMoved += PreviewFrameMoved;
+            Control_UserControl_Video.PreviewMouseWheel += Control_CommonControl_Camera.OnPreviewMouseWheel;
             PreviewKeyDown += Control_UserControl_Video.OnKeyDown;
             PreviewKeyUp += Control_UserControl_Video.OnKeyUp;
             GotKeyboardFocus += Control_UserControl_Video.OnGotKeyboardFocus;
@@ -139,6 +140,7 @@ namespace Selnevel.AdminTool.Mask
             wvHttpMan.ChangeSessionExcept += NetworkExcept;
             wvHttpMan.GetCameraInformationStreamCompleted += panorama.CameraInformationCompleted;
             wvHttpMan.GetCameraInformationStreamCompleted += Control_UserControl_Video.CameraInformationCompleted;
+            wvHttpMan.GetCameraInformationStreamCompleted += Control_UserControl_Video.Control_CommonControl_Video.CameraInformationCompleted;
             wvHttpMan.GetCameraInformationStreamCompleted += Control_CommonControl_Camera.CameraInformationCompleted;
             wvHttpMan.GetCameraInformationStreamCompleted += CameraInformationCompleted;
             wvHttpMan.GetCameraInformationStreamExcept += NetworkExcept;
@@ -395,33 +397,30 @@ namespace Selnevel.AdminTool.Mask
         #region カメラ制御
 
         /// <summary>
-        /// 制御権の応答：マスクへカメラを向ける要求中なら向ける。ドラッグ中の応答はパノラマへ渡す
+        /// 制御権の応答：得られなければ警告し、マスクへカメラを向ける要求中なら向ける。ドラッグ中の応答はパノラマへ渡す
         /// </summary>
         private void ClaimControlRightCompleted(string responseValue)
         {
             int maskNum = moveMaskNum;
             moveMaskNum = -1;
-            if (maskNum >= 0)
+            if (!responseValue.Contains("enabled"))
             {
-                if (responseValue.Contains("enabled"))
+                Dispatcher.Invoke(new Action(() => ShowMessage(MaskMessageBox.MessageCode.Warning_CanNotGetCameraControlRight)));
+            }
+            else if (maskNum >= 0)
+            {
+                MaskInfo info = maskInfos[maskNum];
+                WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
+                if (info != null && !info.IsEmpty && wvHttpMan != null)
                 {
-                    MaskInfo info = maskInfos[maskNum];
-                    WVHttpManager wvHttpMan = (Application.Current as App).WVHttpMan;
-                    if (info != null && !info.IsEmpty && wvHttpMan != null)
+                    AngleTable.CameraType? wideCameraType = WideCameraType;
+                    int zoom = wideCameraType.HasValue ? AngleConversion.ConvertAngle4_3To16_9(info.Zoom, wideCameraType.Value) : info.Zoom;
+                    wvHttpMan.ControlCamera(new ControlCameraParameter()
                     {
-                        AngleTable.CameraType? wideCameraType = WideCameraType;
-                        int zoom = wideCameraType.HasValue ? AngleConversion.ConvertAngle4_3To16_9(info.Zoom, wideCameraType.Value) : info.Zoom;
-                        wvHttpMan.ControlCamera(new ControlCameraParameter()
-                        {
-                            Pan = info.Pan.ToString(CultureInfo.InvariantCulture),
-                            Tilt = info.Tilt.ToString(CultureInfo.InvariantCulture),
-                            Zoom = zoom.ToString(CultureInfo.InvariantCulture)
-                        });
-                    }
-                }
-                else
-                {
-                    Dispatcher.Invoke(new Action(() => ShowMessage(MaskMessageBox.MessageCode.Warning_CanNotGetCameraControlRight)));
+                        Pan = info.Pan.ToString(CultureInfo.InvariantCulture),
+                        Tilt = info.Tilt.ToString(CultureInfo.InvariantCulture),
+                        Zoom = zoom.ToString(CultureInfo.InvariantCulture)
+                    });
                 }
             }
             Control_UserControl_Panorama.ClaimControlRightCompleted(responseValue);
