@@ -530,7 +530,7 @@ namespace Selnevel.AdminTool.Mask
                 maskInfos[maskNum].DegHeight = info.DegHeight;
                 maskInfos[maskNum].isUseSubstituteValue = info.isUseSubstituteValue;
             }
-            if ((setItem & MaskInfo.ItemFlag.MaskColorType) != 0 && maskColorType != info.MaskColorType)
+            if ((setItem & MaskInfo.ItemFlag.MaskColorType) != 0)
             {
                 maskColorType = info.MaskColorType;
                 UpdateColorControl();
