@@ -159,6 +159,14 @@ namespace Selnevel.Common.NetWork
         }
 
         /// <summary>
+        /// 応答本体の長さ(不明なら -1)
+        /// </summary>
+        protected long ResponseContentLength
+        {
+            get { return (this.response == null) ? -1 : this.response.ContentLength; }
+        }
+
+        /// <summary>
         /// 応答の残りをすべて読む
         /// </summary>
         protected byte[] ReadToEnd()
