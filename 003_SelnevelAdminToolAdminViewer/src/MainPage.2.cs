@@ -15,7 +15,6 @@ using Selnevel.AdminTool.AdminViewer.Control;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common;
 using Selnevel.Common.Control;
-using Selnevel.Common.Log;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.AdminSet;
 #endregion
@@ -568,7 +567,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 			// only when no bit is left. For example, 3 ^ 1 = 2 keeps the session for custom
 			// memory, and a later 2 ^ 2 = 0 closes it. The XOR assumes the bit was set when the
 			// window opened.
-			openWindowStatus ^= 1;
+			openWindowStatus ^= OpenWindow.DayNight;
 			if( openWindowStatus == 0 ) {
 				CloseAdminSession();
 			}
@@ -633,7 +632,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 			customMemorySettingOpenPoint = customMemorySettingWindow.WindowOffset;
 			// Bit 2 of openWindowStatus belongs to the custom memory window; the session closes
 			// only when all admin window bits are clear.
-			openWindowStatus ^= 2;
+			openWindowStatus ^= OpenWindow.CustomMemorySetting;
 			if( openWindowStatus == 0 ) {
 				CloseAdminSession();
 			}
@@ -699,7 +698,7 @@ namespace Selnevel.AdminTool.AdminViewer {
 			customMemoryAutoSettingOpenPoint = customMemoryAutoSettingWindow.WindowOffset;
 			// Bit 4 of openWindowStatus belongs to the custom memory auto window; the session
 			// closes only when all admin window bits are clear.
-			openWindowStatus ^= 4;
+			openWindowStatus ^= OpenWindow.CustomMemoryAutoControl;
 			if( openWindowStatus == 0 ) {
 				CloseAdminSession();
 			}

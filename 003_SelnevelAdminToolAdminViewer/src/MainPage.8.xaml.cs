@@ -2,23 +2,16 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Selnevel.AdminTool.AdminViewer.AllControls;
 using Selnevel.AdminTool.AdminViewer.Control;
-using Selnevel.AdminTool.AdminViewer.ViewModels;
 using Selnevel.AdminTool.AdminViewer.Tool;
 using Selnevel.Common.NetWork;
-using FontAwesome.WPF;
-using log4net;
 using Selnevel.Common;
 using Selnevel.Common.Tools;
 using Selnevel.Common.Control;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.AdminTool.AdminViewer.Control.ZoomPanControl;
-using Selnevel.Common.Tools.WVHttp;
 using System.Windows.Threading;
-using Selnevel.Common.Tools.NetWork;
 using System.Windows.Resources;
 
 namespace Selnevel.AdminTool.AdminViewer
@@ -33,7 +26,7 @@ namespace Selnevel.AdminTool.AdminViewer
         /// フローティングウィンドウのIsVisibleChangedイベントが終了した際の操作許可状態は
         /// 「真」を代入するのではなくこの値のチェックして判定する
         /// </summary>
-        UInt16 floatingWindowPreparationFlag = 0;
+        FloatingWindowPreparationFlag floatingWindowPreparationFlag = 0;
         /// <summary>
         /// フローティングウィンドウ表示に対する状態のチェックを行う
         /// </summary>
@@ -685,12 +678,12 @@ namespace Selnevel.AdminTool.AdminViewer
             if (Control_Button_VectorDragBoxZoom.Style.Equals((Style)FindResource("BoxZoomButton")))
             {
                 Control_Button_VectorDragBoxZoom.Style = (Style)FindResource("VectorDragButton");
-                Control_UserControl_Video.CurrentOperationMode = VideoControl.OperationMode.VectorDrag;
+                Control_UserControl_Video.CurrentOperationMode = Control.VideoControl.OperationMode.VectorDrag;
             }
             else
             {
                 Control_Button_VectorDragBoxZoom.Style = (Style)FindResource("BoxZoomButton");
-                Control_UserControl_Video.CurrentOperationMode = VideoControl.OperationMode.BoxZoom;
+                Control_UserControl_Video.CurrentOperationMode = Control.VideoControl.OperationMode.BoxZoom;
             }
         }
 
