@@ -43,9 +43,8 @@ namespace Selnevel.Tests.Intelligent
         {
             camera.SetAdminItem("ra00", "VB-H45");
             camera.SetAdminItem("va00", "1");
-            camera.SetAdminItem("ea01-2", "Gate & door");
-            camera.SetAdminItem("vi01-0", "entrance=1");
-            camera.SetAdminItem("vi09-0", "5");
+            camera.SetAdminItem("ic00", "mail=smtp&port 25");
+            camera.SetAdminItem("ja03", "2");
             IntelligentAdminTranslater.Initialize(ConnectionData.CameraType.PTZ);
             IntelligentAdmin.LangName = "en";
             IntelligentAdmin admin = Admin();
@@ -63,8 +62,7 @@ namespace Selnevel.Tests.Intelligent
             Assert.Equal(AdminSetManager.Code.Success, Next());
             Assert.True(admin.Get(IntelligentAdminTranslater.GenerateGetAllSettingsParameter()));
             Assert.Equal(AdminSetManager.Code.Success, Next());
-            Assert.Equal(new[] { "VB-H45", "1", "Gate & door", "entrance=1", "5" },
-                new[] { read["ra00"], read["va00"], read["ea01-2"], read["vi01-0"], read["vi09-0"] });
+            Assert.Equal(new[] { "VB-H45", "1", "mail=smtp&port 25", "2" }, new[] { read["ra00"], read["va00"], read["ic00"], read["ja03"] });
 
             // A second tool finds the settings held (Return=1): VBAdminController's Busy case then asks
             // whether to take them over.
