@@ -60,12 +60,24 @@ namespace Selnevel.Stubs.Camera
                         break;
                     case "2":
                     case "6":
+                        // An item asked without an index ("ea04") also answers its indexed items ("ea04-0", "ea04-1", ...).
+                        Dictionary<string, string> current = new Dictionary<string, string>(this.adminItems);
+                        if (isOwner)
+                        {
+                            foreach (KeyValuePair<string, string> pending in this.adminPending)
+                            {
+                                current[pending.Key] = pending.Value;
+                            }
+                        }
                         foreach (string item in items)
                         {
-                            string value;
-                            if ((isOwner && this.adminPending.TryGetValue(item, out value)) || this.adminItems.TryGetValue(item, out value))
+                            foreach (KeyValuePair<string, string> stored in current)
                             {
-                                values.Append("Val" + item + "=" + (query["em"] == "2" ? WebUtility.UrlEncode(value) : string.Empty) + "\n");
+                                int index;
+                                if ((stored.Key == item) || (!item.Contains("-") && stored.Key.StartsWith(item + "-") && int.TryParse(stored.Key.Substring(item.Length + 1), out index)))
+                                {
+                                    values.Append("Val" + stored.Key + "=" + (query["em"] == "2" ? WebUtility.UrlEncode(stored.Value) : string.Empty) + "\n");
+                                }
                             }
                         }
                         break;

@@ -31,6 +31,7 @@ namespace Selnevel.Stubs.Camera
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, Action<HttpListenerContext>> handlers = new Dictionary<string, Action<HttpListenerContext>>(StringComparer.OrdinalIgnoreCase);
+        private static readonly HashSet<int> UsedPorts = new HashSet<int>();
         private volatile bool isStopped;
 
         /// <summary>
@@ -38,10 +39,19 @@ namespace Selnevel.Stubs.Camera
         /// </summary>
         public StandInCamera()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            this.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            // A port no camera of this process has had: Mono's listeners share one port, and a stopped
+            // camera's port stays unreachable.
+            lock (UsedPorts)
+            {
+                do
+                {
+                    TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                    probe.Start();
+                    this.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
+                }
+                while (!UsedPorts.Add(this.Port));
+            }
 
             foreach (MethodInfo method in typeof(StandInCamera).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             {
@@ -131,7 +141,8 @@ namespace Selnevel.Stubs.Camera
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(state => this.Serve(context));
+                // A thread of its own: a waiting information request or a video stream does not hold a pool thread.
+                new Thread(() => this.Serve(context)) { IsBackground = true }.Start();
             }
         }
 

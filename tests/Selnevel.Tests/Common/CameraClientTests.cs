@@ -19,7 +19,12 @@ namespace Selnevel.Tests.Common
 
         ConnectionData Connection(string password = "camera", string host = null)
         {
-            return new ConnectionData { HostName = host ?? camera.HostName, UserName = "root", Password = password };
+            // Every field the clients read is set: new ConnectionData() starts from the registry, which other tests write.
+            return new ConnectionData
+            {
+                HostName = host ?? camera.HostName, ConnectType = ConnectionData.ConnectionType.Http,
+                UserName = "root", Password = password, ProxyUserName = null, ProxyPassword = null,
+            };
         }
 
         static T Next<T>(BlockingCollection<T> results)
