@@ -1,9 +1,7 @@
 using System;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Imaging;
 
 using Selnevel.Common.NetWork.WVHttp;
 
@@ -11,10 +9,10 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 {
     /// <summary>
     /// PanoramaControl.xaml の相互作用ロジック
-    /// Shows the camera's registered panorama image with the current view as a frame; a click
-    /// turns the camera to the clicked point.
+    /// Shows the camera's registered panorama image (Common's PanoramaControl maps its angles) with
+    /// the current view as a frame; a click turns the camera to the clicked point.
     /// </summary>
-    public partial class PanoramaControl : UserControl
+    public partial class PanoramaControl : Selnevel.Common.Control.PanoramaControl
     {
         /// <summary>
         /// Order must match cameraInfoParameters and cameraInfoParametersType, because
@@ -52,11 +50,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
         private bool isDigitalPTZMode = false;
         private bool isViewerPTZMode = false;
         private bool isJoystickControl = false;
-        /// <summary>
-        /// Area the panorama image covers, in hundredths of a degree: X is the left pan angle, Y
-        /// the lower tilt angle. Empty until the camera reports it.
-        /// </summary>
-        private Rect panoramaView = Rect.Empty;
+        private bool hasPanoramaImage = false;
         private int currentPan = int.MinValue;
         private int currentTilt = int.MinValue;
         private int currentZoom = int.MinValue;
@@ -77,21 +71,24 @@ namespace Selnevel.AdminTool.AdminViewer.Control
             isDigitalPTZMode = false;
             isViewerPTZMode = false;
             isJoystickControl = false;
-            panoramaView = Rect.Empty;
+            hasPanoramaImage = false;
             currentPan = currentTilt = currentZoom = int.MinValue;
 
-            Control_Image_Panorama.Source = null;
+            SetImageCtrlMarginAndSize(Rect.Empty, Size.Empty);
+            SetPanoramaImage(null);
             SetViewFrame();
         }
 
         /// <summary>
         /// A null entry means that key was not returned, and the previous value is kept.
         /// </summary>
-        public void CameraInformationCompleted(CameraInformation cameraInfo)
+        public override void CameraInformationCompleted(CameraInformation cameraInfo)
         {
             CameraInformation.CameraOperator[] ops;
             object[] infos = cameraInfo.GetLastCameraInformationArray(cameraInfoParameters, cameraInfoParametersType, out ops);
             bool isUpdated = false;
+            // The area the image covers (a degree rectangle whose Top is its higher tilt).
+            Rect? panoramaView = null;
 
             for (int i = 0; i < infos.Length; i++)
             {
@@ -123,7 +120,14 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 
             if (isUpdated)
             {
-                Dispatcher.Invoke(new Action(() => SetViewFrame()));
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    if (panoramaView.HasValue)
+                    {
+                        SetImageCtrlMarginAndSize(panoramaView.Value, Size.Empty);
+                    }
+                    SetViewFrame();
+                }));
             }
         }
 
@@ -131,23 +135,11 @@ namespace Selnevel.AdminTool.AdminViewer.Control
         /// Handles when panorama image is successfully captured
         /// </summary>
         /// <param name="panoramaImageData">JPEG data of the panorama image</param>
-        public void GetPanoramaImageCompleted(byte[] panoramaImageData)
+        public override void GetPanoramaImageCompleted(byte[] panoramaImageData)
         {
-            Dispatcher.Invoke(new Action(() =>
-            {
-                BitmapImage image = null;
-                if (panoramaImageData != null && panoramaImageData.Length > 0)
-                {
-                    image = new BitmapImage();
-                    image.BeginInit();
-                    image.CacheOption = BitmapCacheOption.OnLoad;
-                    image.StreamSource = new MemoryStream(panoramaImageData);
-                    image.EndInit();
-                    image.Freeze();
-                }
-                Control_Image_Panorama.Source = image;
-                SetViewFrame();
-            }));
+            base.GetPanoramaImageCompleted(panoramaImageData);
+            hasPanoramaImage = panoramaImageData != null && panoramaImageData.Length > 0;
+            Dispatcher.Invoke(new Action(() => SetViewFrame()));
         }
 
         /// <summary>
@@ -220,28 +212,29 @@ namespace Selnevel.AdminTool.AdminViewer.Control
         /// </summary>
         private void SetViewFrame()
         {
-            if (Control_Image_Panorama.Source == null || panoramaView.IsEmpty || panoramaView.Width <= 0 || panoramaView.Height <= 0
-                || currentPan == int.MinValue || currentTilt == int.MinValue || currentZoom == int.MinValue)
+            Rect frame = Rect.Empty;
+            if (hasPanoramaImage && currentPan != int.MinValue && currentTilt != int.MinValue && currentZoom != int.MinValue)
+            {
+                double viewHeight = currentZoom * 9.0 / 16.0;
+                frame = DegreeToCtrl(new Rect(currentPan - currentZoom / 2.0, currentTilt + viewHeight / 2, currentZoom, viewHeight));
+            }
+            if (frame.IsEmpty)
             {
                 Control_Rectangle_View.Visibility = Visibility.Collapsed;
                 return;
             }
 
-            double scaleX = Control_Grid_Panorama.ActualWidth / panoramaView.Width;
-            double scaleY = Control_Grid_Panorama.ActualHeight / panoramaView.Height;
-            double viewWidth = currentZoom;
-            double viewHeight = currentZoom * 9.0 / 16.0;
-
-            Control_Rectangle_View.Width = viewWidth * scaleX;
-            Control_Rectangle_View.Height = viewHeight * scaleY;
-            Canvas.SetLeft(Control_Rectangle_View, (currentPan - viewWidth / 2 - panoramaView.X) * scaleX);
-            Canvas.SetTop(Control_Rectangle_View, (panoramaView.Y + panoramaView.Height - currentTilt - viewHeight / 2) * scaleY);
+            Control_Rectangle_View.Width = frame.Width;
+            Control_Rectangle_View.Height = frame.Height;
+            Canvas.SetLeft(Control_Rectangle_View, frame.Left);
+            Canvas.SetTop(Control_Rectangle_View, frame.Top);
             Control_Rectangle_View.Visibility = Visibility.Visible;
         }
 
         private void Control_UserControl_Panorama_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (ControlCamera == null || Control_Image_Panorama.Source == null || panoramaView.IsEmpty)
+            Rect clicked = CtrlToDegree(new Rect(e.GetPosition(this), new Size(0, 0)));
+            if (ControlCamera == null || !hasPanoramaImage || clicked.IsEmpty)
             {
                 return;
             }
@@ -256,9 +249,8 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 return;
             }
 
-            Point position = e.GetPosition(Control_Grid_Panorama);
-            int pan = (int)Math.Round(panoramaView.X + position.X / Control_Grid_Panorama.ActualWidth * panoramaView.Width);
-            int tilt = (int)Math.Round(panoramaView.Y + panoramaView.Height - position.Y / Control_Grid_Panorama.ActualHeight * panoramaView.Height);
+            int pan = (int)Math.Round(clicked.X);
+            int tilt = (int)Math.Round(clicked.Y);
             ControlCamera(false, new ControlCameraParameter() { Pan = pan.ToString(), Tilt = tilt.ToString() });
         }
     }
