@@ -141,8 +141,8 @@ namespace Selnevel.AdminTool.AdminViewer
         private readonly ReadOnlyCollection<int> FRAMERATE_LIST = Array.AsReadOnly(new int[] { 30, 25, 15, 10, 5, 3, 1 });
         /// <summary>仮想PTZ表示のフレームレート（fps）。添字 0 は間引きなし</summary>
         private readonly ReadOnlyCollection<int> VIEWERPTZ_FRAMERATE_LIST = Array.AsReadOnly(new int[] { 30, 15, 10, 5, 1 });
-        /// <summary>受信フレームレートの上限（fps）</summary>
-        private const int MAX_FRAMERATE = 30;
+        /// <summary>受信フレームレートの上限（1/1000 fps、FrameRateControl の一覧の先頭と同じ）</summary>
+        private const int MAX_FRAMERATE = 30000;
 
         /// <summary>仮想メモリサイズのしきい値</summary>
         private const long THRESHOLD_VALUE_OF_VIRTUAL_MEMORY_SIZE = 1024 * 1024 * 1024;
