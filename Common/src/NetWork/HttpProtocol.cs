@@ -151,14 +151,6 @@ namespace Selnevel.Common.NetWork
         }
 
         /// <summary>
-        /// 応答の HTTP ステータス
-        /// </summary>
-        protected HttpStatusCode ResponseStatusCode
-        {
-            get { return (this.response == null) ? 0 : this.response.StatusCode; }
-        }
-
-        /// <summary>
         /// 応答本体の長さ(不明なら -1)
         /// </summary>
         protected long ResponseContentLength
