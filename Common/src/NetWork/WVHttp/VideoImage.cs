@@ -17,11 +17,6 @@ namespace Selnevel.Common.NetWork.WVHttp
         /// </summary>
         public event VideoImageCompletedPassedByPointerDelegate VideoImageCompletedPassedByPointer;
 
-        /// <summary>
-        /// 例外発生ハンドラ
-        /// </summary>
-        public HttpProtocol.ExceptionDelegate Except;
-
         private readonly ConnectionData connectionData;
         private readonly RequestSettings requestSetting = new RequestSettings();
         private int serialNumber;
@@ -53,7 +48,7 @@ namespace Selnevel.Common.NetWork.WVHttp
                         completed(++this.serialNumber, WVHttpRequest.CopyToNative(data), data.Length);
                     }
                 },
-                this.Except);
+                null);
         }
     }
 }
