@@ -7,7 +7,6 @@ using System.Windows.Threading;
 
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.WVHttp;
-using Selnevel.Common.Tools;
 
 namespace Selnevel.Common.Control
 {
@@ -31,9 +30,6 @@ namespace Selnevel.Common.Control
         public ScreenResizeDelegate ScreenResize;
         /// <summary>Asks for the session of the new screen size (VidType holds the size); ChangeSessionCompleted answers.</summary>
         public ChangeSessionDelegate ChangeSession;
-
-        /// <summary>Shows the warnings of this panel when set.</summary>
-        public MessageBoxEx MsgBoxEx { get; set; }
 
         /// <summary>Share of the zoom range that one wheel notch moves.</summary>
         private const int ZOOM_WHEEL_STEPS = 20;
@@ -104,21 +100,6 @@ namespace Selnevel.Common.Control
             Control_CommonControl_ControlRightCtrl.CameraInformationCompleted(cameraInfo);
             Control_CommonControl_BacklightRevisionCtrl.CameraInformationCompleted(cameraInfo);
             adminControl.CameraInformationCompleted(cameraInfo);
-        }
-
-        /// <summary>The answer to a claim of the control right: anything but "enabled" is a refusal, shown as a warning.</summary>
-        public void ClaimControlRightCompleted(string responseValue)
-        {
-            if (((responseValue == null) || !responseValue.Contains("enabled")) && (MsgBoxEx != null))
-            {
-                Dispatcher.Invoke(new Action(() => MsgBoxEx.Show(TryFindResource("CameraControl_CanNotGetCameraControlRight") as string, MessageBoxButton.OK, MessageBoxImage.Warning)));
-            }
-        }
-
-        /// <summary>A failed claim is a refusal.</summary>
-        public void ControlRightExcept(Exception exception)
-        {
-            ClaimControlRightCompleted("disabled");
         }
 
         /// <summary>The session of the new screen size is open: the size button works again.</summary>
