@@ -15,7 +15,7 @@ namespace Selnevel.Common.Control
     /// </summary>
     public class FloatingWindow : UserControl
     {
-        public const string HOST_GRID_NAME = "GridForFloatingWindow";
+        private const string HOST_GRID_NAME = "GridForFloatingWindow";
 
         public delegate void ClosedDelegate();
         public delegate bool ClosingDelegate();
