@@ -47,11 +47,6 @@ namespace Selnevel.Common.NetWork.WVHttp
             this.operators[name] = cameraOperator;
         }
 
-        internal IEnumerable<KeyValuePair<string, string>> Values
-        {
-            get { return this.values; }
-        }
-
         /// <summary>
         /// アイテムの値を型に変換して返す
         /// </summary>
@@ -85,7 +80,7 @@ namespace Selnevel.Common.NetWork.WVHttp
             return result;
         }
 
-        private static object Convert(string text, Type type)
+        internal static object Convert(string text, Type type)
         {
             CultureInfo invariant = CultureInfo.InvariantCulture;
             try

@@ -481,19 +481,14 @@ namespace Selnevel.Common.NetWork.WVHttp
                 string crop, size;
                 values.TryGetValue(prefix + "crop", out crop);
                 values.TryGetValue(prefix + "size", out size);
-                string[] sizes = (size ?? string.Empty).Split('x');
-                int width, height;
                 information.VideoStreamInfoParam = new VideoStreamInfoParameter
                 {
                     StreamNumber = number,
                     FrameRate = frameRate,
                     ImageType = text ?? string.Empty,
                     CropMode = (crop == "on") ? VideoStreamInfoParameter.OnOff.On : VideoStreamInfoParameter.OnOff.Off,
+                    ImageSize = (CameraInformation.Convert(size ?? string.Empty, typeof(System.Windows.Size)) as System.Windows.Size?) ?? System.Windows.Size.Empty,
                 };
-                if ((sizes.Length == 2) && int.TryParse(sizes[0], out width) && int.TryParse(sizes[1], out height))
-                {
-                    information.VideoStreamInfoParam.ImageSize = new System.Windows.Size(width, height);
-                }
             }
             return information;
         }
