@@ -4,8 +4,8 @@ namespace Selnevel.Common.Tools
 {
     /// <summary>
     /// Horizontal view angles (hundredths of a degree) between a 16:9 and a 4:3 image of the same
-    /// height: the 4:3 image is 3/4 as wide, so tan(angle/2) scales by 3/4 (and back by 4/3). The
-    /// models share this lens geometry.
+    /// height: the 4:3 image is 3/4 as wide, so tan(angle/2) scales by 3/4 (and back by 4/3), for
+    /// every camera type alike.
     /// </summary>
     public static class AngleConversion
     {
