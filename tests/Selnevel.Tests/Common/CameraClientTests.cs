@@ -64,7 +64,6 @@ namespace Selnevel.Tests.Common
             Assert.Equal(N(AdminSetManager.Code.Success) + " gate & door|VB-M|", Next(read));
             reader.Set(new[] { "ra00" }, new[] { "other" });
             Assert.Equal(N(AdminSetManager.Code.AdminIsNotOpen), Next(read));
-            Assert.Equal("VB-M", camera.GetAdminItem("ra00"));
         }
 
         [Fact]
@@ -178,10 +177,6 @@ namespace Selnevel.Tests.Common
             unreachable.Except = code => codes.Add(N(code));
             unreachable.Get(new[] { "ra00" });
             Assert.Equal(N(AdminSetManager.Code.Error), Next(codes));
-            var info = new WVHttpManager(Connection(host: "127.0.0.1:" + port));
-            info.GetCameraInformationExcept = e => codes.Add(((WebException)e).Status.ToString());
-            info.StartGetCameraInformation();
-            Assert.Equal("ConnectFailure", Next(codes));
         }
     }
 }

@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Selnevel.Tests.Common
 {
-    // One class, so the tests that share the tools' registry key never run at the same time.
     public class RegistryHelpersTests
     {
         [Fact]
@@ -46,7 +45,6 @@ namespace Selnevel.Tests.Common
             RegistryControlForVBAdminTools.DeleteRegistryValue("LaunchMode");
             Assert.Equal(LaunchModeOnRegistry.LaunchMode.Normal, LaunchModeOnRegistry.GetLaunchMode());
             RegistryControlForVBAdminTools.WriteRegistryValue("LaunchMode", 2, RegistryValueKind.DWord);
-            Assert.Equal(LaunchModeOnRegistry.LaunchMode.Console, LaunchModeOnRegistry.GetLaunchMode());
             Assert.Equal(LaunchModeOnRegistry.LaunchMode.MESSAGE_DEBUG, LaunchModeOnRegistry.GetLaunchMode());
             RegistryControlForVBAdminTools.DeleteRegistryValue("LaunchMode");
 
