@@ -147,21 +147,6 @@ namespace Selnevel.Intelligent
         ///   Detect  = 2 //「検知」状態
         ///   None      = 3 //表示しない
         /// </summary>
-        /// <summary>表示モード: the ShowMode/ShowObject combo index (SelectRule, AllRule, Detect, None)</summary>
-        public static class DisplayMode
-        {
-            public const int Selected = (int)ShowMode.SelectRule;
-            public const int All = (int)ShowMode.AllRule;
-            public const int SameKind = (int)ShowMode.Detect;
-            public const int NotDisplay = (int)ShowMode.None;
-        }
-
-        /// <summary>アップロード設定 (ja03): 0 = しない</summary>
-        public static class UploadAction
-        {
-            public const int None = 0;
-        }
-
         public enum ShowObject
         {
             SelectRule = 0,
@@ -172,6 +157,12 @@ namespace Selnevel.Intelligent
             /// colours.
             /// </summary>
             None,
+        }
+
+        /// <summary>アップロード設定 (ja03): 0 = しない</summary>
+        public static class UploadAction
+        {
+            public const int None = 0;
         }
 
 

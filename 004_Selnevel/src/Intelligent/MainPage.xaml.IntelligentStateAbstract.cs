@@ -58,7 +58,7 @@ namespace Selnevel.Intelligent
             {
                 // The region is drawn when the mode is not NotDisplay, a rule is selected, Ctrl is
                 // not held and the block overlay is shown.
-                if (IntelligentSettingToolValue.DisplayMode.NotDisplay != mainPage.Control_UserControl_Video.ShowMode
+                if ((int)IntelligentSettingToolValue.ShowMode.None != mainPage.Control_UserControl_Video.ShowMode
                     && null != rule
                     && !mainPage.Control_UserControl_Video.CtrlKeyOnChecked()
                     && null != rule

@@ -3461,16 +3461,16 @@ namespace Selnevel.Intelligent
 		{
 		    switch (Control_UserControl_Video.ShowObject)
 		    {
-                case IntelligentSettingToolValue.DisplayMode.Selected:
+                case (int)IntelligentSettingToolValue.ShowObject.SelectRule:
                     this.drawArea.DrawAreaSelected();
                     break;
-                case IntelligentSettingToolValue.DisplayMode.All:
+                case (int)IntelligentSettingToolValue.ShowObject.AllRule:
                     this.drawArea.DrawAreaAll();
                     break;
-                case IntelligentSettingToolValue.DisplayMode.SameKind:
+                case (int)IntelligentSettingToolValue.ShowObject.Detect:
                     this.drawArea.DrawAreaSameKind();
                     break;
-                case IntelligentSettingToolValue.DisplayMode.NotDisplay:
+                case (int)IntelligentSettingToolValue.ShowObject.None:
                     this.drawArea.DrawAreaNothing();
                     break;
             }
