@@ -111,7 +111,7 @@ namespace Selnevel.Intelligent
             eventWindow.Content = EventControl;
             eventWindow.Closed += () => Control_ToggleButton_Event.IsChecked = false;
 
-            adminControlWindow.Title = TryFindResource("Other_AdminControlWindowTitle") as string;
+            adminControlWindow.Title = TryFindResource("CameraControl_AdminControlWindowTitle") as string;
             adminControlWindow.IsResizableHeight = true;
             adminControlWindow.Content = adminControl;
             adminControlWindow.Closed += () => Control_ToggleButton_AdminCtrl.IsChecked = false;
