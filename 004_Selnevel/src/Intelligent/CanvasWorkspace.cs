@@ -3,7 +3,8 @@ using System.Windows.Controls;
 namespace Selnevel.Intelligent
 {
     /// <summary>
-    /// The canvas that holds the adorned detection shapes (RectResize looks its parent up as one).
+    /// The canvas type that RectResize's handlers look an adorned shape's parent up as (they
+    /// do not use the result).
     /// </summary>
     public class CanvasWorkspace : Canvas
     {
