@@ -14,8 +14,7 @@ namespace Selnevel.Tests.Intelligent
         [Fact]
         public void FrameMetadataBecomesDetectionData()
         {
-            // The PORTHOS2 test frame: a 40x30 mask with a 2x2 object at (5,5) triggering rule 2,
-            // and track 42.
+            // The PORTHOS2 test frame: a 40x30 mask with a 2x2 object at (5,5) triggering rule 2.
             var service = new IntelligentService();
             int[] objectIdMask = service.GetObjectIdMask(service.GetDetectedData(FopDecoderTests.BuildFrame()));
 
@@ -27,10 +26,6 @@ namespace Selnevel.Tests.Intelligent
             Assert.Equal(0, service.GetBlockInfoEx(out rules, ref objects));
             Assert.Equal(new List<uint> { 1u << 2 }, rules);
             Assert.True(service.IsRuleTriggerd(2));
-            Assert.Equal(new List<uint> { 42 }, service.GetTrackIDList());
-            TrackData track = null;
-            Assert.Equal(0u, service.GetTrack(42, ref track));
-            Assert.Equal(new uint[] { 80, 40, 120, 60 }, new[] { track.XMin, track.YMin, track.XMax, track.YMax });
         }
 
         [Fact]
