@@ -12,7 +12,7 @@
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it
 //   admin/adminset.cgi?id=<transaction>&em=<1 open|2 get|3 set|4 save|5 close|6 exist>&el=a,b&item=value
 //     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>"
-// Authentication: HTTP Basic, user "root", password "camera".
+// Authentication: HTTP Basic with UserName/Password.
 //
 // Other paths: a file of its own declares "partial class StandInCamera" with a method whose name starts
 // with "AddPaths" and calls Handle("path", handler) there; the constructor runs every such method.
@@ -33,10 +33,6 @@ namespace Selnevel.Stubs.Camera
         private readonly Dictionary<string, Action<HttpListenerContext>> handlers = new Dictionary<string, Action<HttpListenerContext>>(StringComparer.OrdinalIgnoreCase);
         private static readonly HashSet<int> UsedPorts = new HashSet<int>();
         private volatile bool isStopped;
-
-        /// <summary>The user the camera accepts, and its password.</summary>
-        private const string USER_NAME = "root";
-        private const string PASSWORD = "camera";
 
         /// <summary>
         /// Starts the camera on a free loopback port.
@@ -78,6 +74,12 @@ namespace Selnevel.Stubs.Camera
         {
             get { return "127.0.0.1:" + this.Port; }
         }
+
+        /// <summary>User the camera accepts.</summary>
+        public string UserName { get; } = "root";
+
+        /// <summary>Password of UserName.</summary>
+        public string Password { get; } = "camera";
 
         /// <summary>
         /// Serves a path (without the leading "/", e.g. "cgi-bin/cardctrl") with a handler.
@@ -184,7 +186,7 @@ namespace Selnevel.Stubs.Camera
                 return false;
             }
             string pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6).Trim()));
-            return pair == USER_NAME + ":" + PASSWORD;
+            return pair == this.UserName + ":" + this.Password;
         }
     }
 }
