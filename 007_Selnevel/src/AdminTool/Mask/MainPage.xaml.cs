@@ -119,7 +119,7 @@ namespace Selnevel.AdminTool.Mask
             Control_CommonControl_Camera.CtrlCamera = wvHttpMan.ControlCamera;
             Control_CommonControl_Camera.ChangeSession = wvHttpMan.ChangeSession;
             Control_UserControl_Video.Control_CommonControl_Video.ControlCamera = wvHttpMan.ControlCamera;
-            Control_UserControl_Video.PreviewFrameMoved += PreviewFrameMoved;
+            Control_UserControl_Video.PreviewFrameMoved += SetSelectedMaskLocation;
             Control_UserControl_Video.PreviewMouseWheel += Control_CommonControl_Camera.OnPreviewMouseWheel;
             PreviewKeyDown += Control_UserControl_Video.OnKeyDown;
             PreviewKeyUp += Control_UserControl_Video.OnKeyUp;
@@ -587,15 +587,7 @@ namespace Selnevel.AdminTool.Mask
         }
 
         /// <summary>
-        /// 映像上のプレビュー枠の移動・リサイズ
-        /// </summary>
-        private void PreviewFrameMoved(MaskInfo info, MaskInfo.ItemFlag item)
-        {
-            SetSelectedMaskLocation(info, item);
-        }
-
-        /// <summary>
-        /// 選択中のマスクを、今の映像 (カメラ位置) 上の位置にする
+        /// 選択中のマスクを、今の映像 (カメラ位置) 上の位置にする (映像上のプレビュー枠の移動・リサイズ、数値入力)
         /// </summary>
         private void SetSelectedMaskLocation(MaskInfo info, MaskInfo.ItemFlag item)
         {
