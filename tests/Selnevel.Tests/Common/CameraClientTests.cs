@@ -48,7 +48,7 @@ namespace Selnevel.Tests.Common
             writer.CloseCompleted = code => codes.Add("close " + N(code));
             writer.Open();
             Assert.Equal("open " + N(AdminSetManager.Code.Success), Next(codes));
-            writer.Set(new[] { "ra00", "ea01-2" }, new[] { "VB-M", "gate & door" });
+            writer.Set(new[] { "ra00", "ea01-2" }, new[] { "VB-M40", "gate & door" });
             writer.Save();
             writer.Close();
             Assert.Equal("set " + N(AdminSetManager.Code.Success) + " ea01-2=gate & door", Next(codes));
@@ -61,7 +61,7 @@ namespace Selnevel.Tests.Common
             reader.GetCompleted = (code, items, values) => read.Add(N(code) + " " + string.Join("|", values));
             reader.SetCompleted = (code, items, values) => read.Add(N(code));
             reader.Get(new[] { "ea01-2", "ra00", "zz99" });
-            Assert.Equal(N(AdminSetManager.Code.Success) + " gate & door|VB-M|", Next(read));
+            Assert.Equal(N(AdminSetManager.Code.Success) + " gate & door|VB-M40|", Next(read));
             reader.Set(new[] { "ra00" }, new[] { "other" });
             Assert.Equal(N(AdminSetManager.Code.AdminIsNotOpen), Next(read));
         }

@@ -41,7 +41,7 @@ namespace Selnevel.Tests.Intelligent
         [Fact]
         public void CameraSettingsAreReadByTheItemsOfTheTranslater()
         {
-            camera.SetAdminItem("ra00", "VB-H45");
+            camera.SetAdminItem("ra00", "VB-S30D");
             camera.SetAdminItem("va00", "1");
             camera.SetAdminItem("ic00", "mail=smtp&port 25");
             camera.SetAdminItem("ja03", "2");
@@ -62,7 +62,7 @@ namespace Selnevel.Tests.Intelligent
             Assert.Equal(AdminSetManager.Code.Success, Next());
             Assert.True(admin.Get(IntelligentAdminTranslater.GenerateGetAllSettingsParameter()));
             Assert.Equal(AdminSetManager.Code.Success, Next());
-            Assert.Equal(new[] { "VB-H45", "1", "mail=smtp&port 25", "2" }, new[] { read["ra00"], read["va00"], read["ic00"], read["ja03"] });
+            Assert.Equal(new[] { "VB-S30D", "1", "mail=smtp&port 25", "2" }, new[] { read["ra00"], read["va00"], read["ic00"], read["ja03"] });
 
             // A second tool finds the settings held (Return=1): VBAdminController's Busy case then asks
             // whether to take them over.
