@@ -12,7 +12,7 @@
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it
 //   admin/adminset.cgi?id=<transaction>&em=<1 open|2 get|3 set|4 save|5 close|6 exist>&el=a,b&item=value
 //     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>"
-// Authentication: HTTP Basic with UserName/Password (none when UserName is null).
+// Authentication: HTTP Basic with UserName/Password.
 //
 // Other paths: a file of its own declares "partial class StandInCamera" with a method whose name starts
 // with "AddPaths" and calls Handle("path", handler) there; the constructor runs every such method.
@@ -75,11 +75,11 @@ namespace Selnevel.Stubs.Camera
             get { return "127.0.0.1:" + this.Port; }
         }
 
-        /// <summary>User the camera accepts (null: no authentication).</summary>
-        public string UserName { get; set; } = "root";
+        /// <summary>User the camera accepts.</summary>
+        public string UserName { get; } = "root";
 
         /// <summary>Password of UserName.</summary>
-        public string Password { get; set; } = "camera";
+        public string Password { get; } = "camera";
 
         /// <summary>
         /// Serves a path (without the leading "/", e.g. "cgi-bin/cardctrl") with a handler.
@@ -180,10 +180,6 @@ namespace Selnevel.Stubs.Camera
 
         private bool IsAuthorized(HttpListenerRequest request)
         {
-            if (this.UserName == null)
-            {
-                return true;
-            }
             string authorization = request.Headers["Authorization"] ?? string.Empty;
             if (!authorization.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
             {
