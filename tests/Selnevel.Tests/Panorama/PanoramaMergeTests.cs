@@ -7,7 +7,7 @@ namespace Selnevel.Tests.Panorama
     {
         const int FrameWidth = 64, FrameHeight = 48, Depth = 4;
 
-        static WV32PIX Frame(System.Func<int, byte> valueAtX)
+        static WV32PIX Frame(System.Func<int, int, byte> valueAt)
         {
             var pixels = new byte[FrameWidth * FrameHeight * Depth];
             for (int y = 0; y < FrameHeight; y++)
@@ -16,7 +16,7 @@ namespace Selnevel.Tests.Panorama
                 {
                     for (int c = 0; c < 3; c++)
                     {
-                        pixels[(y * FrameWidth + x) * Depth + c] = valueAtX(x);
+                        pixels[(y * FrameWidth + x) * Depth + c] = valueAt(x, y);
                     }
                 }
             }
@@ -40,7 +40,7 @@ namespace Selnevel.Tests.Panorama
             WVPanoSchedule schedule = PanoramaScheduleTests.Create(FrameWidth);
             var data = new byte[schedule.Twidth * schedule.Theight * Depth];
             var canvas = new WV32PIX((uint)schedule.Twidth, (uint)schedule.Theight, data, Depth);
-            WV32PIX grey = Frame(x => 200);
+            WV32PIX grey = Frame((x, y) => 200);
 
             // Block 10 is in row 1, second from the right; block 11 is its left neighbour.
             Merge(schedule, 10, canvas, grey);
@@ -58,6 +58,22 @@ namespace Selnevel.Tests.Panorama
         }
 
         [Fact]
+        public void SampleBetweenRowsFollowsTheRowsAsOneBetweenColumnsFollowsTheColumns()
+        {
+            WV32PIX acrossColumns = Frame((x, y) => (byte)(x * 10));
+            WV32PIX acrossRows = Frame((x, y) => (byte)(y * 10));
+            var column = new byte[Depth];
+            var row = new byte[Depth];
+            foreach (double f in new[] { 0.25, 0.5, 0.75 })
+            {
+                acrossColumns.GetHoseiPix32(10 + f, 20, column);
+                acrossRows.GetHoseiPix32(20, 10 + f, row);
+                Assert.InRange(column[0], 101, 108);
+                Assert.Equal(column[0], row[0]);
+            }
+        }
+
+        [Fact]
         public void FrameShotFromTheLimitIsPlacedAtThePanItWasShotFrom()
         {
             WVPanoSchedule schedule = PanoramaScheduleTests.Create(FrameWidth);
@@ -65,7 +81,7 @@ namespace Selnevel.Tests.Panorama
             var canvas = new WV32PIX((uint)schedule.Twidth, (uint)schedule.Theight, data, Depth);
 
             // Left half dark, right half bright: the edge is the frame's centre line.
-            Merge(schedule, 0, canvas, Frame(x => (byte)(x < FrameWidth / 2 ? 0 : 250)));
+            Merge(schedule, 0, canvas, Frame((x, y) => (byte)(x < FrameWidth / 2 ? 0 : 250)));
 
             // Block 0 is centred at -177.8° but shot from the pan limit, -170°.
             WVPanoScheduleData block = schedule.GetScheduleDataFromID(0);

@@ -126,9 +126,9 @@ namespace Selnevel.AdminTool.Panorama
 				// Starts one pixel to the left of the sample point, so the four columns are at
 				// pos, pos+depth, pos+2*depth and pos+3*depth.
 				long pos = (intx * this.depth) + (inty * step) - this.depth;
-				long ps0 = pos + step;
-				long ps2 = pos - step;
-				long ps3 = ps2 - step;
+				long ps0 = pos - step;
+				long ps2 = pos + step;
+				long ps3 = ps2 + step;
 				
 				// Only the first three channels are interpolated; the fourth byte is set to zero
 				// afterwards, so p must hold at least 4 bytes.
