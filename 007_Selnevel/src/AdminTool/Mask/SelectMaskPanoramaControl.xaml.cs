@@ -1051,6 +1051,7 @@ namespace Selnevel.AdminTool.Mask
 						newMaskInfo.Pan = maskInfos[i].Pan;
 						newMaskInfo.Tilt = maskInfos[i].Tilt;
 						newMaskInfo.Zoom = maskInfos[i].Zoom;
+						newMaskInfo.isUseSubstituteValue = maskInfos[i].isUseSubstituteValue;
 					}
 					Dispatcher.Invoke(MaskInfoUpdated, newMaskInfo, i, setItems[i]);
 				}
