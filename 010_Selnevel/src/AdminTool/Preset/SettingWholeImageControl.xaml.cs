@@ -183,6 +183,7 @@ namespace Selnevel.AdminTool.Preset
 
             this.Control_UserControl_OperationFrame.DragMoveCompleted += new RectControl.DragDelegate(OperationFrameDragMoveCompleted);
             this.Control_UserControl_OperationFrame.GetOperationFrameSize += GetOperationFrameSize;
+            this.Control_UserControl_OperationFrame.IsUniform = true;
         }
         #endregion
 

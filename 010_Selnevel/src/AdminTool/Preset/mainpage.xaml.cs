@@ -280,6 +280,7 @@ namespace Selnevel.AdminTool.Preset
                 wvHttpMan.GetPanoramaImageCompleted += this.Control_UserControl_SettingMasterCtrl.Control_UserControl_PanoramaCtrl.GetPanoramaImageCompleted;
                 wvHttpMan.GetPanoramaImageCompleted += this.GetPanoramaImageCompleted;
                 wvHttpMan.GetPanoramaImageExcept += this.GetPanoramaImageExcept;
+                adminSetMan.GetCompleted += this.Control_UserControl_SettingMasterCtrl.Control_UserControl_PanoramaCtrl.AdminGetCompleted;
                 adminSetMan.GetCompleted += this.AdminGetCompletedPTZ;
             }
             //カメラ毎で使用されているイベント登録（ここまで）
@@ -1520,6 +1521,7 @@ namespace Selnevel.AdminTool.Preset
                     this.Control_CommonControl_CameraCtrl.YieldControlRight = null;
                     this.Control_CommonControl_CameraCtrl.CtrlCamera = null;
                     this.Control_CommonControl_CameraCtrl.ChangeSession = null;
+                    (Application.Current as App).AdminSetMan.GetCompleted -= this.Control_UserControl_SettingMasterCtrl.Control_UserControl_PanoramaCtrl.AdminGetCompleted;
                 }
                 //カメラ毎で使用されているイベント削除（ここまで）
     
