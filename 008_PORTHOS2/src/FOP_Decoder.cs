@@ -119,11 +119,10 @@ public class FOP_Decoder
 
                 // Mask
               case 0x02:
-                // The mask marker is fixed at 151 bytes: one type byte and 150 bitmap bytes, which
-                // is 1200 blocks. ParseMask requires that to equal width times height, so frame
-                // metadata must come first, or the check uses whatever width and height were left
-                // from before.
-                if (markerLength != (19 * 8) - 1)
+                // The mask marker is one type byte and a bitmap of width times height bits, the
+                // size the frame metadata gives, so frame metadata must come first, or the check
+                // uses whatever width and height were left from before.
+                if ((long)(markerLength - 1) * 8 != (long)m_Width * m_Height)
                 {
                     return;
                 }

@@ -14,12 +14,12 @@ namespace Selnevel.Tests.Intelligent
         [Fact]
         public void FrameMetadataBecomesDetectionData()
         {
-            // The PORTHOS2 test frame: a 40x30 mask with a 2x2 object at (5,5) triggering rule 2.
+            // The PORTHOS2 test frame: the tool's 60x34 mask with a 2x2 object at (5,5) triggering rule 2.
             var service = new IntelligentService();
             int[] objectIdMask = service.GetObjectIdMask(service.GetDetectedData(FopDecoderTests.BuildFrame()));
 
-            Assert.Equal(40 * 30, objectIdMask.Length);
-            Assert.Equal(0, objectIdMask[6 * 40 + 6]);
+            Assert.Equal(60 * 34, objectIdMask.Length);
+            Assert.Equal(0, objectIdMask[6 * 60 + 6]);
             Assert.Equal(FopDecoder.ELEMENT_BACKGROUND, objectIdMask[0]);
             List<uint> rules;
             uint objects = 0;

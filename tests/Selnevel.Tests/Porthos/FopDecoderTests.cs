@@ -6,9 +6,9 @@ namespace Selnevel.Tests.Porthos
 {
     public class FopDecoderTests
     {
-        const int Width = 40, Height = 30;
+        const int Width = 60, Height = 34;
 
-        // A camera JPEG whose APP9 segment holds the frame fields, a 40x30 mask with a 2x2 object
+        // A camera JPEG whose APP9 segment holds the frame fields, a 60x34 mask with a 2x2 object
         // at (5,5), one object record triggering rule 2, and a track section with one track.
         internal static byte[] BuildFrame()
         {
@@ -26,7 +26,7 @@ namespace Selnevel.Tests.Porthos
             {
                 mask[cell / 8] |= (byte)(0x80 >> (cell % 8));
             }
-            fop.AddRange(new byte[] { 0x50, 0x02, 0x00, 151, 0x00 });
+            fop.AddRange(new byte[] { 0x50, 0x02, 0x01, 0x00, 0x00 });     // 256 bytes: type, 60x34 bits
             fop.AddRange(mask);
             fop.AddRange(new byte[] { 0x50, 0x03, 0x00, 31, 0x00, 0x01,
                 0x01, 2, 0x02, 2, 0x03, 4, 0x04, 1, 0x05, 1, 0x06, 1, 0x07, 2, 0x00, 0x00,
