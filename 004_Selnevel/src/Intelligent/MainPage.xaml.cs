@@ -1001,8 +1001,8 @@ namespace Selnevel.Intelligent
             ruleParam.IsEnable = true;
             ruleParam.Color = ruleNo - 1;
 
-            // A rule type with no drawing mode is given a default rectangle region.
-            if (IntelligentSettingToolValue.DrawMode.None == ruleParam.SettingToolInfo)
+            // A rule type drawn as a rectangle is given a default rectangle region.
+            if (IntelligentSettingToolValue.DrawMode.Rect == ruleParam.SettingToolInfo)
             {
                 Control_UserControl_Video.AddDefaultRect(ruleParam);
             }
