@@ -476,8 +476,6 @@ namespace Selnevel.AdminTool.AdminViewer
 
                         dayNightFocusControl.IsShowCheckMessage = true;
                         Hashtable gotResult = CreateTable(items, values);
-                        CustomMemoryInfomation.GetAutoControlSetting(
-                            (String)gotResult[CustomMemoryInfomation.PARAM_AUTO_CONTROL_MODE]);
 
                         Dispatcher.Invoke(new Action(() =>
                         {
