@@ -199,6 +199,8 @@ namespace Selnevel.AdminTool.AdminViewer.Control {
                         this.Control_RadioButton_Other.Content = (string)AdminViewerResource.GetResource("Other_DNFForLightSrc");
                         this.Control_ComboBox_LightList.Visibility = Visibility.Visible;
                     }
+                    this.regStatuses[(int)RegStatus.Registered] = (string)AdminViewerResource.GetResource("Other_DNFRegistered");
+                    this.regStatuses[(int)RegStatus.NotRegistered] = (string)AdminViewerResource.GetResource("Other_DNFNotRegistered");
 
                     //GUIの項目を更新する：
                     this.SetControlStatus();
