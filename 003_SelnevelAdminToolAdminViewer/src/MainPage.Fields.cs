@@ -232,7 +232,8 @@ namespace Selnevel.AdminTool.AdminViewer
         private bool isPTZCamera;
         private bool isAdmin;
         private bool isEnabled;
-        private bool isEnabledForViewerPTZAndDigitalPTZ;
+        /// <summary>ビュワーPTZ・デジタルPTZボタンの有効／無効（ストリーム切替中はロックする）</summary>
+        private bool isEnabledForViewerPTZAndDigitalPTZ { set { Control_ToggleButton_ViewerPTZ.IsEnabled = Control_ToggleButton_DigitalPTZ.IsEnabled = value; } }
         private bool isRecvAudio;
         private bool isSendAudio;
         private bool isFirstImage;
