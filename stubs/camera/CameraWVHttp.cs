@@ -26,10 +26,9 @@ namespace Selnevel.Stubs.Camera
             { "v.list", "jpg:1280x960" },
         };
 
-        /// <summary>Open sessions: id → version of the information last reported to it.</summary>
-        private readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
+        /// <summary>Open sessions: id → the information items last reported to it and their values.</summary>
+        private readonly Dictionary<string, Dictionary<string, string>> sessions = new Dictionary<string, Dictionary<string, string>>();
         private readonly Dictionary<string, string> sessionVideo = new Dictionary<string, string>();
-        private int version;
         private string controlRightHolder;
         private byte[] panorama;
 
@@ -61,7 +60,6 @@ namespace Selnevel.Stubs.Camera
         /// <summary>Wakes the sessions waiting for a change; call it holding the info lock.</summary>
         private void Changed()
         {
-            this.version++;
             Monitor.PulseAll(this.info);
         }
 
@@ -107,7 +105,7 @@ namespace Selnevel.Stubs.Camera
             {
                 if (isOpen)
                 {
-                    this.sessions[session] = -1;
+                    this.sessions[session] = new Dictionary<string, string>();
                     this.sessionVideo[session] = "jpg:480x270:1:30000";
                 }
                 string[] current = this.sessionVideo[session].Split(':');
@@ -168,28 +166,48 @@ namespace Selnevel.Stubs.Camera
             StringBuilder reply = new StringBuilder();
             lock (this.info)
             {
+                // A session's waiting request is answered with the items changed since its last reply.
                 DateTime end = DateTime.UtcNow.AddSeconds(timeout);
-                while ((session != null) && (timeout > 0) && !this.isStopped && this.sessions.ContainsKey(session)
-                    && (this.sessions[session] == this.version) && (DateTime.UtcNow < end))
+                Dictionary<string, string> values;
+                while (((values = this.Report(session, items, timeout > 0)).Count == 0) && (session != null) && (timeout > 0) && !this.isStopped
+                    && this.sessions.ContainsKey(session) && (DateTime.UtcNow < end))
                 {
                     Monitor.Wait(this.info, end - DateTime.UtcNow);
                 }
-                if ((session != null) && this.sessions.ContainsKey(session))
+                foreach (KeyValuePair<string, string> value in values)
                 {
-                    this.sessions[session] = this.version;
-                    this.info["s.control"] = (this.controlRightHolder == session) ? "enabled" : "disabled";
-                }
-                foreach (string item in items ?? new List<string>(this.info.Keys).ToArray())
-                {
-                    string value;
-                    if (this.info.TryGetValue(item, out value))
+                    if ((session != null) && this.sessions.ContainsKey(session))
                     {
-                        reply.Append(item + ":=" + value + "\n");
+                        this.sessions[session][value.Key] = value.Value;
                     }
+                    reply.Append(value.Key + ":=" + value.Value + "\n");
                 }
-                this.info.Remove("s.control");
             }
             Reply(context, reply.ToString());
+        }
+
+        /// <summary>
+        /// The asked items (all when null) that the camera has, with the session's s.control; when onlyChanged,
+        /// only those whose value differs from the session's last reply. Call it holding the info lock.
+        /// </summary>
+        private Dictionary<string, string> Report(string session, string[] items, bool onlyChanged)
+        {
+            Dictionary<string, string> reported = null;
+            if ((session != null) && this.sessions.TryGetValue(session, out reported))
+            {
+                this.info["s.control"] = (this.controlRightHolder == session) ? "enabled" : "disabled";
+            }
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string item in items ?? new List<string>(this.info.Keys).ToArray())
+            {
+                string value, last;
+                if (this.info.TryGetValue(item, out value) && !(onlyChanged && (reported != null) && reported.TryGetValue(item, out last) && (last == value)))
+                {
+                    values[item] = value;
+                }
+            }
+            this.info.Remove("s.control");
+            return values;
         }
 
         private void ControlRight(HttpListenerContext context, bool isClaim)

@@ -5,7 +5,8 @@
 //   -wvhttp-01-/<name>.cgi?s=<session>&...   replies text lines "item:=value"
 //     open.cgi, session.cgi, close.cgi   session; v=jpg:WxH[:fps], w=<stream>; reply s:=, v:=jpg:WxH:<stream>:<fps*1000>, w:=<stream>,
 //                                        w.<n>.type|frate|size|crop:=
-//     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change
+//     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change and
+//                                        replies the items changed since the session's last reply (its first reply has them all)
 //     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n), replies them
 //     claim.cgi / yield.cgi?s=           control right; reply s.control:=enabled|disabled
 //     image.cgi[?v=jpg:WxH], video.cgi?s=   JPEG, multipart JPEG stream

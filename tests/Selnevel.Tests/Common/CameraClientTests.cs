@@ -83,11 +83,11 @@ namespace Selnevel.Tests.Common
             Assert.Equal(1234, result.ResultPan);
             Assert.Equal(6000, result.ResultZoom);      // clamped to the zoom limit
 
+            // Only what changed comes again: the zoom, clamped to the value it had, does not.
             CameraInformation.CameraOperator[] ops;
             object[] values = Next(reports).GetLastCameraInformationArray(new[] { "c.1.pan", "c.1.zoom" }, new[] { typeof(int), typeof(int) }, out ops);
-            Assert.Equal(new object[] { 1234, 6000 }, values);
+            Assert.Equal(new object[] { 1234, null }, values);
             Assert.Equal(CameraInformation.CameraOperator.ThisNetwork, ops[0]);
-            Assert.Equal(CameraInformation.CameraOperator.UpdateByNoOperation, ops[1]);
 
             camera.SetInfo("c.1.pan", "-500");          // moved by someone else
             Assert.Equal(-500, Next(reports).GetLastCameraInformation("c.1.pan", typeof(int), out op));
