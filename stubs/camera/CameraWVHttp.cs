@@ -261,6 +261,11 @@ namespace Selnevel.Stubs.Camera
                     {
                         value = this.Move(item, value, query[item + ".speed.dir"]);
                     }
+                    else if ((item == "e.1") || item.StartsWith("o."))
+                    {
+                        // SD recording and the outputs are switched with on/off and report 1/0.
+                        value = (value == "on") ? "1" : (value == "off") ? "0" : value;
+                    }
                     this.info[item] = value;
                     reply.Append(item + ":=" + value + "\n");
                 }

@@ -7,7 +7,8 @@
 //                                        w.<n>.type|frate|size|crop:=
 //     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change and
 //                                        replies the items changed since the session's last reply (its first reply has them all)
-//     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n), replies them
+//     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n; e.1 and o.<n>
+//                                        on|off kept as 1|0), replies them
 //     claim.cgi / yield.cgi?s=           control right; reply s.control:=enabled|disabled
 //     image.cgi[?v=jpg:WxH], video.cgi?s=   JPEG, multipart JPEG stream
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it

@@ -74,19 +74,20 @@ namespace Selnevel.Tests.Common
             var controlled = new BlockingCollection<ControlCameraParameter>();
             manager.GetCameraInformationStreamCompleted = info => reports.Add(info);
             manager.ControlCameraCompleted = param => controlled.Add(param);
-            manager.StartGetCameraInformation(new[] { "c.1.pan", "c.1.zoom" }, CameraInformation.CameraInformationType.Info, 30);
+            manager.StartGetCameraInformation(new[] { "c.1.pan", "c.1.zoom", "c.1.dn" }, CameraInformation.CameraInformationType.Info, 30);
             CameraInformation.CameraOperator op;
             Assert.Equal(0, Next(reports).GetLastCameraInformation("c.1.pan", typeof(int), out op));
 
-            manager.ControlCamera(new ControlCameraParameter { Pan = "1234", Zoom = "99999" });
+            // Night mode as the viewer's night-vision buttons send it; its white balance panel compares c.1.dn with "on".
+            manager.ControlCamera(new ControlCameraParameter { Pan = "1234", Zoom = "99999", DayNight = ControlCameraParameter.OnOff.On });
             ControlCameraParameter result = Next(controlled);
             Assert.Equal(1234, result.ResultPan);
             Assert.Equal(6000, result.ResultZoom);      // clamped to the zoom limit
 
             // Only what changed comes again: the zoom, clamped to the value it had, does not.
             CameraInformation.CameraOperator[] ops;
-            object[] values = Next(reports).GetLastCameraInformationArray(new[] { "c.1.pan", "c.1.zoom" }, new[] { typeof(int), typeof(int) }, out ops);
-            Assert.Equal(new object[] { 1234, null }, values);
+            object[] values = Next(reports).GetLastCameraInformationArray(new[] { "c.1.pan", "c.1.zoom", "c.1.dn" }, new[] { typeof(int), typeof(int), typeof(string) }, out ops);
+            Assert.Equal(new object[] { 1234, null, "on" }, values);
             Assert.Equal(CameraInformation.CameraOperator.ThisNetwork, ops[0]);
 
             camera.SetInfo("c.1.pan", "-500");          // moved by someone else

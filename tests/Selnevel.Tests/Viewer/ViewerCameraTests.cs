@@ -35,7 +35,9 @@ namespace Selnevel.Tests.Viewer
             var manager = new WVHttpManagerForAdminViewer(Connection());
             var opened = new BlockingCollection<bool>();
             var recorded = new BlockingCollection<RecordVideoSDCardParameter>();
+            var infos = new BlockingCollection<CameraInformation>();
             manager.OpenCameraServerCompleted = () => opened.Add(true);
+            manager.GetCameraInformationCompleted = info => infos.Add(info);
             manager.RecordVideoSDCardCompleted = param => recorded.Add(param);
             manager.RecordVideoSDCardExcept = e => recorded.Add(null);
             manager.OpenCameraServer(new ControlSessionParameter { Priority = 40 });
@@ -43,11 +45,15 @@ namespace Selnevel.Tests.Viewer
 
             Assert.True(manager.RecordVideoSDCard(false, new RecordVideoSDCardParameter { SDCardRecManual = RecordVideoSDCardParameter.OnOff.on }));
             Assert.Equal(RecordVideoSDCardParameter.OnOff.on, Next(recorded).SDCardRecManual);
-            Assert.Equal("on", camera.GetInfo("e.1"));
+            // The recording button and the check after a recording stops read e.1 as a number (1 on, 0 off).
+            CameraInformation.CameraOperator op;
+            manager.StartGetCameraInformation(new[] { "e.1" });
+            Assert.Equal(1, Next(infos).GetLastCameraInformation("e.1", typeof(int), out op));
 
             Assert.True(manager.RecordVideoSDCard(false, new RecordVideoSDCardParameter { SDCardRecManual = RecordVideoSDCardParameter.OnOff.off }));
             Assert.Equal(RecordVideoSDCardParameter.OnOff.off, Next(recorded).SDCardRecManual);
-            Assert.Equal("off", camera.GetInfo("e.1"));
+            manager.StartGetCameraInformation(new[] { "e.1" });
+            Assert.Equal(0, Next(infos).GetLastCameraInformation("e.1", typeof(int), out op));
             manager.CloseCameraServer();
         }
 

@@ -11,7 +11,7 @@ namespace Selnevel.Common.NetWork.WVHttp
         public enum DirectionZoomList { Stop, None, Tele, Wide }
         public enum PanTiltSpeedMode { PROPORTIONALLY_ANGLE, Angle = PROPORTIONALLY_ANGLE, EVERY_OPERATION_GRADE, Absolute = EVERY_OPERATION_GRADE, VELOCITY_BY_OPERATION_MODE }
         public enum DayNightChangeMode { Auto, Manual }
-        public enum OnOff { On, Off }
+        public enum OnOff { On, on = On, Off, off = Off }
         public enum ExposureMode
         {
             Auto, auto = Auto, Manual, manual = Manual, FlickerFree, flickerfree = FlickerFree,
@@ -28,10 +28,10 @@ namespace Selnevel.Common.NetWork.WVHttp
         }
         public enum ShadeCorrectionMode
         {
-            Off, OFF = Off, off = Off, On, ON = On, Auto, auto = Auto, Manual, manual = Manual,
+            Off, OFF = Off, off = Off, On, ON = On, on = On, Auto, auto = Auto, Manual, manual = Manual,
             ManualMaximum, Fixed, fixState, Nomal,
         }
-        public enum DefogMode { Off, OFF = Off, off = Off, ON, Auto, AUTO = Auto, auto = Auto, Manual, manual = Manual }
+        public enum DefogMode { Off, OFF = Off, off = Off, ON, on = ON, Auto, AUTO = Auto, auto = Auto, Manual, manual = Manual }
         public enum WhiteBalanceMode
         {
             Auto, auto = Auto, ATW, PriorityAuto, Manual, manual = Manual,

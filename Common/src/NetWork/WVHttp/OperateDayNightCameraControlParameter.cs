@@ -19,7 +19,7 @@ namespace Selnevel.Common.NetWork.WVHttp
         public new enum ShadeCorrectionMode { Off, Auto, Manual }
         public new enum DefogMode { Off, Auto, Manual }
         public new enum DayNightChangeMode { Auto, Manual }
-        public new enum OnOff { On, Off }
+        public new enum OnOff { On, on = On, Off, off = Off }
 
         /// <summary>
         /// カスタムメモリ番号 (1～4)

@@ -28,7 +28,7 @@ namespace Selnevel.Common.NetWork.WVHttp
     {
         public enum OnOff
         {
-            Off = 0, OFF = 0,
+            Off = 0, OFF = 0, off = 0,
             on = 1, On = 1,
         }
 
