@@ -289,7 +289,7 @@ namespace Selnevel.Stubs.Camera
 
         /// <summary>
         /// New pan/tilt/zoom (hundredths of a degree) from an absolute number, a direction word (one speed step),
-        /// STOP, or v±n (pan/tilt: n percent of the view angle; zoom: view angle × 100 / n), within the limits.
+        /// STOP, or v±n (pan/tilt: n percent of the view angle; zoom: n percent of the view angle), within the limits.
         /// </summary>
         private string Move(string item, string text, string speedText)
         {
@@ -307,7 +307,7 @@ namespace Selnevel.Stubs.Camera
             }
             else if (word.StartsWith("V") && int.TryParse(text.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
             {
-                value = item.EndsWith(".zoom") ? ((value == 0) ? current : current * 100 / Math.Abs(value)) : current + value * view / 100;
+                value = item.EndsWith(".zoom") ? current * Math.Abs(value) / 100 : current + value * view / 100;
             }
             else if ((word == "LEFT") || (word == "DOWN") || (word == "WIDE"))
             {
