@@ -1,7 +1,7 @@
 // Stand-in camera (see StandInCamera.cs): files of the camera's file system that the log viewer (006)
 // lists and fetches through Common's WVData classes.
 //   -wvdata-01-/filelist.cgi?dir=<path>    a line per file "name\t(d|f)\tyyyy/MM/dd HH:mm:ss\tsize" (404 unknown dir)
-//   -wvdata-01-/filedata.cgi?path=<path>   the file's bytes (404 unknown file)
+//   -wvdata-01-/filedata.cgi?path=<path>   the file's bytes (404 unknown file); the SD card's (/mnt/card/) names ignore case
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,9 +50,18 @@ namespace Selnevel.Stubs.Camera
             {
                 KeyValuePair<DateTime, byte[]> file;
                 bool found;
+                string path = Query(context)["path"];
                 lock (this.files)
                 {
-                    found = this.files.TryGetValue(Query(context)["path"], out file);
+                    found = this.files.TryGetValue(path, out file);
+                    foreach (KeyValuePair<string, KeyValuePair<DateTime, byte[]>> stored in this.files)
+                    {
+                        if (!found && path.StartsWith("/mnt/card/", StringComparison.Ordinal) && string.Equals(stored.Key, path, StringComparison.OrdinalIgnoreCase))
+                        {
+                            file = stored.Value;
+                            found = true;
+                        }
+                    }
                 }
                 if (found)
                 {

@@ -30,7 +30,7 @@ namespace Selnevel.Tests.Log
                 camera.AddFile("/var/log/messages.old", new DateTime(2026, 1, 4), new byte[0]);
                 var big = new StringBuilder();
                 while (big.Length <= 2 * 1024 * 1024) big.Append("Jan  6 01:02:03 camera sys: line(SI00)\n");
-                camera.AddFile("/mnt/card/selnevel/log/msg0001", new DateTime(2026, 1, 6), Encoding.UTF8.GetBytes(big.ToString()));
+                camera.AddFile("/mnt/card/selnevel/log/MSG0001", new DateTime(2026, 1, 6), Encoding.UTF8.GetBytes(big.ToString()));
 
                 var download = new DownloadInfoManagement(new ConnectionData { HostName = camera.HostName, UserName = "root", Password = "camera" });
                 var lists = new BlockingCollection<string>();
@@ -49,11 +49,14 @@ namespace Selnevel.Tests.Log
                 Assert.Equal(100, progress);
                 Assert.Equal("messages", download.DownloadedLogFileName);
 
-                // A file that is gone is a warning; the SD name is asked for in lower case and
-                // only the first 2 MB, cut at the last line break, are kept.
+                // A file that is gone is a warning. The page lists the card's "MSG" files and fetches
+                // one (asked for in lower case); only the first 2 MB, cut at the last line break, are kept.
                 download.DownloadFileDataFromRAM("messages.1");
                 Assert.Equal(LogMessageBox.MessageCode.Warning_LVFileNotFound, Next(data).Item2);
-                download.DownloadFileDataFromSDCard("MSG0001");
+                download.DownloadFileListFromSDCard();
+                string listed = Next(lists).Split(' ')[0];
+                Assert.StartsWith("MSG", listed);
+                download.DownloadFileDataFromSDCard(listed);
                 string kept = Next(data).Item1;
                 Assert.True(kept.Length < 2 * 1024 * 1024 && kept.EndsWith("line(SI00)"), kept.Length.ToString());
             }
