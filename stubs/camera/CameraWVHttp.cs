@@ -26,6 +26,13 @@ namespace Selnevel.Stubs.Camera
             { "v.list", "jpg:1280x960" },
         };
 
+        /// <summary>The camera settings that a custom memory keeps (c.1.memory.N.&lt;setting&gt;, from c.1.&lt;setting&gt;).</summary>
+        private static readonly string[] MemorySettings =
+        {
+            "exp", "ae.brightness", "me.shutter", "me.autoshutter", "me.iris", "me.gain", "photometry", "focus", "focus.value",
+            "wb", "wb.value", "shade", "shade.param", "defog", "defog.param", "dn", "dn.mode", "nr", "ac", "saturation",
+        };
+
         /// <summary>Open sessions: id → the information items last reported to it and their values.</summary>
         private readonly Dictionary<string, Dictionary<string, string>> sessions = new Dictionary<string, Dictionary<string, string>>();
         private readonly Dictionary<string, string> sessionVideo = new Dictionary<string, string>();
@@ -268,6 +275,17 @@ namespace Selnevel.Stubs.Camera
                     }
                     this.info[item] = value;
                     reply.Append(item + ":=" + value + "\n");
+                    // Registering a custom memory keeps the current camera settings as that memory.
+                    if (item.StartsWith("c.1.memory.") && (value == "CustomMemoryRegister"))
+                    {
+                        foreach (string setting in MemorySettings)
+                        {
+                            if (this.info.ContainsKey("c.1." + setting))
+                            {
+                                this.info[item + "." + setting] = this.info["c.1." + setting];
+                            }
+                        }
+                    }
                 }
                 // What is stored under a sent item (e.g. c.1.memory.2.exp under c.1.memory.2) comes back too.
                 foreach (KeyValuePair<string, string> stored in this.info)

@@ -8,7 +8,8 @@
 //     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change and
 //                                        replies the items changed since the session's last reply (its first reply has them all)
 //     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n; e.1 and o.<n>
-//                                        on|off kept as 1|0), replies them
+//                                        on|off kept as 1|0), replies them; c.1.memory.<n>=CustomMemoryRegister keeps
+//                                        the current c.1.* settings as c.1.memory.<n>.*, which come back with c.1.memory.<n>
 //     claim.cgi / yield.cgi?s=           control right; reply s.control:=enabled|disabled
 //     image.cgi[?v=jpg:WxH], video.cgi?s=   JPEG, multipart JPEG stream
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it

@@ -100,22 +100,27 @@ namespace Selnevel.Tests.Common
         [Fact]
         public void DayNightCustomMemoryIsRegisteredAndReadBack()
         {
+            // The camera's current settings, as the viewer's panels set them; registering memory 2 keeps them.
             var manager = new WVHttpManager(Connection());
-            var done = new BlockingCollection<OperateDayNightCameraControlParameter>();
+            var done = new BlockingCollection<ControlCameraParameter>();
+            manager.ControlCameraCompleted = param => done.Add(param);
             manager.OperateDayNightCameraControlCompleted = param => done.Add(param);
-            manager.ControlCamera(true, new OperateDayNightCameraControlParameter
+            manager.ControlCamera(new ControlCameraParameter
             {
-                ParamNum = 2,
-                Command = OperateDayNightCameraControlParameter.CommandList.CustomMemoryRegister,
-                Exposure = OperateDayNightCameraControlParameter.ExposureMode.Flickerless,
-                DayNightChange = OperateDayNightCameraControlParameter.DayNightChangeMode.Manual,
+                Exposure = ControlCameraParameter.ExposureMode.Manual, Shade = ControlCameraParameter.ShadeCorrectionMode.Manual, ShadeParam = 3,
+                WhiteBlance = ControlCameraParameter.WhiteBalanceMode.Manual, WhiteBlanceRGain = 120, WhiteBlanceBGain = 80, NoiseReduction = 2,
             });
             Next(done);
+            manager.ControlCamera(true, new OperateDayNightCameraControlParameter { ParamNum = 2, Command = OperateDayNightCameraControlParameter.CommandList.CustomMemoryRegister });
+            Next(done);
             manager.ControlCamera(false, new OperateDayNightCameraControlParameter { ParamNum = 2, Command = OperateDayNightCameraControlParameter.CommandList.GetCustomMemory });
-            OperateDayNightCameraControlParameter memory = Next(done);
+
+            // What CustomMemorySettingControl shows of the memory.
+            var memory = (OperateDayNightCameraControlParameter)Next(done);
             Assert.Equal(OperateDayNightCameraControlParameter.CommandList.GetCustomMemory, memory.Command);
-            Assert.Equal(OperateDayNightCameraControlParameter.ExposureMode.Flickerless, memory.Exposure);
-            Assert.Equal(OperateDayNightCameraControlParameter.DayNightChangeMode.Manual, memory.DayNightChange);
+            Assert.Equal(OperateDayNightCameraControlParameter.ExposureMode.Manual, memory.Exposure);
+            Assert.Equal(OperateDayNightCameraControlParameter.ShadeCorrectionMode.Manual, memory.Shade);
+            Assert.Equal(new[] { 3, 120, 80, 2 }, new[] { memory.ShadeParam, memory.WhiteBlanceRGain, memory.WhiteBlanceBGain, memory.NoiseReduction });
         }
 
         [Fact]

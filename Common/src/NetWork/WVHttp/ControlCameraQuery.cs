@@ -104,13 +104,26 @@ namespace Selnevel.Common.NetWork.WVHttp
                         case ".ae.brightness": d.Brightness = isNumber ? value : d.Brightness; break;
                         case ".me.shutter": d.SS = isNumber ? value : d.SS; break;
                         case ".me.autoshutter": d.AutoSS = isNumber ? value : d.AutoSS; break;
+                        case ".me.iris": d.MEIris = isNumber ? value : d.MEIris; break;
+                        case ".me.gain": d.MEGain = isNumber ? value : d.MEGain; break;
                         case ".photometry": d.Photometry = Parse(item.Value, d.Photometry); break;
                         case ".focus": d.Focus = Parse(item.Value, d.Focus); break;
+                        case ".focus.value": d.FocusValue = isNumber ? value : d.FocusValue; break;
                         case ".wb": d.WhiteBlance = Parse(item.Value, d.WhiteBlance); break;
+                        case ".wb.value":
+                            string[] gains = item.Value.Split('-');
+                            d.WhiteBlanceRGain = (gains.Length == 2) && int.TryParse(gains[0], out value) ? value : d.WhiteBlanceRGain;
+                            d.WhiteBlanceBGain = (gains.Length == 2) && int.TryParse(gains[1], out value) ? value : d.WhiteBlanceBGain;
+                            break;
                         case ".shade": d.Shade = Parse(item.Value, d.Shade); break;
+                        case ".shade.param": d.ShadeParam = isNumber ? value : d.ShadeParam; break;
                         case ".defog": d.Defog = Parse(item.Value, d.Defog); break;
+                        case ".defog.param": d.DefogParam = isNumber ? value : d.DefogParam; break;
                         case ".dn": d.DayNight = Parse(item.Value, d.DayNight); break;
                         case ".dn.mode": d.DayNightChange = Parse(item.Value, d.DayNightChange); break;
+                        case ".nr": d.NoiseReduction = isNumber ? value : d.NoiseReduction; break;
+                        case ".ac": d.ApertureCompensation = isNumber ? value : d.ApertureCompensation; break;
+                        case ".saturation": d.Saturation = isNumber ? value : d.Saturation; break;
                     }
                 }
             }
