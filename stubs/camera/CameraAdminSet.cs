@@ -1,5 +1,6 @@
 // Stand-in camera (see StandInCamera.cs): the admin items (admin/adminset.cgi). One transaction may hold
-// them open at a time; what it sets is kept apart until it saves, and dropped when it closes unsaved.
+// them open at a time; what it sets is kept apart until it saves, and dropped when it closes unsaved. A close
+// from another transaction takes them over: it releases the holder's items.
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
@@ -105,7 +106,7 @@ namespace Selnevel.Stubs.Camera
                         this.adminPending.Clear();
                         break;
                     case "5":
-                        if (!isOwner)
+                        if (this.adminOwner == null)
                         {
                             returnCode = 2;
                             break;

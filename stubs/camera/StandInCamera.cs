@@ -14,7 +14,8 @@
 //     image.cgi[?v=jpg:WxH], video.cgi?s=   JPEG, multipart JPEG stream
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it
 //   admin/adminset.cgi?id=<transaction>&em=<1 open|2 get|3 set|4 save|5 close|6 exist>&el=a,b&item=value
-//     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>"
+//     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>";
+//     a close while another transaction holds the items releases them (Return=2 only when nobody holds them)
 // Authentication: HTTP Basic with UserName/Password.
 //
 // Other paths: a file of its own declares "partial class StandInCamera" with a method whose name starts

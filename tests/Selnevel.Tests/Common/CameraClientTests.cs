@@ -67,6 +67,35 @@ namespace Selnevel.Tests.Common
         }
 
         [Fact]
+        public void AdminItemsHeldByAnotherClientAreTakenOver()
+        {
+            var codes = new BlockingCollection<string>();
+            var holder = new AdminSetManager(Connection());
+            holder.OpenCompleted = code => codes.Add("holder " + N(code));
+            holder.SetCompleted = (code, items, values) => codes.Add("holder set " + N(code));
+            holder.Open();
+            Assert.Equal("holder " + N(AdminSetManager.Code.Success), Next(codes));
+
+            // As the preset tool and the viewer do on "already open": close, and open again when the close is answered.
+            var taker = new AdminSetManager(Connection());
+            taker.OpenCompleted = code =>
+            {
+                codes.Add("open " + N(code));
+                if (code == AdminSetManager.Code.AlreadyOpened)
+                {
+                    taker.CloseCompleted += closed => { codes.Add("close " + N(closed)); taker.Open(); };
+                    taker.Close();
+                }
+            };
+            taker.Open();
+            Assert.Equal("open " + N(AdminSetManager.Code.AlreadyOpened), Next(codes));
+            Assert.Equal("close " + N(AdminSetManager.Code.Success), Next(codes));
+            Assert.Equal("open " + N(AdminSetManager.Code.Success), Next(codes));
+            holder.Set(new[] { "ra00" }, new[] { "other" });
+            Assert.Equal("holder set " + N(AdminSetManager.Code.AdminIsNotOpen), Next(codes));
+        }
+
+        [Fact]
         public void CameraControlChangesWhatTheInformationStreamReports()
         {
             var manager = new WVHttpManager(Connection());

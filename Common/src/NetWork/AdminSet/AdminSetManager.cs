@@ -87,6 +87,11 @@ namespace Selnevel.Common.NetWork.AdminSet
         protected bool isOpen;
 
         /// <summary>
+        /// 「他の PC が OPEN 中」の OPEN 完了を通知している間 true (そこで呼ぶ Close() は送って奪い取る)
+        /// </summary>
+        private bool isTakingOver;
+
+        /// <summary>
         /// OPEN / SAVE / CLOSE のパラメータ(結果がどのコマンドのものか見分ける)
         /// </summary>
         protected AdminSetParameter OpenParam = new AdminSetParameter { Em = 1 };
@@ -124,7 +129,7 @@ namespace Selnevel.Common.NetWork.AdminSet
         /// <param name="force">OPEN していなくても送る</param>
         public bool Close(bool force = false)
         {
-            if (!this.isOpen && !force)
+            if (!this.isOpen && !force && !this.isTakingOver)
             {
                 return false;
             }
@@ -218,7 +223,9 @@ namespace Selnevel.Common.NetWork.AdminSet
             if (param == this.OpenParam)
             {
                 this.isOpen = code == Code.Success;
+                this.isTakingOver = code == Code.AdminAlreadyOpen;
                 Raise(this.OpenCompleted, code);
+                this.isTakingOver = false;
             }
             else if (param == this.SaveParam)
             {
