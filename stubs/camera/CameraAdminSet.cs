@@ -9,7 +9,7 @@ namespace Selnevel.Stubs.Camera
 {
     public partial class StandInCamera
     {
-        private readonly Dictionary<string, string> adminItems = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> adminItems = new Dictionary<string, string> { { "ra15", "0" }, { "ra16", "0" } };
         private readonly Dictionary<string, string> adminPending = new Dictionary<string, string>();
         private string adminOwner;
 

@@ -23,7 +23,14 @@ namespace Selnevel.Stubs.Camera
             { "c.1.pan.min", "-17000" }, { "c.1.pan.max", "17000" }, { "c.1.pan.limit.min", "-17000" }, { "c.1.pan.limit.max", "17000" },
             { "c.1.tilt.min", "-9000" }, { "c.1.tilt.max", "1000" }, { "c.1.tilt.limit.min", "-9000" }, { "c.1.tilt.limit.max", "1000" },
             { "c.1.zoom.min", "300" }, { "c.1.zoom.max", "6000" }, { "c.1.zoom.limit.min", "300" }, { "c.1.zoom.limit.max", "6000" },
+            { "c.1.zoom.d", "300" },
             { "v.list", "jpg:1280x960" },
+            { "s.hardware", "VB-S30D" },
+            { "w.count", "1" }, { "w.1.status", "enabled" }, { "w.1.type", "jpg" }, { "w.1.size", "480x270" }, { "w.1.crop", "off" },
+            { "w.1.frate.max", "30000" }, { "w.1.frate.min", "1000" },
+            { "c.1.exp", "auto" }, { "c.1.ae.brightness", "0" }, { "c.1.me.shutter", "0" }, { "c.1.me.iris", "0" }, { "c.1.me.gain", "0" },
+            { "c.1.wb", "auto" }, { "c.1.wb.value", "0-0" }, { "c.1.shade", "off" }, { "c.1.shade.param", "0" },
+            { "c.1.defog", "off" }, { "c.1.defog.param", "0" }, { "c.1.focus", "auto" }, { "c.1.focus.value", "0" },
         };
 
         /// <summary>The camera settings that a custom memory keeps (c.1.memory.N.&lt;setting&gt;, from c.1.&lt;setting&gt;).</summary>
@@ -79,7 +86,7 @@ namespace Selnevel.Stubs.Camera
             this.Handle(WVHTTP + "control.cgi", this.Control);
             this.Handle(WVHTTP + "claim.cgi", context => this.ControlRight(context, true));
             this.Handle(WVHTTP + "yield.cgi", context => this.ControlRight(context, false));
-            this.Handle(WVHTTP + "image.cgi", context => Reply(context, this.MakeJpeg(Query(context)["v"], "640x480"), "image/jpeg"));
+            this.Handle(WVHTTP + "image.cgi", this.Image);
             this.Handle(WVHTTP + "panorama.cgi", this.Panorama);
             this.Handle(WVHTTP + "video.cgi", this.Video);
         }
@@ -436,6 +443,17 @@ namespace Selnevel.Stubs.Camera
             {
                 context.Response.Abort();
             }
+        }
+
+        /// <summary>A JPEG of the asked size (v=), else of the session's video, else of stream 1.</summary>
+        private void Image(HttpListenerContext context)
+        {
+            string video;
+            lock (this.info)
+            {
+                video = this.sessionVideo.TryGetValue(Query(context)["s"] ?? string.Empty, out video) ? video : "jpg:" + this.GetInfoLocked("w.1.size");
+            }
+            Reply(context, this.MakeJpeg(Query(context)["v"], video), "image/jpeg");
         }
 
         /// <summary>A JPEG of the asked size ("jpg:WxH" or "WxH") whose colour follows pan, tilt and zoom.</summary>
