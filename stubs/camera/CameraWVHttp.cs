@@ -426,8 +426,8 @@ namespace Selnevel.Stubs.Camera
             context.Response.SendChunked = true;
             try
             {
-                // Bounded: at most one minute of frames, and it ends when the client goes away.
-                for (int frame = 0; (frame < frameRate * 60) && !this.isStopped; frame++)
+                // It runs until the client goes away (or the camera stops).
+                while (!this.isStopped)
                 {
                     byte[] jpeg = this.MakeJpeg(null, video[1]);
                     byte[] header = Encoding.ASCII.GetBytes("--frame\r\nContent-Type: image/jpeg\r\nContent-Length: " + jpeg.Length + "\r\n\r\n");
@@ -456,7 +456,10 @@ namespace Selnevel.Stubs.Camera
             Reply(context, this.MakeJpeg(Query(context)["v"], video), "image/jpeg");
         }
 
-        /// <summary>A JPEG of the asked size ("jpg:WxH" or "WxH") whose colour follows pan, tilt and zoom.</summary>
+        /// <summary>
+        /// A JPEG of the asked size ("jpg:WxH" or "WxH") whose colour follows pan, tilt and zoom; after its SOI a "VB" APP0
+        /// segment carries the frame's width and height (big-endian at bytes 34-37 of the segment).
+        /// </summary>
         private byte[] MakeJpeg(string size, string fallback)
         {
             string[] text = (size ?? fallback).Split(':');
@@ -477,7 +480,13 @@ namespace Selnevel.Stubs.Camera
             {
                 graphics.Clear(color);
                 bitmap.Save(memory, ImageFormat.Jpeg);
-                return memory.ToArray();
+                byte[] jpeg = memory.ToArray();
+                byte[] frame = new byte[jpeg.Length + 38];
+                Array.Copy(jpeg, frame, 2);
+                new byte[] { 0xFF, 0xE0, 0, 36, (byte)'V', (byte)'B' }.CopyTo(frame, 2);
+                new byte[] { (byte)(width >> 8), (byte)width, (byte)(height >> 8), (byte)height }.CopyTo(frame, 36);
+                Array.Copy(jpeg, 2, frame, 40, jpeg.Length - 2);
+                return frame;
             }
         }
     }

@@ -12,6 +12,7 @@
 //                                        the current c.1.* settings as c.1.memory.<n>.*, which come back with c.1.memory.<n>
 //     claim.cgi / yield.cgi?s=           control right; reply s.control:=enabled|disabled
 //     image.cgi[?s=&v=jpg:WxH], video.cgi?s=   JPEG (by default in the session's size, else stream 1's), multipart JPEG stream
+//                                        until the client closes it; each JPEG has a "VB" APP0 segment with its size
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it
 //   admin/adminset.cgi?id=<transaction>&em=<1 open|2 get|3 set|4 save|5 close|6 exist>&el=a,b&item=value
 //     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>";
