@@ -636,7 +636,12 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
             // Snapshot of the last sent state, so that a change suppressed by the throttle can be
             // rolled back.
             bool isChange = false;
-            ControlCameraParameter cameraParameter = new ControlCameraParameter();
+            ControlCameraParameter cameraParameter = new ControlCameraParameter
+            {
+                Pan = ControlCameraParameter.DirectionPanList.None.ToString(),
+                Tilt = ControlCameraParameter.DirectionTiltList.None.ToString(),
+                Zoom = ControlCameraParameter.DirectionZoomList.None.ToString()
+            };
             ControlCameraParameter.DirectionPanList prepre_PanState = prePanState;
             int prepre_PanSpeed = prePanSpeed;
             ControlCameraParameter.DirectionTiltList prepre_TiltState = preTiltState;
@@ -795,8 +800,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
             if (isChange)
             {
                 // These comparisons call ToString on Pan, Tilt and Zoom. An axis the call did not
-                // touch may hold null here, so the comparison relies on what
-                // ControlCameraParameter initialises it to.
+                // touch still holds the None that cameraParameter was created with.
                 bool isNonePan = cameraParameter.Pan.ToString() == ControlCameraParameter.DirectionPanList.None.ToString(),
                     isNoneTilt = cameraParameter.Tilt.ToString() == ControlCameraParameter.DirectionTiltList.None.ToString(),
                     isNoneZoom = cameraParameter.Zoom.ToString() == ControlCameraParameter.DirectionZoomList.None.ToString(),

@@ -92,6 +92,7 @@ namespace Selnevel.Tests.Viewer
 
             PresetInformations.PresetInformation door = presets.GetPresetInfo(1);
             Assert.Equal(ControlCameraParameter.FocusMode.Auto, door.CameraParameter.Focus);
+            Assert.Null(door.CameraParameter.Pan);                  // no move: DoControlCamera sends it without digital PTZ
             Assert.NotEqual(5, door.CameraParameter.ShadeParam);                                // only kept for manual shading
             Assert.Null(presets.GetPresetInfo(PresetInformations.PRESET_MAX_NUMBER));
         }

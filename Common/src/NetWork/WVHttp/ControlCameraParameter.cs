@@ -2,7 +2,7 @@ namespace Selnevel.Common.NetWork.WVHttp
 {
     /// <summary>
     /// カメラ制御パラメータ (control.cgi の c.1.* アイテム)
-    /// 未設定は int.MinValue、モードは (T)(-1)、Pan/Tilt/Zoom は "None" で、送らない。
+    /// 未設定は int.MinValue、モードは (T)(-1)、Pan/Tilt/Zoom は null で、送らない (方向の "None" も送らない)。
     /// </summary>
     public class ControlCameraParameter
     {
@@ -43,9 +43,9 @@ namespace Selnevel.Common.NetWork.WVHttp
             PresetDayLight, PresetTungsten, PresetFluorescent, PresetShadow, PresetCloudy, PresetBulbA,
         }
 
-        public string Pan { get; set; } = "None";
-        public string Tilt { get; set; } = "None";
-        public string Zoom { get; set; } = "None";
+        public string Pan { get; set; }
+        public string Tilt { get; set; }
+        public string Zoom { get; set; }
 
         /// <summary>
         /// 制御後の値 (応答から。無ければ int.MinValue)
