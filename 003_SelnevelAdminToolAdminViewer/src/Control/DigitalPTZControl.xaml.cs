@@ -552,7 +552,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                     displayImageWidthRatio = 3;
                     break;
                 case ReceiveImageSizeInformations.ReceiveImageType.QuadVGA:
-                    videoSeries = VideoSeriesType.VGA;
+                    videoSeries = VideoSeriesType.QuadVGA;
                     receiveImageWidthRatio = 8;
                     displayImageWidthRatio = 3;
                     break;

@@ -69,5 +69,13 @@ namespace Selnevel.Tests.Preset
             PresetHomeInfo home = PresetHomeInfo.Parse(Next(replies)[1]);
             Assert.Equal("True   0 -4500 6000 8 1 0 0 0 0 0 9", Describe(home));
         }
+
+        [Fact]
+        public void A4By3CameraIsCheckedWithThe4By3ViewAtSave()
+        {
+            // mainpage sets Std43 for a camera offering jpg:1280x960; PTZSettingControl's view-restriction
+            // check compares the series with Series4 to take the 4:3 half-height.
+            Assert.Equal(ImageSizeForVBAdminTools.VideoSeriesType.Series4, ImageSizeForVBAdminTools.VideoSeriesType.Std43);
+        }
     }
 }
