@@ -127,8 +127,8 @@ namespace Selnevel.Stubs.Camera
                 if (asked.Length >= 2)
                 {
                     current[0] = asked[0];
-                    current[1] = asked[1];
-                    current[3] = (asked.Length > 2) ? asked[2] + "000" : current[3];
+                    current[1] = (asked[1].Length > 0) ? asked[1] : current[1];
+                    current[3] = (asked.Length > 2) ? asked[2] : current[3];
                 }
                 if (query["w"] != null)
                 {

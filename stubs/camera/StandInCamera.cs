@@ -3,8 +3,8 @@
 //
 // Protocol (one for both sides; chosen from the request and item names the code holds):
 //   -wvhttp-01-/<name>.cgi?s=<session>&...   replies text lines "item:=value"
-//     open.cgi, session.cgi, close.cgi   session; v=jpg:WxH[:fps], w=<stream>; reply s:=, v:=jpg:WxH:<stream>:<fps*1000>, w:=<stream>,
-//                                        w.<n>.type|frate|size|crop:=
+//     open.cgi, session.cgi, close.cgi   session; v=jpg:[WxH][:<fps*1000>] (no size keeps the session's), w=<stream>; reply s:=,
+//                                        v:=jpg:WxH:<stream>:<fps*1000>, w:=<stream>, w.<n>.type|frate|size|crop:=
 //     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change and
 //                                        replies the items changed since the session's last reply (its first reply has them all)
 //     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n; e.1 and o.<n>

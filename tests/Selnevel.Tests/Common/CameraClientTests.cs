@@ -176,6 +176,24 @@ namespace Selnevel.Tests.Common
         }
 
         [Fact]
+        public void SessionRunsAtTheFrameRateAsked()
+        {
+            // The viewer asks in 1/1000 fps (its maxFramerate) and reads the reply's rate / 1000 as fps;
+            // its frame-rate list sends a video type with the rate only.
+            var manager = new WVHttpManager(Connection());
+            var sessions = new BlockingCollection<SessionInformation>();
+            manager.OpenCameraServerCompleted2 = info => sessions.Add(info);
+            manager.ChangeSessionCompleted = info => sessions.Add(info);
+            manager.OpenCameraServer(new ControlSessionParameter { VidType = new VideoType { Width = 960, Height = 540, FrameRate = 30000 } });
+            Assert.Equal(30, Next(sessions).VideoStreamInfoParam.FrameRate / 1000);
+            manager.ChangeSession(new ControlSessionParameter { VidType = new VideoType { FrameRate = 5000 } });
+            SessionInformation changed = Next(sessions);
+            Assert.Equal(5, changed.VideoStreamInfoParam.FrameRate / 1000);
+            Assert.Equal("960x540", changed.VideoStream.Split(':')[1]);
+            manager.CloseCameraServer();
+        }
+
+        [Fact]
         public void ImageIsFetched()
         {
             var manager = new WVHttpManager(Connection());

@@ -448,12 +448,14 @@ namespace Selnevel.Common.NetWork.WVHttp
 
         private static string GetVideoQuery(VideoType videoType, bool isImage)
         {
-            if ((videoType == null) || (videoType.Width <= 0) || (videoType.Height <= 0))
+            // サイズの無い指定はフレームレートだけを変える (v=種類::フレームレート)
+            bool hasSize = (videoType != null) && (videoType.Width > 0) && (videoType.Height > 0);
+            if ((videoType == null) || (!hasSize && (videoType.FrameRate <= 0)))
             {
                 return string.Empty;
             }
             string kind = (!isImage && (videoType.Type == VideoType.RecvVideoType.H264)) ? "h264" : "jpg";
-            string query = "&v=" + kind + ":" + videoType.Width + "x" + videoType.Height;
+            string query = "&v=" + kind + ":" + (hasSize ? videoType.Width + "x" + videoType.Height : string.Empty);
             return (videoType.FrameRate > 0) ? query + ":" + videoType.FrameRate : query;
         }
 
