@@ -23,13 +23,26 @@ namespace Selnevel.Stubs.Camera
             { "c.1.pan.min", "-17000" }, { "c.1.pan.max", "17000" }, { "c.1.pan.limit.min", "-17000" }, { "c.1.pan.limit.max", "17000" },
             { "c.1.tilt.min", "-9000" }, { "c.1.tilt.max", "1000" }, { "c.1.tilt.limit.min", "-9000" }, { "c.1.tilt.limit.max", "1000" },
             { "c.1.zoom.min", "300" }, { "c.1.zoom.max", "6000" }, { "c.1.zoom.limit.min", "300" }, { "c.1.zoom.limit.max", "6000" },
+            { "c.1.zoom.d", "300" },
             { "v.list", "jpg:1280x960" },
+            { "s.hardware", "VB-S30D" },
+            { "w.count", "1" }, { "w.1.status", "enabled" }, { "w.1.type", "jpg" }, { "w.1.size", "480x270" }, { "w.1.crop", "off" },
+            { "w.1.frate.max", "30000" }, { "w.1.frate.min", "1000" },
+            { "c.1.exp", "auto" }, { "c.1.ae.brightness", "0" }, { "c.1.me.shutter", "0" }, { "c.1.me.iris", "0" }, { "c.1.me.gain", "0" },
+            { "c.1.wb", "auto" }, { "c.1.wb.value", "0-0" }, { "c.1.shade", "off" }, { "c.1.shade.param", "0" },
+            { "c.1.defog", "off" }, { "c.1.defog.param", "0" }, { "c.1.focus", "auto" }, { "c.1.focus.value", "0" },
         };
 
-        /// <summary>Open sessions: id → version of the information last reported to it.</summary>
-        private readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
+        /// <summary>The camera settings that a custom memory keeps (c.1.memory.N.&lt;setting&gt;, from c.1.&lt;setting&gt;).</summary>
+        private static readonly string[] MemorySettings =
+        {
+            "exp", "ae.brightness", "me.shutter", "me.autoshutter", "me.iris", "me.gain", "photometry", "focus", "focus.value",
+            "wb", "wb.value", "shade", "shade.param", "defog", "defog.param", "dn", "dn.mode", "nr", "ac", "saturation",
+        };
+
+        /// <summary>Open sessions: id → the information items last reported to it and their values.</summary>
+        private readonly Dictionary<string, Dictionary<string, string>> sessions = new Dictionary<string, Dictionary<string, string>>();
         private readonly Dictionary<string, string> sessionVideo = new Dictionary<string, string>();
-        private int version;
         private string controlRightHolder;
         private byte[] panorama;
 
@@ -61,7 +74,6 @@ namespace Selnevel.Stubs.Camera
         /// <summary>Wakes the sessions waiting for a change; call it holding the info lock.</summary>
         private void Changed()
         {
-            this.version++;
             Monitor.PulseAll(this.info);
         }
 
@@ -74,7 +86,7 @@ namespace Selnevel.Stubs.Camera
             this.Handle(WVHTTP + "control.cgi", this.Control);
             this.Handle(WVHTTP + "claim.cgi", context => this.ControlRight(context, true));
             this.Handle(WVHTTP + "yield.cgi", context => this.ControlRight(context, false));
-            this.Handle(WVHTTP + "image.cgi", context => Reply(context, this.MakeJpeg(Query(context)["v"], "640x480"), "image/jpeg"));
+            this.Handle(WVHTTP + "image.cgi", this.Image);
             this.Handle(WVHTTP + "panorama.cgi", this.Panorama);
             this.Handle(WVHTTP + "video.cgi", this.Video);
         }
@@ -107,7 +119,7 @@ namespace Selnevel.Stubs.Camera
             {
                 if (isOpen)
                 {
-                    this.sessions[session] = -1;
+                    this.sessions[session] = new Dictionary<string, string>();
                     this.sessionVideo[session] = "jpg:480x270:1:30000";
                 }
                 string[] current = this.sessionVideo[session].Split(':');
@@ -115,8 +127,8 @@ namespace Selnevel.Stubs.Camera
                 if (asked.Length >= 2)
                 {
                     current[0] = asked[0];
-                    current[1] = asked[1];
-                    current[3] = (asked.Length > 2) ? asked[2] + "000" : current[3];
+                    current[1] = (asked[1].Length > 0) ? asked[1] : current[1];
+                    current[3] = (asked.Length > 2) ? asked[2] : current[3];
                 }
                 if (query["w"] != null)
                 {
@@ -168,28 +180,48 @@ namespace Selnevel.Stubs.Camera
             StringBuilder reply = new StringBuilder();
             lock (this.info)
             {
+                // A session's waiting request is answered with the items changed since its last reply.
                 DateTime end = DateTime.UtcNow.AddSeconds(timeout);
-                while ((session != null) && (timeout > 0) && !this.isStopped && this.sessions.ContainsKey(session)
-                    && (this.sessions[session] == this.version) && (DateTime.UtcNow < end))
+                Dictionary<string, string> values;
+                while (((values = this.Report(session, items, timeout > 0)).Count == 0) && (session != null) && (timeout > 0) && !this.isStopped
+                    && this.sessions.ContainsKey(session) && (DateTime.UtcNow < end))
                 {
                     Monitor.Wait(this.info, end - DateTime.UtcNow);
                 }
-                if ((session != null) && this.sessions.ContainsKey(session))
+                foreach (KeyValuePair<string, string> value in values)
                 {
-                    this.sessions[session] = this.version;
-                    this.info["s.control"] = (this.controlRightHolder == session) ? "enabled" : "disabled";
-                }
-                foreach (string item in items ?? new List<string>(this.info.Keys).ToArray())
-                {
-                    string value;
-                    if (this.info.TryGetValue(item, out value))
+                    if ((session != null) && this.sessions.ContainsKey(session))
                     {
-                        reply.Append(item + ":=" + value + "\n");
+                        this.sessions[session][value.Key] = value.Value;
                     }
+                    reply.Append(value.Key + ":=" + value.Value + "\n");
                 }
-                this.info.Remove("s.control");
             }
             Reply(context, reply.ToString());
+        }
+
+        /// <summary>
+        /// The asked items (all when null) that the camera has, with the session's s.control; when onlyChanged,
+        /// only those whose value differs from the session's last reply. Call it holding the info lock.
+        /// </summary>
+        private Dictionary<string, string> Report(string session, string[] items, bool onlyChanged)
+        {
+            Dictionary<string, string> reported = null;
+            if ((session != null) && this.sessions.TryGetValue(session, out reported))
+            {
+                this.info["s.control"] = (this.controlRightHolder == session) ? "enabled" : "disabled";
+            }
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string item in items ?? new List<string>(this.info.Keys).ToArray())
+            {
+                string value, last;
+                if (this.info.TryGetValue(item, out value) && !(onlyChanged && (reported != null) && reported.TryGetValue(item, out last) && (last == value)))
+                {
+                    values[item] = value;
+                }
+            }
+            this.info.Remove("s.control");
+            return values;
         }
 
         private void ControlRight(HttpListenerContext context, bool isClaim)
@@ -243,8 +275,24 @@ namespace Selnevel.Stubs.Camera
                     {
                         value = this.Move(item, value, query[item + ".speed.dir"]);
                     }
+                    else if ((item == "e.1") || item.StartsWith("o."))
+                    {
+                        // SD recording and the outputs are switched with on/off and report 1/0.
+                        value = (value == "on") ? "1" : (value == "off") ? "0" : value;
+                    }
                     this.info[item] = value;
                     reply.Append(item + ":=" + value + "\n");
+                    // Registering a custom memory keeps the current camera settings as that memory.
+                    if (item.StartsWith("c.1.memory.") && (value == "CustomMemoryRegister"))
+                    {
+                        foreach (string setting in MemorySettings)
+                        {
+                            if (this.info.ContainsKey("c.1." + setting))
+                            {
+                                this.info[item + "." + setting] = this.info["c.1." + setting];
+                            }
+                        }
+                    }
                 }
                 // What is stored under a sent item (e.g. c.1.memory.2.exp under c.1.memory.2) comes back too.
                 foreach (KeyValuePair<string, string> stored in this.info)
@@ -266,7 +314,7 @@ namespace Selnevel.Stubs.Camera
 
         /// <summary>
         /// New pan/tilt/zoom (hundredths of a degree) from an absolute number, a direction word (one speed step),
-        /// STOP, or v±n (pan/tilt: n percent of the view angle; zoom: view angle × 100 / n), within the limits.
+        /// STOP, or v±n (pan/tilt: n percent of the view angle; zoom: n percent of the view angle), within the limits.
         /// </summary>
         private string Move(string item, string text, string speedText)
         {
@@ -284,7 +332,7 @@ namespace Selnevel.Stubs.Camera
             }
             else if (word.StartsWith("V") && int.TryParse(text.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
             {
-                value = item.EndsWith(".zoom") ? ((value == 0) ? current : current * 100 / Math.Abs(value)) : current + value * view / 100;
+                value = item.EndsWith(".zoom") ? current * Math.Abs(value) / 100 : current + value * view / 100;
             }
             else if ((word == "LEFT") || (word == "DOWN") || (word == "WIDE"))
             {
@@ -378,8 +426,8 @@ namespace Selnevel.Stubs.Camera
             context.Response.SendChunked = true;
             try
             {
-                // Bounded: at most one minute of frames, and it ends when the client goes away.
-                for (int frame = 0; (frame < frameRate * 60) && !this.isStopped; frame++)
+                // It runs until the client goes away (or the camera stops).
+                while (!this.isStopped)
                 {
                     byte[] jpeg = this.MakeJpeg(null, video[1]);
                     byte[] header = Encoding.ASCII.GetBytes("--frame\r\nContent-Type: image/jpeg\r\nContent-Length: " + jpeg.Length + "\r\n\r\n");
@@ -397,7 +445,21 @@ namespace Selnevel.Stubs.Camera
             }
         }
 
-        /// <summary>A JPEG of the asked size ("jpg:WxH" or "WxH") whose colour follows pan, tilt and zoom.</summary>
+        /// <summary>A JPEG of the asked size (v=), else of the session's video, else of stream 1.</summary>
+        private void Image(HttpListenerContext context)
+        {
+            string video;
+            lock (this.info)
+            {
+                video = this.sessionVideo.TryGetValue(Query(context)["s"] ?? string.Empty, out video) ? video : "jpg:" + this.GetInfoLocked("w.1.size");
+            }
+            Reply(context, this.MakeJpeg(Query(context)["v"], video), "image/jpeg");
+        }
+
+        /// <summary>
+        /// A JPEG of the asked size ("jpg:WxH" or "WxH") whose colour follows pan, tilt and zoom; after its SOI a "VB" APP0
+        /// segment carries the frame's width and height (big-endian at bytes 34-37 of the segment).
+        /// </summary>
         private byte[] MakeJpeg(string size, string fallback)
         {
             string[] text = (size ?? fallback).Split(':');
@@ -418,7 +480,13 @@ namespace Selnevel.Stubs.Camera
             {
                 graphics.Clear(color);
                 bitmap.Save(memory, ImageFormat.Jpeg);
-                return memory.ToArray();
+                byte[] jpeg = memory.ToArray();
+                byte[] frame = new byte[jpeg.Length + 38];
+                Array.Copy(jpeg, frame, 2);
+                new byte[] { 0xFF, 0xE0, 0, 36, (byte)'V', (byte)'B' }.CopyTo(frame, 2);
+                new byte[] { (byte)(width >> 8), (byte)width, (byte)(height >> 8), (byte)height }.CopyTo(frame, 36);
+                Array.Copy(jpeg, 2, frame, 40, jpeg.Length - 2);
+                return frame;
             }
         }
     }

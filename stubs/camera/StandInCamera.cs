@@ -3,15 +3,20 @@
 //
 // Protocol (one for both sides; chosen from the request and item names the code holds):
 //   -wvhttp-01-/<name>.cgi?s=<session>&...   replies text lines "item:=value"
-//     open.cgi, session.cgi, close.cgi   session; v=jpg:WxH[:fps], w=<stream>; reply s:=, v:=jpg:WxH:<stream>:<fps*1000>, w:=<stream>,
-//                                        w.<n>.type|frate|size|crop:=
-//     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change
-//     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n), replies them
+//     open.cgi, session.cgi, close.cgi   session; v=jpg:[WxH][:<fps*1000>] (no size keeps the session's), w=<stream>; reply s:=,
+//                                        v:=jpg:WxH:<stream>:<fps*1000>, w:=<stream>, w.<n>.type|frate|size|crop:=
+//     info.cgi[?s=&item=a,b&timeout=sec] camera information items; with a session and timeout it waits for a change and
+//                                        replies the items changed since the session's last reply (its first reply has them all)
+//     control.cgi?s=&c.1.pan=...         applies the items (pan/tilt/zoom as numbers, directions or v±n; e.1 and o.<n>
+//                                        on|off kept as 1|0), replies them; c.1.memory.<n>=CustomMemoryRegister keeps
+//                                        the current c.1.* settings as c.1.memory.<n>.*, which come back with c.1.memory.<n>
 //     claim.cgi / yield.cgi?s=           control right; reply s.control:=enabled|disabled
-//     image.cgi[?v=jpg:WxH], video.cgi?s=   JPEG, multipart JPEG stream
+//     image.cgi[?s=&v=jpg:WxH], video.cgi?s=   JPEG (by default in the session's size, else stream 1's), multipart JPEG stream
+//                                        until the client closes it; each JPEG has a "VB" APP0 segment with its size
 //     panorama.cgi   GET the registered panorama JPEG (404 when none), POST registers one, DELETE removes it
 //   admin/adminset.cgi?id=<transaction>&em=<1 open|2 get|3 set|4 save|5 close|6 exist>&el=a,b&item=value
-//     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>"
+//     replies "CommandResult=0", "Return=0|1 (open elsewhere)|2 (not open)", "Reboot=0", "Val<item>=<url-encoded>";
+//     a close while another transaction holds the items releases them (Return=2 only when nobody holds them)
 // Authentication: HTTP Basic with UserName/Password.
 //
 // Other paths: a file of its own declares "partial class StandInCamera" with a method whose name starts

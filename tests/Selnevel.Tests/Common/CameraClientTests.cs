@@ -67,6 +67,35 @@ namespace Selnevel.Tests.Common
         }
 
         [Fact]
+        public void AdminItemsHeldByAnotherClientAreTakenOver()
+        {
+            var codes = new BlockingCollection<string>();
+            var holder = new AdminSetManager(Connection());
+            holder.OpenCompleted = code => codes.Add("holder " + N(code));
+            holder.SetCompleted = (code, items, values) => codes.Add("holder set " + N(code));
+            holder.Open();
+            Assert.Equal("holder " + N(AdminSetManager.Code.Success), Next(codes));
+
+            // As the preset tool and the viewer do on "already open": close, and open again when the close is answered.
+            var taker = new AdminSetManager(Connection());
+            taker.OpenCompleted = code =>
+            {
+                codes.Add("open " + N(code));
+                if (code == AdminSetManager.Code.AlreadyOpened)
+                {
+                    taker.CloseCompleted += closed => { codes.Add("close " + N(closed)); taker.Open(); };
+                    taker.Close();
+                }
+            };
+            taker.Open();
+            Assert.Equal("open " + N(AdminSetManager.Code.AlreadyOpened), Next(codes));
+            Assert.Equal("close " + N(AdminSetManager.Code.Success), Next(codes));
+            Assert.Equal("open " + N(AdminSetManager.Code.Success), Next(codes));
+            holder.Set(new[] { "ra00" }, new[] { "other" });
+            Assert.Equal("holder set " + N(AdminSetManager.Code.AdminIsNotOpen), Next(codes));
+        }
+
+        [Fact]
         public void CameraControlChangesWhatTheInformationStreamReports()
         {
             var manager = new WVHttpManager(Connection());
@@ -74,20 +103,21 @@ namespace Selnevel.Tests.Common
             var controlled = new BlockingCollection<ControlCameraParameter>();
             manager.GetCameraInformationStreamCompleted = info => reports.Add(info);
             manager.ControlCameraCompleted = param => controlled.Add(param);
-            manager.StartGetCameraInformation(new[] { "c.1.pan", "c.1.zoom" }, CameraInformation.CameraInformationType.Info, 30);
+            manager.StartGetCameraInformation(new[] { "c.1.pan", "c.1.zoom", "c.1.dn" }, CameraInformation.CameraInformationType.Info, 30);
             CameraInformation.CameraOperator op;
             Assert.Equal(0, Next(reports).GetLastCameraInformation("c.1.pan", typeof(int), out op));
 
-            manager.ControlCamera(new ControlCameraParameter { Pan = "1234", Zoom = "99999" });
+            // Night mode as the viewer's night-vision buttons send it; its white balance panel compares c.1.dn with "on".
+            manager.ControlCamera(new ControlCameraParameter { Pan = "1234", Zoom = "99999", DayNight = ControlCameraParameter.OnOff.On });
             ControlCameraParameter result = Next(controlled);
             Assert.Equal(1234, result.ResultPan);
             Assert.Equal(6000, result.ResultZoom);      // clamped to the zoom limit
 
+            // Only what changed comes again: the zoom, clamped to the value it had, does not.
             CameraInformation.CameraOperator[] ops;
-            object[] values = Next(reports).GetLastCameraInformationArray(new[] { "c.1.pan", "c.1.zoom" }, new[] { typeof(int), typeof(int) }, out ops);
-            Assert.Equal(new object[] { 1234, 6000 }, values);
+            object[] values = Next(reports).GetLastCameraInformationArray(new[] { "c.1.pan", "c.1.zoom", "c.1.dn" }, new[] { typeof(int), typeof(int), typeof(string) }, out ops);
+            Assert.Equal(new object[] { 1234, null, "on" }, values);
             Assert.Equal(CameraInformation.CameraOperator.ThisNetwork, ops[0]);
-            Assert.Equal(CameraInformation.CameraOperator.UpdateByNoOperation, ops[1]);
 
             camera.SetInfo("c.1.pan", "-500");          // moved by someone else
             Assert.Equal(-500, Next(reports).GetLastCameraInformation("c.1.pan", typeof(int), out op));
@@ -99,22 +129,27 @@ namespace Selnevel.Tests.Common
         [Fact]
         public void DayNightCustomMemoryIsRegisteredAndReadBack()
         {
+            // The camera's current settings, as the viewer's panels set them; registering memory 2 keeps them.
             var manager = new WVHttpManager(Connection());
-            var done = new BlockingCollection<OperateDayNightCameraControlParameter>();
+            var done = new BlockingCollection<ControlCameraParameter>();
+            manager.ControlCameraCompleted = param => done.Add(param);
             manager.OperateDayNightCameraControlCompleted = param => done.Add(param);
-            manager.ControlCamera(true, new OperateDayNightCameraControlParameter
+            manager.ControlCamera(new ControlCameraParameter
             {
-                ParamNum = 2,
-                Command = OperateDayNightCameraControlParameter.CommandList.CustomMemoryRegister,
-                Exposure = OperateDayNightCameraControlParameter.ExposureMode.Flickerless,
-                DayNightChange = OperateDayNightCameraControlParameter.DayNightChangeMode.Manual,
+                Exposure = ControlCameraParameter.ExposureMode.Manual, Shade = ControlCameraParameter.ShadeCorrectionMode.Manual, ShadeParam = 3,
+                WhiteBlance = ControlCameraParameter.WhiteBalanceMode.Manual, WhiteBlanceRGain = 120, WhiteBlanceBGain = 80, NoiseReduction = 2,
             });
             Next(done);
+            manager.ControlCamera(true, new OperateDayNightCameraControlParameter { ParamNum = 2, Command = OperateDayNightCameraControlParameter.CommandList.CustomMemoryRegister });
+            Next(done);
             manager.ControlCamera(false, new OperateDayNightCameraControlParameter { ParamNum = 2, Command = OperateDayNightCameraControlParameter.CommandList.GetCustomMemory });
-            OperateDayNightCameraControlParameter memory = Next(done);
+
+            // What CustomMemorySettingControl shows of the memory.
+            var memory = (OperateDayNightCameraControlParameter)Next(done);
             Assert.Equal(OperateDayNightCameraControlParameter.CommandList.GetCustomMemory, memory.Command);
-            Assert.Equal(OperateDayNightCameraControlParameter.ExposureMode.Flickerless, memory.Exposure);
-            Assert.Equal(OperateDayNightCameraControlParameter.DayNightChangeMode.Manual, memory.DayNightChange);
+            Assert.Equal(OperateDayNightCameraControlParameter.ExposureMode.Manual, memory.Exposure);
+            Assert.Equal(OperateDayNightCameraControlParameter.ShadeCorrectionMode.Manual, memory.Shade);
+            Assert.Equal(new[] { 3, 120, 80, 2 }, new[] { memory.ShadeParam, memory.WhiteBlanceRGain, memory.WhiteBlanceBGain, memory.NoiseReduction });
         }
 
         [Fact]
@@ -138,6 +173,24 @@ namespace Selnevel.Tests.Common
             Assert.Equal("first yielded", Next(replies));
             second.ClaimCameraControlRight();
             Assert.Equal("second enabled", Next(replies));
+        }
+
+        [Fact]
+        public void SessionRunsAtTheFrameRateAsked()
+        {
+            // The viewer asks in 1/1000 fps (its maxFramerate) and reads the reply's rate / 1000 as fps;
+            // its frame-rate list sends a video type with the rate only.
+            var manager = new WVHttpManager(Connection());
+            var sessions = new BlockingCollection<SessionInformation>();
+            manager.OpenCameraServerCompleted2 = info => sessions.Add(info);
+            manager.ChangeSessionCompleted = info => sessions.Add(info);
+            manager.OpenCameraServer(new ControlSessionParameter { VidType = new VideoType { Width = 960, Height = 540, FrameRate = 30000 } });
+            Assert.Equal(30, Next(sessions).VideoStreamInfoParam.FrameRate / 1000);
+            manager.ChangeSession(new ControlSessionParameter { VidType = new VideoType { FrameRate = 5000 } });
+            SessionInformation changed = Next(sessions);
+            Assert.Equal(5, changed.VideoStreamInfoParam.FrameRate / 1000);
+            Assert.Equal("960x540", changed.VideoStream.Split(':')[1]);
+            manager.CloseCameraServer();
         }
 
         [Fact]
