@@ -105,12 +105,12 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                         break;
                     case CameraInfoParameter.FocusList:
                         Visibility autoVisibility = Visibility.Collapsed;
-                        // Auto is offered only if the list names Auto_Focus, compared
+                        // Auto is offered only if the list names Auto, compared
                         // case-insensitively with the enum name. An empty list hides it.
                         string[] focusLists = ((string)cameraInfoValue[i]).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string splitItem in focusLists)
                         {
-                            if (splitItem.Equals(ControlCameraParameter.FocusMode.Auto_Focus.ToString(), StringComparison.OrdinalIgnoreCase))
+                            if (splitItem.Equals(ControlCameraParameter.FocusMode.Auto.ToString(), StringComparison.OrdinalIgnoreCase))
                             {
                                 autoVisibility = Visibility.Visible;
                             }
@@ -130,7 +130,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                         }
                         catch
                         {
-                            currentFocusMode = this.Control_RadioButton_Auto.Visibility == Visibility.Visible ? ControlCameraParameter.FocusMode.Auto_Focus : ControlCameraParameter.FocusMode.Manual_Focus;
+                            currentFocusMode = this.Control_RadioButton_Auto.Visibility == Visibility.Visible ? ControlCameraParameter.FocusMode.Auto : ControlCameraParameter.FocusMode.Manual_Focus;
                         }
                         isCameraInfoChanged = true;
                         break;
@@ -163,7 +163,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 Control_StackPanel_FocusTypeButtons.IsEnabled = true;
                 switch (currentFocusMode)
                 {
-                    case ControlCameraParameter.FocusMode.Auto_Focus:
+                    case ControlCameraParameter.FocusMode.Auto:
                         Control_RadioButton_Auto.IsChecked = true;
                         Control_Button_OneShotAF.IsEnabled = false;
                         Control_Button_Far.IsEnabled = false;
@@ -177,7 +177,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                         Control_Button_Near.IsEnabled = true;
                         break;
                     default:
-                        // Stop_Focus and any other mode show as Infinity.
+                        // Infinity and any other mode show as Infinity.
                         Control_RadioButton_Infinity.IsChecked = true;
                         Control_Button_OneShotAF.IsEnabled = false;
                         Control_Button_Far.IsEnabled = false;
@@ -208,7 +208,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
             ControlCameraParameter controlCameraParameter = new ControlCameraParameter();
             if (Control_RadioButton_Auto.IsChecked == true)
             {
-                controlCameraParameter.Focus = ControlCameraParameter.FocusMode.Auto_Focus;
+                controlCameraParameter.Focus = ControlCameraParameter.FocusMode.Auto;
             }
             else if (Control_RadioButton_Manual.IsChecked == true)
             {
@@ -216,8 +216,8 @@ namespace Selnevel.AdminTool.AdminViewer.Control
             }
             else
             {
-                // No checked button maps to Stop_Focus, the Infinity setting.
-                controlCameraParameter.Focus = ControlCameraParameter.FocusMode.Stop_Focus;
+                // No checked button maps to the Infinity setting.
+                controlCameraParameter.Focus = ControlCameraParameter.FocusMode.Infinity;
             }
             // Clicking the current mode sends nothing.
             if (currentFocusMode == controlCameraParameter.Focus)

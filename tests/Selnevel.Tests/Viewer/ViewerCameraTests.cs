@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using Selnevel.AdminTool.AdminViewer.Network.CardCtrl;
 using Selnevel.AdminTool.AdminViewer.Network.WVHttp;
 using Selnevel.Common.NetWork;
 using Selnevel.Common.NetWork.WVHttp;
+using Selnevel.Common.Tools;
+using Selnevel.Intelligent.Model;
 using Selnevel.Stubs.Camera;
 using Xunit;
 
@@ -55,6 +58,42 @@ namespace Selnevel.Tests.Viewer
             manager.StartGetCameraInformation(new[] { "e.1" });
             Assert.Equal(0, Next(infos).GetLastCameraInformation("e.1", typeof(int), out op));
             manager.CloseCameraServer();
+        }
+
+        [Fact]
+        public void FocusModesAreSentAndReadInTheCamerasWords()
+        {
+            // FocusControl offers Auto when the camera's list holds its name, and parses c.1.focus into its mode.
+            camera.SetInfo("c.1.focus.list", "auto,manual");
+            var manager = new WVHttpManager(Connection());
+            var infos = new BlockingCollection<CameraInformation>();
+            var controlled = new BlockingCollection<ControlCameraParameter>();
+            manager.GetCameraInformationCompleted = info => infos.Add(info);
+            manager.ControlCameraCompleted = param => controlled.Add(param);
+            CameraInformation.CameraOperator[] ops;
+            Func<object[]> read = () =>
+            {
+                manager.StartGetCameraInformation(new[] { "c.1.focus", "c.1.focus.list" });
+                return Next(infos).GetLastCameraInformationArray(new[] { "c.1.focus", "c.1.focus.list" }, new[] { typeof(string), typeof(string) }, out ops);
+            };
+            object[] values = read();
+            Assert.Contains(ControlCameraParameter.FocusMode.Auto.ToString(), ((string)values[1]).Split(','), StringComparer.OrdinalIgnoreCase);
+            Assert.Equal(ControlCameraParameter.FocusMode.Auto, Enum.Parse(typeof(ControlCameraParameter.FocusMode), (string)values[0], true));
+
+            // Its Manual and Infinity clicks, then the intelligent tool's move to a preset read with auto focus (0).
+            var words = new List<string>();
+            foreach (ControlCameraParameter param in new[] {
+                new ControlCameraParameter { Focus = ControlCameraParameter.FocusMode.Manual_Focus },
+                new ControlCameraParameter { Focus = ControlCameraParameter.FocusMode.Infinity },
+                new IntelligentPresetInfo { Pan = 1000, Tilt = -500, Zoom = 4000, Focus = PTZInfo.FocusMode.auto }.ToControlCameraParameter() })
+            {
+                manager.ControlCamera(param);
+                Next(controlled);
+                values = read();
+                words.Add((string)values[0]);
+                Assert.Equal(param.Focus, Enum.Parse(typeof(ControlCameraParameter.FocusMode), (string)values[0], true));
+            }
+            Assert.Equal(new[] { "manual", "infinity", "auto" }, words);
         }
 
         [Fact]

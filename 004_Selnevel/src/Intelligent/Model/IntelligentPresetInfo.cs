@@ -128,7 +128,7 @@ namespace Selnevel.Intelligent.Model
 				// Any focus mode not handled above is sent as autofocus.
 				default:
 				{
-					value.Focus = ControlCameraParameter.FocusMode.AF;
+					value.Focus = ControlCameraParameter.FocusMode.Auto;
 					break;
 				}
 			}

@@ -20,11 +20,10 @@ namespace Selnevel.Common.NetWork.WVHttp
         public enum FocusMode
         {
             Auto, auto = Auto,
-            Auto_Focus, AF = Auto_Focus,
             Manual, manual = Manual, Manual_Focus = Manual, ManualFocus = Manual, MF = Manual,
             Infinity, infinity = Infinity, InfinityFocus = Infinity,
             OneShotAF, One_Shot_AF = OneShotAF, OneShot = OneShotAF, OnePush = OneShotAF,
-            Value, Stop_MF, Stop_Focus, Near, Far,
+            Value, Stop_MF, Near, Far,
         }
         public enum ShadeCorrectionMode
         {
