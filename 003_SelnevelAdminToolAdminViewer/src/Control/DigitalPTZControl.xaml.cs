@@ -209,6 +209,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 
             //设置画面剪切用格子的外观
             Control_CommonControl_OperationFrame.BorderThickness = 2;
+            Control_CommonControl_OperationFrame.IsUniform = true;
 
             Control_CommonControl_OperationFrame.BorderBrush = PREVIEW_FRAME_COLOR[(int)PreviewFrameColor.TRANSPARENT];
             Control_CommonControl_OperationFrame.DragEnterCompleted += OperationFrameDragEnterCompleted;
