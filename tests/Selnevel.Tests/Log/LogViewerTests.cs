@@ -49,16 +49,17 @@ namespace Selnevel.Tests.Log
                 Assert.Equal(100, progress);
                 Assert.Equal("messages", download.DownloadedLogFileName);
 
-                // A file that is gone is a warning. The page lists the card's "MSG" files and fetches
-                // one (asked for in lower case); only the first 2 MB, cut at the last line break, are kept.
-                download.DownloadFileDataFromRAM("messages.1");
-                Assert.Equal(LogMessageBox.MessageCode.Warning_LVFileNotFound, Next(data).Item2);
+                // The page lists the card's "MSG" files and fetches one (asked for in lower case); only
+                // the first 2 MB, cut at the last line break, are kept.
                 download.DownloadFileListFromSDCard();
                 string listed = Next(lists).Split(' ')[0];
                 Assert.StartsWith("MSG", listed);
                 download.DownloadFileDataFromSDCard(listed);
                 string kept = Next(data).Item1;
                 Assert.True(kept.Length < 2 * 1024 * 1024 && kept.EndsWith("line(SI00)"), kept.Length.ToString());
+                // A file that is gone is a warning (last: its handler goes on after the warning).
+                download.DownloadFileDataFromRAM("messages.1");
+                Assert.Equal(LogMessageBox.MessageCode.Warning_LVFileNotFound, Next(data).Item2);
             }
         }
 
