@@ -129,7 +129,7 @@ namespace Selnevel.AdminTool.AdminTools
         {
             // Get language resource.
 
-            // When launched from a local file, skip the certificate check.
+            // Record whether the application was launched from a local file.
             if (BrowserInteropHelper.Source != null)
             {
                 isSSLChecked = BrowserInteropHelper.Source.IsFile;
@@ -327,7 +327,7 @@ namespace Selnevel.AdminTool.AdminTools
         /// <returns></returns>
         bool OnRemoteCertificateValidationCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            if (sslPolicyErrors == SslPolicyErrors.None || isSSLChecked)
+            if (sslPolicyErrors == SslPolicyErrors.None)
             {
                 return true;
             }
