@@ -396,7 +396,7 @@ namespace Selnevel.AdminTool.AdminViewer
                                                            X509Chain chain,
                                                            SslPolicyErrors sslPolicyErrors)
         {
-            if (sslPolicyErrors == SslPolicyErrors.None || isSSLChecked)
+            if (sslPolicyErrors == SslPolicyErrors.None)
             {
                 return true;
             }
