@@ -1,5 +1,7 @@
+using System;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace Selnevel.AdminTool.AdminViewer.Control
 {
@@ -128,6 +130,8 @@ namespace Selnevel.AdminTool.AdminViewer.Control
             // SelectionChanged.
             isMouseWheel = true;
             prevComboBoxItemIndex = this.SelectedIndex;
+            // The flag only covers the change made while this wheel event is being processed.
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Input, new Action(() => { isMouseWheel = false; }));
         }
 
         /// <summary>
