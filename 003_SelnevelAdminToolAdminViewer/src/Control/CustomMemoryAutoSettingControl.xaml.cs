@@ -112,6 +112,15 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 timerArray[i].Content = string.Format((string)AdminViewerResource.GetResource("Other_AutoControlSetting_Timer"), (i+1));
             }
 
+            ComboBox[] comboBoxArray = {
+                                      this.Control_ComboBox_DayModeCostomMemory
+                                     ,this.Control_ComboBox_NightModeCostomMemory
+                                     ,this.Control_ComboBox_Timer1_CostomMemory
+                                     ,this.Control_ComboBox_Timer2_CostomMemory
+                                     ,this.Control_ComboBox_Timer3_CostomMemory
+                                     ,this.Control_ComboBox_Timer4_CostomMemory
+                                  };
+            int[] selectedIndexArray = new int[comboBoxArray.Length];
             ItemCollection[] itemCollectionArray = {
                                       this.Control_ComboBox_DayModeCostomMemory.Items
                                      ,this.Control_ComboBox_NightModeCostomMemory.Items
@@ -124,6 +133,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
             {
                 // The items are rebuilt from scratch, so calling this again after a language
                 // change does not duplicate entries.
+                selectedIndexArray[i] = comboBoxArray[i].SelectedIndex;
                 itemCollectionArray[i].Clear();
             }
 
@@ -143,6 +153,11 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 {
                     itemCollectionArray[j].Add(messageIdArray[i]);
                 }
+            }
+
+            for (int i = 0; i < comboBoxArray.Length; i++)
+            {
+                comboBoxArray[i].SelectedIndex = selectedIndexArray[i];
             }
         }
 
