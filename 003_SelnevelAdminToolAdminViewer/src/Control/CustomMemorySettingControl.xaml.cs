@@ -986,8 +986,9 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 			{
 				return;
 			}
-			// Null until the first camera information load creates the slot array.
-			if (this.customMemoryInfomations != null)
+			// Null until the first camera information load creates the slot array, and each entry
+			// stays null until its slot has been fetched.
+			if (this.customMemoryInfomations != null && this.customMemoryInfomations[selectedIndex] != null)
 			{
 				Control_Label_CustomMemorySettingTitle.Content = String.Format((string)AdminViewerResource.GetResource("Other_CustomMemorySettingItem"), Control_ComboBox_CustomMemory_RegistDestination.SelectedIndex + 1);
 
