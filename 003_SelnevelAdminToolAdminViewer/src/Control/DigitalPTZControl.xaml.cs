@@ -190,11 +190,12 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 // Runs on a thread-pool thread. The stopwatch is reset here, so the next Elapsed
                 // value measures only this fetch's round trip.
                 imageCGIStopWatch.Reset();
-                if (wvHttpManager != null)
+                WVHttpManager manager = wvHttpManager;
+                if (manager != null)
                 {
                     //重新开始记住连接时间
                     imageCGIStopWatch.Start();
-                    wvHttpManager.GetVideoImage(
+                    manager.GetVideoImage(
                         new VideoImageParameter()
                         {
                             //分辨率：接收画面尺寸
@@ -958,8 +959,12 @@ namespace Selnevel.AdminTool.AdminViewer.Control
         {
             // The point is clamped to the display and each axis is rounded to the nearest grid
             // multiple, with a tie rounding down. With a step of 3, X 7 goes to 6 and X 8 goes to
-            // 9. A step of 0 (ratios not set) would throw DivideByZeroException.
+            // 9. With a step of 0 (sizes not received yet) the clamped point is returned as is.
             position = new Point(Math.Min(Math.Max(position.X, 0), displayImageSize.Width), Math.Min(Math.Max(position.Y, 0), displayImageSize.Height));
+            if (cropImagePositionHorizontalInterval == 0 || cropImagePositionVarticalInterval == 0)
+            {
+                return position;
+            }
             int newX = (int)position.X;
             int position1 = newX / cropImagePositionHorizontalInterval * cropImagePositionHorizontalInterval;
             if ((position1 + cropImagePositionHorizontalInterval) - newX < (newX - position1))
