@@ -108,15 +108,14 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 delegate
                 {
                     bool isChanged = false;
-                    int preSeletedIndex = -1;
+                    int preSeletedIndex = Control_ComboBox_ReceiveImageSize.SelectedIndex;
+                    Control_ComboBox_ReceiveImageSize.SelectionChanged -= Control_ComboBox_ReceiveImageSize_SelectionChanged;
 
                     // 入力イメージサイズが変更された時、ドロップダウンリストが再表示される
                     if ((this.jpegImageSizeList != null && !ReceiveImageSizeInformations.ReceiveImageInformation.IsArrayEqual(this.jpegImageSizeList, jpgInfoList))
                         || (this.h264ImageSizeList != null && !ReceiveImageSizeInformations.ReceiveImageInformation.IsArrayEqual(this.h264ImageSizeList, h264InfoList)))
                     {
                         isChanged = true;
-                        preSeletedIndex = Control_ComboBox_ReceiveImageSize.SelectedIndex;
-                        Control_ComboBox_ReceiveImageSize.SelectionChanged -= Control_ComboBox_ReceiveImageSize_SelectionChanged;                        
                     }
 
                     // Example: with 3 JPEG and 2 H.264 sizes there are 5 items, indices 0-2 for
@@ -189,6 +188,11 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                             // handler attached reports the change.
                             Control_ComboBox_ReceiveImageSize.SelectedIndex = 0;
                         }
+                    }
+                    else
+                    {
+                        Control_ComboBox_ReceiveImageSize.SelectedIndex = preSeletedIndex;
+                        Control_ComboBox_ReceiveImageSize.SelectionChanged += new SelectionChangedEventHandler(Control_ComboBox_ReceiveImageSize_SelectionChanged);
                     }
                 }));
             // These assignments run after the Invoke returns, so the next call compares against
