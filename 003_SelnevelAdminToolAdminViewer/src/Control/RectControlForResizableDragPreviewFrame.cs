@@ -21,11 +21,11 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                 KeepAspectRatio(ref rectWidth, ref rectHeight, false);
 
 
-                // Dragging left or up, start shifts toward the end point but at most the clamped
+                // Dragging left or up, start shifts toward the end point by the clamped
                 // size, keeping the frame anchored; e.g. start 100, end 40, width 50 gives left
                 // edge 50.
-                startPoint.X = System.Math.Min(startPoint.X, System.Math.Max(startPoint.X - rectWidth, endPoint.X));
-                startPoint.Y = System.Math.Min(startPoint.Y, System.Math.Max(startPoint.Y - rectHeight, endPoint.Y));
+                startPoint.X = endPoint.X < startPoint.X ? startPoint.X - rectWidth : startPoint.X;
+                startPoint.Y = endPoint.Y < startPoint.Y ? startPoint.Y - rectHeight : startPoint.Y;
 
 
                 // 可動範囲を超える場合はサイズやポジションを再調整
