@@ -386,7 +386,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 
 		private void OnAudioVolume(int volume)
 		{
-			// 受信中なら音量を反映し、そうでなければサウンドを停止する
+			// 受信状態に関わらず音量を反映する
 			{
 				bool isConnected = false;
 				// IsChecked can only be read on the UI thread, so it is copied out through a
@@ -404,10 +404,10 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 					return;
 				}
 			}
-			// A volume report while the receive box is unchecked stops receiving.
+			// A volume report while the receive box is unchecked only updates the slider.
 			Dispatcher.BeginInvoke((Action)(() =>
 				{
-					StopRecvSound();
+					SetSpeakerVolume(volume);
 				}));
 		}
 
