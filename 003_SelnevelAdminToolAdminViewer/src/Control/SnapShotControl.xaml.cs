@@ -212,8 +212,14 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                     {
                         //SaveFileDialog→Closeで失敗
                         //その状況であれば使用していなかったファイルなので、データを無くしてクローズWindwosを実行後に削除
-                        myStream.SetLength(0);
-                        myStream.Close();
+                        try
+                        {
+                            myStream.SetLength(0);
+                            myStream.Close();
+                        }
+                        catch
+                        {
+                        }
                         myStream = null;
                     }
 
