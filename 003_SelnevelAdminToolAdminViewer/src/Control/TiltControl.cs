@@ -237,7 +237,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                             this.currentCameraInformation.Tilt =
                                 RoundPTValue.RoundTilt(
                                     (Int32)(cameraInfos[cameraInfoListIndex]),
-                                    Math.Abs(this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs(this.currentCameraInformation.TiltMovableLimitMax));
+                                    Math.Abs((Int64)this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs((Int64)this.currentCameraInformation.TiltMovableLimitMax));
                             isTilt = true;
                         }
                         break;
@@ -342,7 +342,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                         this.currentCameraInformation.Tilt =
                             RoundPTValue.RoundTilt(
                                 controlCameraParameter.ResultTilt,
-                                Math.Abs(this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs(this.currentCameraInformation.TiltMovableLimitMax));
+                                Math.Abs((Int64)this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs((Int64)this.currentCameraInformation.TiltMovableLimitMax));
                         isTilt = true;
                     }
 
