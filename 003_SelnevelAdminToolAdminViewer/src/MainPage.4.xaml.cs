@@ -331,7 +331,10 @@ namespace Selnevel.AdminTool.AdminViewer
 
         private void ChangeFirstSessionCompleted(CommonNetWork.WVHttp.SessionInformation info)
         {
-            ((App)System.Windows.Application.Current).WVHttpMan.ChangeSessionCompleted -= new ChangeSession.ChangeSessionCompletedDelegate(this.ChangeFirstSessionCompleted);
+            if (System.Windows.Application.Current != null && ((App)System.Windows.Application.Current).WVHttpMan != null)
+            {
+                ((App)System.Windows.Application.Current).WVHttpMan.ChangeSessionCompleted -= new ChangeSession.ChangeSessionCompletedDelegate(this.ChangeFirstSessionCompleted);
+            }
             // isFirstProcess guards against a second run. The handler also does nothing if the
             // application or the HTTP manager has already gone away, for example after a
             // disconnect.
