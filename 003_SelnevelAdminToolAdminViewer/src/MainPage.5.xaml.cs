@@ -48,6 +48,7 @@ namespace Selnevel.AdminTool.AdminViewer {
                     UpdateImageFrameRate();
                     recvFrameRate = Math.Round( (Double)imageFrameCount*1000/elapsedTime, 1);
                     nextUpdateFrame = recvFrameRate / FRAMERATE_LIST[framerateListIndex];
+                    nextUpdateFrameViewerPTZ = recvFrameRate / VIEWERPTZ_FRAMERATE_LIST[viewerPTZFramerateListIndex];
 
                     if (receivedVideoMode == ReceiveVideoType.H264Stream)
                     {
