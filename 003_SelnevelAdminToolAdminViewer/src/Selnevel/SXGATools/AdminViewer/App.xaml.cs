@@ -54,8 +54,10 @@ namespace Selnevel.SXGATools.AdminViewer
                 Version v = ApplicationDeployment.CurrentDeployment.CurrentVersion;
               
                 MessageBox.Show(v.Major.ToString() + "." + v.Minor.ToString() + "." + v.Build.ToString() + "." + v.Revision.ToString(),"Admin Viewer");
-                // StartupUri creates the main window before Startup finishes only in some cases,
-                // so it may still be null here and then is not closed.
+                // Only the version box is wanted, so the main window is not created and the app exits.
+                this.StartupUri = null;
+                this.Shutdown();
+                // A main window that the host has already created is closed as well.
                 if (App.Current.MainWindow != null)
                 {
                     System.Windows.Interop.WindowInteropHelper h = new System.Windows.Interop.WindowInteropHelper(App.Current.MainWindow);
