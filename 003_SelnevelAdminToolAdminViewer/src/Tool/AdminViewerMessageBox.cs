@@ -129,7 +129,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
 			// are cast straight to MessageCode, even ones outside the enum.
 			if (msgCode == (int)MessageCode.Error_Other)
 			{
-				AdminViewerMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, "test");
+				AdminViewerMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, statusMessage);
 				return MessageBoxResult.OK;
 			}
 			return AdminViewerMessageBox.ShowMessage(msgBoxEx, (MessageCode)msgCode);
