@@ -51,7 +51,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 // The resource key is built from the "Other_KeyFormat" pattern with the key and
                 // the upper-case language, for example "EN". A missing resource makes FindResource
                 // throw.
-                return (string)((App)Application.Current).FindResource(string.Format((string)((App)Application.Current).FindResource("Other_KeyFormat"), key, ((App)Application.Current).DisplayCulture.ToUpper()));
+                return (string)((App)Application.Current).FindResource(string.Format((string)((App)Application.Current).FindResource("Other_KeyFormat"), key, ((App)Application.Current).DisplayCulture.ToUpperInvariant()));
             }
 
             return string.Empty;
