@@ -309,10 +309,10 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
         {
             get
             {
-                // The stored pan is clamped to the movable range only once both movable limits
-                // have been received; before that the raw value, which may still be int.MinValue,
-                // is passed through as it is.
-                if( PanMovableLimitMin != int.MinValue && PanMovableLimitMax != int.MinValue )
+                // The stored pan is clamped to the movable range only once it and both movable
+                // limits have been received; before that the raw value, which may still be
+                // int.MinValue, is passed through as it is.
+                if( pan != int.MinValue && PanMovableLimitMin != int.MinValue && PanMovableLimitMax != int.MinValue )
                 {
                     return Math.Min( Math.Max( pan, PanMovableLimitMin ), PanMovableLimitMax );
                 }
@@ -394,9 +394,9 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
         {
             get
             {
-                // Clamping waits until both movable tilt limits are known, so an early value is
-                // never clamped against the int.MinValue sentinel.
-                if( TiltMovableLimitMin != int.MinValue && TiltMovableLimitMax != int.MinValue )
+                // Clamping waits until the tilt and both movable tilt limits are known, so nothing
+                // is clamped against the int.MinValue sentinel.
+                if( tilt != int.MinValue && TiltMovableLimitMin != int.MinValue && TiltMovableLimitMax != int.MinValue )
                 {
                     return Math.Min( Math.Max( tilt, TiltMovableLimitMin ), TiltMovableLimitMax );
                 }
@@ -479,8 +479,8 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
         {
             get
             {
-                // Clamping waits until both movable zoom limits are known.
-                if( ZoomMovableLimitMin != int.MinValue && ZoomMovableLimitMax != int.MinValue )
+                // Clamping waits until the zoom and both movable zoom limits are known.
+                if( zoom != int.MinValue && ZoomMovableLimitMin != int.MinValue && ZoomMovableLimitMax != int.MinValue )
                 {
                     return Math.Min( Math.Max( zoom, ZoomMovableLimitMin ), ZoomMovableLimitMax );
                 }
@@ -652,7 +652,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
 
         /// <summary>
         /// int.MinValue marks a position that has not been received; the getters return it
-        /// unclamped until the limits exist.
+        /// unclamped.
         /// </summary>
         private int pan = int.MinValue;
         private int tilt = int.MinValue;
