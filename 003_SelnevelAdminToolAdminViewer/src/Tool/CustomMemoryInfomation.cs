@@ -55,9 +55,12 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
             /// </summary>
             public AutoSetingControlInfomation()
             {
-                // The array always has TIMER_LENGTH (4) slots, but the entries start as null, so
-                // IsEqual on a fresh instance would dereference null entries.
+                // The array always has TIMER_LENGTH (4) slots, each starting as a default timer.
                 this.memoryTimerList = new CustomMemoryInfomation.CustomMemoryTimer[CustomMemoryInfomation.TIMER_LENGTH];
+                for( int i = 0; i < this.memoryTimerList.Length; i++ )
+                {
+                    this.memoryTimerList[i] = new CustomMemoryInfomation.CustomMemoryTimer();
+                }
                 this.DayMode = CustomMemoryValue.None;
                 this.NightMode = CustomMemoryValue.None;
                 this.AutoControl = AutoControlSetting.None;
@@ -140,8 +143,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 ret.AutoControl = AutoControl;
                 ret.DayMode = DayMode;
                 ret.NightMode = NightMode;
-                // The clone keeps the source array's length rather than TIMER_LENGTH, and it
-                // dereferences every source entry, so any null entry throws.
+                // The clone keeps the source array's length rather than TIMER_LENGTH.
                 ret.memoryTimerList = new CustomMemoryTimer[memoryTimerList.Length];
                 for( int i = 0; i < ret.memoryTimerList.Length; i++ )
                 {
@@ -198,7 +200,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
 
             // Exactly 19 fields are expected: 4 timers with 4 fields each (indices 0 to 15), then
             // the mode, day and night values at 16, 17 and 18. Any other length returns an
-            // instance with None values and null timer entries.
+            // instance with None values and default timer entries.
             if( infos != null && infos.Length == 19 )
             {
                 CustomMemoryTimer[] timerList = new CustomMemoryTimer[TIMER_LENGTH];
