@@ -102,9 +102,8 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
         {
             get
             {        
-                // This is true as soon as any one of the three home values has been received, not
-                // only when all three have.
-                return homeInfoStatus != HomePositionInfoStatus.None;
+                // This is true only when all three home values have been received.
+                return homeInfoStatus == ( HomePositionInfoStatus.HomePositionPan | HomePositionInfoStatus.HomePositionTilt | HomePositionInfoStatus.HomePositionZoom );
             }
         }
 
