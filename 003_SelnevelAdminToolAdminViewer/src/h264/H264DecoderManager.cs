@@ -321,9 +321,9 @@ namespace Selnevel.AdminTool.AdminViewer.h264
                 if ((this.rawImageData.SampleCount != uint.MaxValue) && (this.timescale != uint.MaxValue) && (this.duration != uint.MaxValue))
                 {
                     // The interval in milliseconds per frame is duration*1000/(samples*timescale);
-                    // for example, 90000*1000/(30*90000) = 33. The uint arithmetic wraps if
-                    // duration*1000 exceeds uint range.
-                    sampleInterval = (this.duration * 1000) / (this.rawImageData.SampleCount * this.timescale);
+                    // for example, 90000*1000/(30*90000) = 33. The products are computed in
+                    // 64 bits so they do not wrap.
+                    sampleInterval = (uint)(((ulong)this.duration * 1000UL) / ((ulong)this.rawImageData.SampleCount * (ulong)this.timescale));
                 }
 
                 // If no moov was seen, the interval stays uint.MaxValue, which the cast turns into
