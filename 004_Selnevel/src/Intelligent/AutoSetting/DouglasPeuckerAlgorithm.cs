@@ -39,7 +39,7 @@ namespace Selnevel.Intelligent.AutoSetting
             int endIndex = pointList.Count - 1;
 
             // startとend(最後の座標点)が重なっていれば、多角形とする
-            while (pointList[startIndex].Equals(pointList[endIndex]))
+            while (pointList[startIndex].Equals(pointList[endIndex]) && endIndex > startIndex)
             {
                 endIndex--;
             }
