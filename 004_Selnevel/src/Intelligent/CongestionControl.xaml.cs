@@ -30,7 +30,7 @@ namespace Selnevel.Intelligent
            DependencyProperty.Register("ThresholdValue",
                                         typeof(int),
                                         typeof(CongestionControl),
-                                        new FrameworkPropertyMetadata(DEFAULT_THRESHOLDVALUE));
+                                        new FrameworkPropertyMetadata(DEFAULT_THRESHOLDVALUE, OnValueChanged, CoerceValue));
     
 		/// <summary>
         ///  混雑度のDependencyProperty
@@ -39,7 +39,7 @@ namespace Selnevel.Intelligent
             DependencyProperty.Register("CongestionValue",
                                         typeof(int),
                                         typeof(CongestionControl),
-                                        new FrameworkPropertyMetadata(DEFAULT_CONGESTIONVALUE));
+                                        new FrameworkPropertyMetadata(DEFAULT_CONGESTIONVALUE, OnValueChanged, CoerceValue));
 
         /// <summary>
         /// CongestionControlの構築です。
@@ -47,6 +47,25 @@ namespace Selnevel.Intelligent
         public CongestionControl()
         {
             this.InitializeComponent();
+        }
+
+        private static object CoerceValue(DependencyObject d, object baseValue)
+        {
+            int value = UtilConverter.RoundValueMax(100, (int)baseValue);
+            return UtilConverter.RoundValueMin(0, value);
+        }
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            CongestionControl control = (CongestionControl)d;
+            int thresholdValue = control.ThresholdValue;
+            int congestionValue = control.CongestionValue;
+            control.Control_Line_ThresholdLine.X1 =
+                control.Control_Line_ThresholdLine.X2 = ValueToPosition(thresholdValue, control.Width);
+            control.Control_Rectangle_UnderThresholdValue.Width =
+                ValueToPosition(thresholdValue <= congestionValue ? thresholdValue : congestionValue, control.Width);
+            control.Control_Rectangle_OverThresholdValue.Width =
+                thresholdValue <= congestionValue ? ValueToPosition(congestionValue, control.Width) : 0;
         }
 
         /// <summary>
@@ -62,8 +81,8 @@ namespace Selnevel.Intelligent
                 thresholdValue = UtilConverter.RoundValueMax(100, thresholdValue);
                 thresholdValue = UtilConverter.RoundValueMin(0, thresholdValue);
                 this.SetValue(ThresholdValueProperty, thresholdValue);
-                // The line is moved only through this setter. Changing ThresholdValueProperty
-                // directly, for example through binding, leaves the line where it was.
+                // The line is also moved when ThresholdValueProperty changes directly, for
+                // example through binding.
                 Control_Line_ThresholdLine.X1 =
                     Control_Line_ThresholdLine.X2 = ValueToPosition(thresholdValue, this.Width);
             }
@@ -85,8 +104,8 @@ namespace Selnevel.Intelligent
                 congestionValue = UtilConverter.RoundValueMax(100, congestionValue);
                 congestionValue = UtilConverter.RoundValueMin(0, congestionValue);
                 this.SetValue(CongestionValueProperty, congestionValue);
-                // The threshold is read here, so setting ThresholdValue after CongestionValue does
-                // not redraw the bars.
+                // The threshold is read here; a later change of ThresholdValue also redraws the
+                // bars.
                 int thresholdValue = ThresholdValue;
                 
                 // When at or over the threshold, green fills up to the threshold and the red
