@@ -32,7 +32,7 @@ namespace Selnevel.Intelligent.Control
         /// </summary>
         protected object lockObject;
         /// <summary>
-        /// This event is only ever Set, never Reset, to end the worker loop.
+        /// This event is Set to end the worker loop and Reset when a new worker is started.
         /// </summary>
         protected ManualResetEvent resetEvent;
         protected Thread workerThread;
@@ -75,6 +75,7 @@ namespace Selnevel.Intelligent.Control
             // command always has a handler.
             this.registerDelegate();
 
+            resetEvent.Reset();
             workerThread = new Thread(new ThreadStart(this.doCommand));
             workerThread.IsBackground = true;
             workerThread.Start();
@@ -454,8 +455,11 @@ namespace Selnevel.Intelligent.Control
         {
             // This replaces the whole AllParameters object. Objects taken from the old instance,
             // such as a RuleManager held elsewhere, no longer reflect the camera.
-            IntelligentAllParameters allParams = IntelligentAdminTranslater.ParseGetAllSettingParameter(items, values);
-            ((App)App.Current).AllParameters = allParams;
+            if (code == AdminSetManager.Code.OK)
+            {
+                IntelligentAllParameters allParams = IntelligentAdminTranslater.ParseGetAllSettingParameter(items, values);
+                ((App)App.Current).AllParameters = allParams;
+            }
             if (this.adminCommunicationCompletedEventHandler != null)
             {
                 AdminCommunicationCompletedEventArgs args = new AdminCommunicationCompletedEventArgs(AdminCommunicationKind.Get, code);
