@@ -303,10 +303,10 @@ namespace Selnevel.Intelligent
             // object.
             int objId = chkBlockObjId > beforeChkBlockObjId ? chkBlockObjId : beforeChkBlockObjId;
 
-            if (objId >= 0 && showEvents)
+            if (objId >= 0 && showEvents && listObjId != -2)
             {
-                // If no neighbour match was found, listObjId is still -2 here and indexing would
-                // throw; that exception is caught in DrawBlockyOutlinesEx.
+                // Only reached when listObjId refers to a listed object, either this block or its
+                // neighbour.
                 SelRuleMaskId selRuleMaskId = selRuleMaskIdList[listObjId];
 
                 for (int i = 0; i < selRuleMaskId.RuleId.Length; i++)
