@@ -94,13 +94,17 @@ namespace Selnevel.Intelligent.Image
             // format.
             BitmapData bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
             IntPtr pixelAddress = bitmapData.Scan0;
-            // Assumes the stride equals width*3. When width*3 is not a multiple of 4, rows carry
-            // padding and the tail of the image is not copied.
+            // Rows are copied one by one so that stride padding is skipped; the result holds
+            // width*3 bytes per row.
             var length = bitmap.Width * bitmap.Height * 3;
             byte[] imageData = new byte[length];
 
             // bitmapのbyte配列への変換
-            Marshal.Copy(pixelAddress, imageData, 0, length);
+            int rowLength = bitmap.Width * 3;
+            for (int y = 0; y < bitmap.Height; y++)
+            {
+                Marshal.Copy(new IntPtr(pixelAddress.ToInt64() + (long)y * bitmapData.Stride), imageData, y * rowLength, rowLength);
+            }
 
             // Must run after the copy; an exception in Marshal.Copy leaves the bits locked.
             bitmap.UnlockBits(bitmapData);
