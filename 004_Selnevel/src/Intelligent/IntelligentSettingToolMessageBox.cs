@@ -333,11 +333,11 @@ namespace Selnevel.Intelligent
         /// </summary>
         public static MessageBoxResult ShowMessage(MessageBoxEx msgBoxEx, int msgCode, string statusMessage)
         {
-            // Error_Other is sent to the error-info box with fixed detail text. This overload then
+            // Error_Other is sent to the error-info box with the status text as detail. This overload then
             // reports OK, because ShowMessageWithErrorInfo returns no result.
             if (msgCode == (int)IntelligentSettingToolMessageBox.MessageCode.Error_Other)
             {
-                IntelligentSettingToolMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (IntelligentSettingToolMessageBox.MessageCode)msgCode, "test");
+                IntelligentSettingToolMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (IntelligentSettingToolMessageBox.MessageCode)msgCode, statusMessage);
                 return MessageBoxResult.OK;
             }
             else if (msgCode == (int)IntelligentSettingToolMessageBox.MessageCode.Information_NoSetCameraPosition)
