@@ -256,7 +256,7 @@ namespace Selnevel.Intelligent
                 public void UnFixCamera()
                 {
                     // A manual-control camera is not fixed, so there is nothing to unfix.
-                    throw new InvalidOperationException("StateManualControl can't execute UnFixCamera()");
+                    return;
                 }
 
                 public void Enter()
