@@ -44,7 +44,7 @@ namespace Selnevel.Intelligent.Model
 			param.Pan = this.Pan.ToString();
 			param.Tilt = this.Tilt.ToString();
 			param.Zoom = this.Zoom.ToString();
-			param.AEBrightness = this.Brightness * 2;
+			param.AEBrightness = (NO_VALUE == this.Brightness) ? NO_VALUE : this.Brightness * 2;
 			param.RMeta = 1;
 
 			setFocus(this.Focus, this.FocusValue, param);
