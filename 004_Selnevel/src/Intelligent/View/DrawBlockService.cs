@@ -121,7 +121,7 @@ namespace Selnevel.Intelligent.View
                     // この行にくる場合は、必ずこのブロックの横幅になる
                     int horizontalBaseIndex = longSideBlockCounter * blockWidth * RGB_OFFSET;
                     // 縦ブロックのインデックス
-                    int verticalBaseIndex = subShortSideBlockCounter * blockWidth * imageWidth * RGB_OFFSET;
+                    int verticalBaseIndex = subShortSideBlockCounter * blockHeight * imageWidth * RGB_OFFSET;
 
                     // このブロックのそれぞれ始めと終わりをセットしていく
 
