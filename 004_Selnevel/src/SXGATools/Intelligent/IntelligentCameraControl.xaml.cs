@@ -425,8 +425,8 @@ namespace Selnevel.SXGATools.Intelligent
                 {
                     VidType = new VideoType()
                     {
-                        Width = 320,
-                        Height = 240
+                        Width = (width == 320) ? 640 : 320,
+                        Height = (height == 240) ? 480 : 240
                     }
                 };
                 // The viewer toggles between two sizes: a current width of 320 gives 640 and any
