@@ -984,7 +984,7 @@ namespace Selnevel.SXGATools.Intelligent
                     }
 
                     // 指定プリセットが存在する
-                    if (cnt <= presetList.Length)
+                    if (cnt < presetList.Length)
                     {
                         Control_CheckBox_SpecifiedPreset.IsChecked = true;
                         Control_ComboBox_HomePreset.SelectedIndex = cnt;
@@ -2009,8 +2009,9 @@ namespace Selnevel.SXGATools.Intelligent
                     {
                         DisableRegion.Invoke();
                     }
-                    // This assumes row index equals RuleNo - 1. Setting it re-enters this handler.
-                    Control_ListView_Rule.SelectedIndex = ruleInfoForPreview.RuleNo - 1;
+                    // The row whose No matches the rule is reselected. Setting it re-enters this handler.
+                    int previewNo = ruleInfoForPreview.RuleNo;
+                    Control_ListView_Rule.SelectedItem = Control_ListView_Rule.Items.Cast<ListViewData>().FirstOrDefault(item => item.No == previewNo);
                 }
                 // Ctrlキー押下中は以下の処理を行わない
                 if ((Keyboard.GetKeyStates(Key.LeftCtrl) & KeyStates.Down) != KeyStates.Down && (Keyboard.GetKeyStates(Key.RightCtrl) & KeyStates.Down) != KeyStates.Down)
@@ -2660,7 +2661,7 @@ namespace Selnevel.SXGATools.Intelligent
             }
 
             // Already rectangle: nothing is redrawn, so a second click keeps the region.
-            if (ruleInfoForPreview.SettingToolInfo % 2 == 0)
+            if (ruleInfoForPreview == null || ruleInfoForPreview.SettingToolInfo % 2 == 0)
             {
                 return;
             }
@@ -4245,6 +4246,8 @@ namespace Selnevel.SXGATools.Intelligent
             // ①プリセットがセットされていない
             if (isShowDialogSpecifiedPresetFlg)
             {
+                isShowDialogSpecifiedPresetFlg = false;
+
                 // 1. プリセット0
                 if (presetProtocol == 0)
                 {
