@@ -482,9 +482,9 @@ namespace Selnevel.SXGATools.Intelligent
                         ((App)Application.Current).WVHttpMan = null;
                         break;
                 }
-
-                ((App)Application.Current).ShowMessageAndShutdown(code);
             }
+
+            ((App)Application.Current).ShowMessageAndShutdown(code);
           }
 
 
@@ -665,7 +665,10 @@ namespace Selnevel.SXGATools.Intelligent
                             // VBS330
                         if (Control_UserControl_Camera.CamType != ConnectionData.CameraType.VBS330)
                         {
-                            adminSetMan.Get(string.Format(PRESET_DATA_PARAM, 0).Split(','));
+                            if (this.presetInfos.Length > 0)
+                                adminSetMan.Get(string.Format(PRESET_DATA_PARAM, 0).Split(','));
+                            else
+                                adminSetMan.Get(string.Format(HOME_POSITION_PARAM, 0).Split(','));
                         }
                         else
                         {
