@@ -203,9 +203,9 @@ namespace Selnevel.SXGATools.Intelligent
             }
             PosToBlock(ref selectValue);
             double selectPoint = Canvas.GetTop(adornedElement);
-            // Canvas.GetBottom reads the Bottom attached property, which is separate from Top. The
-            // height set in the next branch depends on what was stored there.
-            double selectPointBottom = Canvas.GetBottom(adornedElement);
+            // The bottom edge is Top plus the old height. The height set in the next branch
+            // depends on it.
+            double selectPointBottom = selectPoint + oldHeight;
             // For example, with Top 16, an old height of 40 and a new height of 64, Top becomes 16
             // - 24 = -8, which is below 0. The edge is therefore pinned at 0.
             if ((selectPoint - (selectValue - oldHeight)) < 0.00)
@@ -284,9 +284,9 @@ namespace Selnevel.SXGATools.Intelligent
             }
             PosToBlock(ref selectValue);
             double selectPoint = Canvas.GetLeft(adornedElement);
-            // Canvas.GetRight reads the Right attached property, which is separate from Left. The
-            // width set when pinning to 0 comes from it.
-            double selectPointRight = Canvas.GetRight(adornedElement);
+            // The right edge is Left plus the old width. The width set when pinning to 0 comes
+            // from it.
+            double selectPointRight = selectPoint + oldWidth;
             if ((selectPoint - (selectValue - oldWidth)) < 0.00)
             {
                 adornedElement.Width = this.ViewerWidth - (this.ViewerWidth - selectPointRight);
@@ -321,7 +321,7 @@ namespace Selnevel.SXGATools.Intelligent
             }
             PosToBlock(ref selectValue);
             selectPoint = Canvas.GetTop(adornedElement);
-            selectPointRight = Canvas.GetBottom(adornedElement);
+            selectPointRight = selectPoint + tmp;
             if ((selectPoint - (selectValue - tmp)) < 0.00)
             {
                 adornedElement.Height = this.ViewerHeight - (this.ViewerHeight - selectPointRight);
@@ -366,7 +366,7 @@ namespace Selnevel.SXGATools.Intelligent
             }
             PosToBlock(ref selectValue);
             double selectPoint = Canvas.GetLeft(adornedElement);
-            double selectPointRight = Canvas.GetRight(adornedElement);
+            double selectPointRight = selectPoint + oldWidth;
             if ((selectPoint - (selectValue - oldWidth)) < 0.00)
             {
                 adornedElement.Width = this.ViewerWidth - (this.ViewerWidth - selectPointRight);
