@@ -638,9 +638,10 @@ namespace Selnevel.SXGATools.Intelligent
                 this.IsOffEventAudio = baseInfo.IsOffEventAudio;
                 this.AudioNo = baseInfo.AudioNo;
                 this.AudioVolume = baseInfo.AudioVolume;
+                this.IsMailAction = baseInfo.IsMailAction;
+                this.IsUploadAction = baseInfo.IsUploadAction;
                 // Copy also carries PolyLengths, PolyFills and Region, which Parse never sets, but
-                // it does not copy IsMailAction, IsUploadAction or IsDiff, so those keep this
-                // instance's values.
+                // it does not copy IsDiff, so that keeps this instance's value.
                 this.PolyLengths = baseInfo.PolyLengths;
                 this.PolyFills = baseInfo.PolyFills;
                 this.Region = baseInfo.Region;
