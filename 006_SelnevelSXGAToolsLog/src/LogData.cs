@@ -274,7 +274,7 @@ namespace Selnevel.SXGATools.Log
         #region Private function
 
         /// <summary>
-        /// The second character of the code gives the level: 1–2 mean warning, 3–5 mean error,
+        /// The third character of the code gives the level: 1–2 mean warning, 3–5 mean error,
         /// anything else means info. For example, AL00 yields Inf and AT21 would yield War. For
         /// codes of any other length, iconSourceName is left untouched.
         /// </summary>
@@ -282,7 +282,7 @@ namespace Selnevel.SXGATools.Log
         {
             if ( logCode.Length == 4 )
             {
-                switch ( logCode[ 1 ] )
+                switch ( logCode[ 2 ] )
                 {
                     case '1':
                     case '2':
