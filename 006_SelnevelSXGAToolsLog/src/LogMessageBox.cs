@@ -159,7 +159,7 @@ namespace Selnevel.SXGATools.Log
             // always reports OK, whatever the user clicked.
             if (msgCode == (int)MessageCode.Error_Other)
             {
-                LogMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (LogMessageBox.MessageCode)msgCode, "test");
+                LogMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (LogMessageBox.MessageCode)msgCode, statusMessage);
                 return MessageBoxResult.OK;
             }
             else
