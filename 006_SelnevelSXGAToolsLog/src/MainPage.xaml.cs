@@ -30,6 +30,7 @@ namespace Selnevel.SXGATools.Log
         private const int DRIVE_LEN = 3;
         private const int S_OK = 0;
         private string logFileName = String.Empty;
+        private bool isStartupDone = false;
         private FileInfoManagement fileInfoMgm;
         private System.Windows.Threading.DispatcherTimer ShowErrorMessageTimer = new System.Windows.Threading.DispatcherTimer();
 
@@ -58,10 +59,11 @@ namespace Selnevel.SXGATools.Log
         private void MainPage_Loaded(object sender, RoutedEventArgs e) 
         {
             // Loaded can fire again when the page is shown again. Handlers are attached and the
-            // first list download starts only while the operation is still Init. Any button click
-            // changes the operation, so handlers are never attached twice.
-            if (Control_LogFileListControl_LogFileList.DownloadOper == LogFileListControl.DownloadOperEnum.Init)
+            // first list download starts only on the first load, so handlers are never attached
+            // twice.
+            if (!isStartupDone && Control_LogFileListControl_LogFileList.DownloadOper == LogFileListControl.DownloadOperEnum.Init)
             {
+                isStartupDone = true;
                 AddEvent();
                 (((App)(Application.Current)).DownloadInfo).DownloadFileListFromRAM();
             }
