@@ -301,7 +301,7 @@ namespace Selnevel.AdminTool.Log
 
         private bool OnRemoteCertificateValidationCallback(Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
-            if (sslPolicyErrors == System.Net.Security.SslPolicyErrors.None || this.isSSLChecked == true)
+            if (sslPolicyErrors == System.Net.Security.SslPolicyErrors.None)
             {
                 return true;
             }
