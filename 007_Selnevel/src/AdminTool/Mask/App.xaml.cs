@@ -236,8 +236,8 @@ namespace Selnevel.AdminTool.Mask
 
             if (BrowserInteropHelper.Source != null)
             {
-                // A file-based source sets isSSLChecked from the start. That lets the first
-                // untrusted certificate be accepted without a prompt in the callback below.
+                // A file-based source sets isSSLChecked from the start. Untrusted certificates
+                // are still confirmed with the user in the callback below.
                 this.isSSLChecked = BrowserInteropHelper.Source.IsFile;
             }
 
@@ -586,9 +586,8 @@ namespace Selnevel.AdminTool.Mask
         /// <summary>
         /// Certificate check used for every HTTPS connection in the process. No policy error
         /// accepts at once, and a null certificate is refused. A certificate whose hash was
-        /// accepted earlier passes without a prompt. If isSSLChecked is already set while no hash
-        /// is stored yet, the first certificate seen is stored and accepted silently. Any other
-        /// certificate asks the user, and a Yes answer stores its hash for the rest of the session.
+        /// accepted earlier passes without a prompt. Any other certificate asks the user, and a
+        /// Yes answer stores its hash for the rest of the session.
         /// </summary>
         private bool OnRemoteCertificateValidationCallback(object sender
                                                             , X509Certificate certificate
@@ -615,14 +614,6 @@ namespace Selnevel.AdminTool.Mask
             {
                 if (this.acceptedCertificateHashes.Contains(certHash))
                 {
-                    return true;
-                }
-
-                // This branch can pass only the first certificate. Once one hash is stored, any
-                // other untrusted certificate goes to the prompt.
-                if (this.isSSLChecked && this.acceptedCertificateHashes.Count == 0)
-                {
-                    this.acceptedCertificateHashes.Add(certHash);
                     return true;
                 }
             }
