@@ -350,10 +350,10 @@ namespace Selnevel.AdminTool.Mask
 		public static MessageBoxResult ShowMessage(MessageBoxEx msgBoxEx, int msgCode, string statusMessage)
 		{
 			// Error_Other goes to the error-info dialog instead of the status text. The status
-			// message is ignored, and the result is always OK whatever the user did.
+			// message becomes the error details, and the result is always OK whatever the user did.
 			if (msgCode == (int)MessageCode.Error_Other)
 			{
-				ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, "test");
+				ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, statusMessage);
 				return MessageBoxResult.OK;
 			}
 			else
