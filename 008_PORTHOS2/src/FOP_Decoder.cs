@@ -41,6 +41,10 @@ public class FOP_Decoder
         // the buffer end.
         m_JpegLengthAll = length;
         m_IsValid = false;
+        m_Objects = new List<FOP_ObjectData>();
+        m_ClientData = new List<UInt32>();
+        m_Mask = null;
+        m_maskState = VOP_MASK_STATE_NOTINITIALIZED;
 
         UInt32 status;
 
