@@ -543,10 +543,6 @@ namespace Selnevel.AdminTool.Panorama
             string certificateHash = (certificate != null) ? certificate.GetCertHashString() : string.Empty;
             if (isSSLChecked)
             {
-                if (acceptedCertificateHash == null)
-                {
-                    acceptedCertificateHash = certificateHash;
-                }
                 if (string.Equals(acceptedCertificateHash, certificateHash, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
