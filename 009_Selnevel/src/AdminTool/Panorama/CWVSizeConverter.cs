@@ -250,9 +250,11 @@ namespace Selnevel.AdminTool.Panorama
             this.dstImage[offset] = (byte)(sumR * mul);
             this.dstImage[offset + 1] = (byte)(sumG * mul);
             this.dstImage[offset + 2] = (byte)(sumB * mul);
-            // Only three channels are averaged; the fourth byte is always written as zero, so
-            // depth is taken to be 4 here.
-            this.dstImage[offset + 3] = 0;
+            // Only three channels are averaged; when depth has a fourth byte it is written as zero.
+            if (this.depth > 3)
+            {
+                this.dstImage[offset + 3] = 0;
+            }
         }
 
         private int offset(int x, int y, int depth)
