@@ -271,6 +271,7 @@ namespace Selnevel.AdminTool.Panorama
                 needHeight += rectList[this.horizontalCount * count2].Height;
             }
             double restHeight = Height - needHeight;
+            double heightShareBase = needHeight + domemodeBlackHeight;
 
             if (this.DomeMode)
             {
@@ -297,6 +298,7 @@ namespace Selnevel.AdminTool.Panorama
                 restHeight = Height - (domemodeBlackHeight + needHeight);
 
                 // 表示しきれない画像の背景を黒にするための処理（高さを２分割したビューに合わせる為に変える）
+                heightShareBase = domemodeBlackHeight + needHeight;
                 double addableHeightPerOneGraph = domemodeBlackHeight / (domemodeBlackHeight + needHeight);
                 // The band gets its own share of the spare height, so the frames plus the band
                 // fill Height.
@@ -335,7 +337,7 @@ namespace Selnevel.AdminTool.Panorama
 
                 double offsetOdd2;
                 // 表示させるXML通りの高さまでに足りないサイズを算出し足りない分を足す。
-                offsetOdd2 = (rectList[changedAlignmentWidCount].Height) / (needHeight + domemodeBlackHeight);
+                offsetOdd2 = (rectList[changedAlignmentWidCount].Height) / heightShareBase;
                 // Each cell is set once; in dome mode the black band is not in rectList but takes
                 // part of Height.
                 rectList[changedAlignmentWidCount].Height = rectList[changedAlignmentWidCount].Height + restHeight * offsetOdd2;
