@@ -209,7 +209,7 @@ namespace Selnevel.AdminTool.Panorama
             // FindResource throws in the ShowMessage path.
             if (msgCode == (int)MessageCode.Error_Other)
             {
-                ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, "test");
+                ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, statusMessage);
                 // Error_Other always reports OK, because ShowMessageWithErrorInfo returns nothing.
                 return MessageBoxResult.OK;
             }
