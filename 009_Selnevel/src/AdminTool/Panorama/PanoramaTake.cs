@@ -227,6 +227,11 @@ namespace Selnevel.AdminTool.Panorama
         public PixelFormat Format { get; set; }
 
         /// <summary>
+        /// true while CurrentHardLimit holds the tilt limits in the reverse of the camera's order
+        /// </summary>
+        private bool tiltLimitSwapped;
+
+        /// <summary>
         /// Sets the pause between a camera move and the frame request as 1/value seconds; for
         /// example, 5 gives 0.2 s. A value of 0 is ignored, so the interval set in the constructor
         /// stays.
@@ -327,6 +332,13 @@ namespace Selnevel.AdminTool.Panorama
                 if (currentSettings == null)
                 {
                     currentSettings = new CameraSetting();
+                }
+                if (tiltLimitSwapped)
+                {
+                    int swapBack = CurrentHardLimit.Down;
+                    CurrentHardLimit.Down = CurrentHardLimit.Up;
+                    CurrentHardLimit.Up = swapBack;
+                    tiltLimitSwapped = false;
                 }
                 CameraInformation.CameraOperator[] operateds;
                 object[] settings = cameraInfo.GetLastCameraInformationArray(infoParameters, infoTypes, out operateds);
@@ -443,6 +455,7 @@ namespace Selnevel.AdminTool.Panorama
                     int temp = CurrentHardLimit.Down;
                     CurrentHardLimit.Down = CurrentHardLimit.Up;
                     CurrentHardLimit.Up = temp;
+                    tiltLimitSwapped = true;
                 }
             }
             catch (Exception ee)
@@ -629,6 +642,11 @@ namespace Selnevel.AdminTool.Panorama
                     _ccp.Tilt = ((CurrentHardLimit.Down + CurrentHardLimit.Up) / 2).ToString();
                     _ccp.Zoom = CurrentHardLimit.Wide.ToString();
                     this.controlCameraParamForSettingTimer = _ccp;
+                    if (delayTime == 0)
+                    {
+                        _WVHttpMan.ControlCamera(_ccp);
+                        break;
+                    }
                     this.changeSettingWaitTimer.Interval = delayTime;
                     changeSettingWaitTimer.Start();
                     break;
