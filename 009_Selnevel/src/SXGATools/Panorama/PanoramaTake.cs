@@ -487,7 +487,7 @@ namespace Selnevel.SXGATools.Panorama
 		{
 			//	ここで、CANNOT ESTABLISHを受ける。
 			//	({"c.SelnevelVbAPI.EnableControlRight":"CAMERA CONTROL ENABLED"})
-			if (responseValue.Length == 0 || !responseValue.Contains("enabled"))
+			if (responseValue.Length == 0 || responseValue.IndexOf("enabled", StringComparison.OrdinalIgnoreCase) < 0)
 			{//コンポーネントのInvoke必要であったらここからInvokeする
 				currentAction = PanoramaCurrentAction.halt;
 				PanoramaMessageBox.ShowMessage(
@@ -1060,10 +1060,8 @@ namespace Selnevel.SXGATools.Panorama
 				return false;
 			}
 
-			// The rectangle is moved by the block's top-left and then grown by the block's size on
-			// each side, not set to that size.
-			rect.Offset(sch.Pos.Left, sch.Pos.Top);
-			rect.Inflate(sch.Pos.Width(), sch.Pos.Height());
+			// The rectangle is set to the block's top-left and the block's size.
+			rect = new System.Drawing.Rectangle(sch.Pos.Left, sch.Pos.Top, sch.Pos.Width(), sch.Pos.Height());
 			return true;
 		}
 
