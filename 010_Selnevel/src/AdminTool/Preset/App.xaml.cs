@@ -478,10 +478,6 @@ namespace Selnevel.AdminTool.Preset {
             } else {
                 string certificateHash = (null != certificate) ? certificate.GetCertHashString() : null;
                 if (this.isSSLChecked && null != certificateHash) {
-                    if (null == this.acceptedCertificateHash) {
-                        this.acceptedCertificateHash = certificateHash;
-                        return true;
-                    }
                     if (string.Equals(this.acceptedCertificateHash, certificateHash, StringComparison.OrdinalIgnoreCase)) {
                         return true;
                     }
