@@ -207,11 +207,11 @@ namespace Selnevel.AdminTool.Preset.FixCameraControl
         {
             if (IsFillDigitalPZ)
             {
-                // The value is always rounded up to the next multiple of 50, even when it is
-                // already a multiple. For example, 100 becomes 150 and 49 becomes 50. The result
-                // is then clamped to 0 to tiltMax.
-                int value = (val / 50 + 1) * 50;
-                return Math.Min(Math.Max(value, 0), tiltMax);
+                // The value is rounded up to the next multiple of 50 unless it is already a
+                // multiple. For example, 100 stays 100 and 49 becomes 50. The result
+                // is then clamped to tiltMin to tiltMax.
+                int value = (int)Math.Ceiling(val / 50.0) * 50;
+                return Math.Min(Math.Max(value, tiltMin), tiltMax);
             }
             return int.MinValue;
         }
