@@ -140,10 +140,11 @@ namespace Selnevel.AdminTool.Preset.FixCameraControl
         {
             if (this.zoom != int.MinValue && this.zoomMin != int.MinValue && this.zoomMax != int.MinValue)
             {
-                // Maximum and Minimum are swapped on purpose, so the slider runs from zoomMax at
+                // The direction is reversed on purpose, so the slider runs from zoomMax at
                 // one end to zoomMin at the other.
-                this.Control_Slider_ZoomControl.Maximum = this.zoomMin;
-                this.Control_Slider_ZoomControl.Minimum = this.zoomMax;
+                this.Control_Slider_ZoomControl.Maximum = this.zoomMax;
+                this.Control_Slider_ZoomControl.Minimum = this.zoomMin;
+                this.Control_Slider_ZoomControl.IsDirectionReversed = true;
                 this.Control_Slider_ZoomControl.TickFrequency = this.Control_Slider_ZoomControl.LargeChange = this.Control_Slider_ZoomControl.SmallChange = GetUnit();
                 this.Control_Slider_ZoomControl.IsSnapToTickEnabled = true;
 
