@@ -350,7 +350,10 @@ namespace Selnevel.AdminTool.Preset
                 // Capture keeps mouse moves coming to the frame while the pointer is outside it
                 // during the drag.
                 Control_UserControl_OperationFrame.CaptureMouse();
-                AdjustOperationFramePosition();
+                if (IsFillControl)
+                {
+                    AdjustOperationFramePosition();
+                }
                 ChangeOperationPreviewFrameColor(false);
             }
         }
@@ -439,7 +442,10 @@ namespace Selnevel.AdminTool.Preset
             // トリミングサイズ枠を操作中の色に変更する
             ChangeOperationPreviewFrameColor(false);
             // アクティブな状態でトリミングサイズ枠の位置調整メソッドを呼び出す
-            AdjustOperationFramePosition();
+            if (IsFillControl)
+            {
+                AdjustOperationFramePosition();
+            }
         }
         #endregion
 
@@ -527,7 +533,7 @@ namespace Selnevel.AdminTool.Preset
                     tilt *= -1;
                 }
                 // トリミングサイズよりズーム値を算出する
-                int zoom = ValueConversionForDigitalPTZ.WidthToZoom(((int)(Control_UserControl_OperationFrame.Width * ReceiveImageWidth / DisplayImageWidth)), movableAreaInfo.ZoomMax, videoSeries);
+                int zoom = ValueConversionForDigitalPTZ.WidthToZoom(((int)(Control_UserControl_OperationFrame.RectValue.Width * ReceiveImageWidth / DisplayImageWidth)), movableAreaInfo.ZoomMax, videoSeries);
                 // パン、チルト、ズーム値を有効範囲内に収める
                 x = Math.Min(Math.Max(x, panMin), panMax);
                 // These clamps use the camera's overall min and max, not the limit values held in
