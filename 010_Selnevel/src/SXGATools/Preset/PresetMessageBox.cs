@@ -369,10 +369,10 @@ namespace Selnevel.SXGATools.Preset
 				// For this code, any status text passed in is replaced.
 				statusMessage = "Preset ?";
 			}
-            // ShowMessageWithErrorInfoのテスト
+            // Error_Other goes to the error-info dialog with the status text as its details.
            if (msgCode == 2)
             {
-                ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, "test");
+                ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, statusMessage);
                 return MessageBoxResult.OK;
 			}
 
