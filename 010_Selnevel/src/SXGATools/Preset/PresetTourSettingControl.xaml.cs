@@ -229,6 +229,8 @@ namespace Selnevel.SXGATools.Preset
                     }
                 }
             }
+
+            this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(SetPreviewStatus));
         }
 
         #endregion
