@@ -247,9 +247,12 @@ namespace Selnevel.RecordedVideoUtility.Logic
 			{
 				if (type == BaseMovieData.RecType.STRM)
 				{
-					// On the stream path imageData is never filled here, so this method returns
-					// false on that path unless the caller passed in a non-empty buffer.
+					// On the stream path imageData is filled from the retrieved file.
 					result = Exmem.GetFile(id, dstFilePath);
+					if (result)
+					{
+						imageData = File.ReadAllBytes(dstFilePath);
+					}
 				}
 				else
 				{
