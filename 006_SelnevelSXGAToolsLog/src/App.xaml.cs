@@ -309,11 +309,6 @@ namespace Selnevel.SXGATools.Log
                 // 受け入れ済みの証明書と同じ場合
                 if (String.Equals(acceptedCertHash, certHash, StringComparison.OrdinalIgnoreCase)) return true;
             }
-            else if (isSSLChecked)
-            {
-                // 証明書の妥当性確認を既にしている場合
-                return true;
-            }
 
             isSSLChecked = (MessageBoxResult.Yes == LogMessageBox.ShowMessage(((App)Application.Current).MsgBoxEx, LogMessageBox.MessageCode.Error_ConnectionDestinationNotSafe));
 
