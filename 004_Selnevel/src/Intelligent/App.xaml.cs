@@ -166,7 +166,7 @@ namespace Selnevel.Intelligent
             // ウィンドウサイズ、スタートアップ位置、最大化ボタンの表示を設定する
             WindowLayout.SetWindowOption();
 
-            // ファイルから起動した場合はSSLによる確認が済んでいるとみなす
+            // Record whether the application was launched from a local file.
             if (BrowserInteropHelper.Source != null)
             {
                 isSSLChecked = BrowserInteropHelper.Source.IsFile;
@@ -418,8 +418,7 @@ namespace Selnevel.Intelligent
 
             string certificateHash = certificate.GetCertHashString();
             bool needsConfirmation = (acceptedCertificateHash == null)
-                ? !isSSLChecked
-                : !string.Equals(acceptedCertificateHash, certificateHash, StringComparison.OrdinalIgnoreCase);
+                || !string.Equals(acceptedCertificateHash, certificateHash, StringComparison.OrdinalIgnoreCase);
 
             if (needsConfirmation)
             {
