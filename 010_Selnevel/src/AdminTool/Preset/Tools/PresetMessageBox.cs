@@ -320,9 +320,9 @@ namespace Selnevel.AdminTool.Preset.Tools
             // The way of test:
             if (msgCode == (int)PresetMessageBox.MessageCode.Error_Other)
             {
-                // Error_Other goes to the error-info dialog with the fixed detail "test" and
+                // Error_Other goes to the error-info dialog with the status text as detail and
                 // always reports OK, whatever the user pressed.
-                PresetMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (PresetMessageBox.MessageCode)msgCode, "test");
+                PresetMessageBox.ShowMessageWithErrorInfo(msgBoxEx, (PresetMessageBox.MessageCode)msgCode, statusMessage);
 
                 return MessageBoxResult.OK;
             }
