@@ -416,11 +416,11 @@ namespace Selnevel.SXGATools.Intelligent
         /// <returns>選択ボタン</returns>
         public static MessageBoxResult ShowMessage(MessageBoxEx msgBoxEx, int msgCode, string statusMessage)
         {
-            // The int overload sends Error_Other to the error-details dialog with fixed detail
-            // text and always reports OK. It does not wait for a user choice.
+            // The int overload sends Error_Other to the error-details dialog with the status
+            // text as detail and always reports OK. It does not wait for a user choice.
             if (msgCode == (int)MessageCode.Error_Other)
             {
-                ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, "test");
+                ShowMessageWithErrorInfo(msgBoxEx, (MessageCode)msgCode, statusMessage);
                 return MessageBoxResult.OK;
             }
             else
