@@ -164,7 +164,7 @@ namespace Selnevel.AdminTool.AdminTools
         {
             if (msgCode == Convert.ToUInt32(MessageCode.Error_Other))
             {
-                ShowMessageWithErrorInfo(msgBoxEx, (AdminToolsMessageBox.MessageCode)msgCode, "test");
+                ShowMessageWithErrorInfo(msgBoxEx, (AdminToolsMessageBox.MessageCode)msgCode, statusMessage);
                 return MessageBoxResult.OK;
             }
             return ShowMessage(msgBoxEx, (AdminToolsMessageBox.MessageCode)msgCode);
