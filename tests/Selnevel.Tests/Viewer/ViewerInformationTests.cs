@@ -68,6 +68,17 @@ namespace Selnevel.Tests.Viewer
         }
 
         [Fact]
+        public void PanIsNotFilledByItsLimitsBeforeThePositionArrives()
+        {
+            var camera = new CurrentCameraInformation { PanMovableLimitMin = -17000, PanMovableLimitMax = 17000 };
+            Assert.False(camera.IsFillPan);
+            Assert.Equal(int.MinValue, camera.Pan);
+            camera.Pan = 20000;
+            Assert.True(camera.IsFillPan);
+            Assert.Equal(17000, camera.Pan);                                                // clamped to the movable range
+        }
+
+        [Fact]
         public void PresetsAreReadFromCameraInformation()
         {
             var presets = new PresetInformations();
