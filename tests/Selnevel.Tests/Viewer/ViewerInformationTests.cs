@@ -79,6 +79,14 @@ namespace Selnevel.Tests.Viewer
         }
 
         [Fact]
+        public void CustomMemoryTimersOfAShortReplyCompareAndClone()
+        {
+            CustomMemoryInfomation.AutoSetingControlInfomation info = CustomMemoryInfomation.Parse(new[] { "0", "1" });
+            var copy = (CustomMemoryInfomation.AutoSetingControlInfomation)info.Clone();
+            Assert.True(copy.IsEqual(info));
+        }
+
+        [Fact]
         public void PresetsAreReadFromCameraInformation()
         {
             var presets = new PresetInformations();
