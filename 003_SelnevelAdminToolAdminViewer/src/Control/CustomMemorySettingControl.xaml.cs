@@ -148,12 +148,14 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 		public void SetDisplayLang()
 		{
 			string strED = (string)AdminViewerResource.GetResource("Other_CustomMemorySettingItem");
+			int selectedIndex = Control_ComboBox_CustomMemory_RegistDestination.SelectedIndex;
 			Control_ComboBox_CustomMemory_RegistDestination.Items.Clear();
 			// Four fixed slots. The resource format receives the numbers 1 to 4.
 			for (int index = 1; index <= 4; index++)
 			{
 				Control_ComboBox_CustomMemory_RegistDestination.Items.Add(String.Format(strED, index));
 			}
+			Control_ComboBox_CustomMemory_RegistDestination.SelectedIndex = selectedIndex;
 
 			// Titles the list with the one-based number of the selected slot.
 			Control_Label_CustomMemorySettingTitle.Content = String.Format((string)AdminViewerResource.GetResource("Other_CustomMemorySettingItem"), Control_ComboBox_CustomMemory_RegistDestination.SelectedIndex + 1);
