@@ -30,8 +30,8 @@ namespace Selnevel.AdminTool.AdminViewer.Control
             KeepAspectRatio(ref newWidth, ref newHeight, false);
 
             // Translation process
-            startPoint.X = Math.Min(startPoint.X, Math.Max(startPoint.X - newWidth, endPoint.X));
-            startPoint.Y = Math.Min(startPoint.Y, Math.Max(startPoint.Y - newHeight, endPoint.Y));
+            startPoint.X = endPoint.X < startPoint.X ? startPoint.X - newWidth : startPoint.X;
+            startPoint.Y = endPoint.Y < startPoint.Y ? startPoint.Y - newHeight : startPoint.Y;
             rect = new Rect(startPoint, new Size(newWidth, newHeight));
 
             //If you do not fit in the range of the movable area
