@@ -378,15 +378,6 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                     SetMicVolume(volume);
                 });
             }
-            else
-            {
-                // A volume report while the toggle is unchecked stops the send. BeginInvoke queues
-                // the stop so it runs after this callback returns.
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    StopSendSound();
-                }));
-            }
         }
 
         private void SetMicVolume(int volume)
