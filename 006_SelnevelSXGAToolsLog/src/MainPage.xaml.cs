@@ -729,8 +729,14 @@ namespace Selnevel.SXGATools.Log
                     }
                     catch
                     {
-                        saveFile.SetLength(0);
-                        saveFile.Close();
+                        try
+                        {
+                            saveFile.SetLength(0);
+                            saveFile.Close();
+                        }
+                        catch
+                        {
+                        }
                         saveFile = null;
                     }
                     
