@@ -120,7 +120,7 @@ namespace Selnevel.AdminTool.AdminViewer
                                 // The second argument is true when the tilt range reaches farther
                                 // above zero than below it. It depends on the stored tilt limits,
                                 // so those limits should be known before tilt is rounded.
-                                this.currentCameraInformation.Tilt = RoundPTValue.RoundTilt((int)resultList[index], (Math.Abs(this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs(this.currentCameraInformation.TiltMovableLimitMax)));
+                                this.currentCameraInformation.Tilt = RoundPTValue.RoundTilt((int)resultList[index], (Math.Abs((long)this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs((long)this.currentCameraInformation.TiltMovableLimitMax)));
                             }
                             break;
 
@@ -387,7 +387,7 @@ namespace Selnevel.AdminTool.AdminViewer
                     {
                         // Tilt is rounded with the same limit comparison used for camera
                         // information notifications, so both paths store values the same way.
-                        this.currentCameraInformation.Tilt = RoundPTValue.RoundTilt(controlCameraParameter.ResultTilt, (Math.Abs(this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs(this.currentCameraInformation.TiltMovableLimitMax)));
+                        this.currentCameraInformation.Tilt = RoundPTValue.RoundTilt(controlCameraParameter.ResultTilt, (Math.Abs((long)this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs((long)this.currentCameraInformation.TiltMovableLimitMax)));
 
                         needUpdateInfo = true;
                     }
