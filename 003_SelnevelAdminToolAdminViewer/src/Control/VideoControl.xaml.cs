@@ -1528,7 +1528,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                     case CameraInfoParameter.Tilt:
                         // Rounding depends on the tilt movable limits. These come earlier in the
                         // parameter order, so they are already updated in the same pass.
-                        this.currentCameraInformation.Tilt = RoundPTValue.RoundTilt((int)values[i], Math.Abs(this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs(this.currentCameraInformation.TiltMovableLimitMax));
+                        this.currentCameraInformation.Tilt = RoundPTValue.RoundTilt((int)values[i], Math.Abs((long)this.currentCameraInformation.TiltMovableLimitMin) < Math.Abs((long)this.currentCameraInformation.TiltMovableLimitMax));
                         break;
                     case CameraInfoParameter.ZoomControlLimitMin:
                         this.currentCameraInformation.ZoomControlLimitMin = (int)values[i];
