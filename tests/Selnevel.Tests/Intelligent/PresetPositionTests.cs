@@ -58,5 +58,12 @@ namespace Selnevel.Tests.Intelligent
             Assert.Equal(PresetMismatchCheckResult.I_11A, presets.CheckMismatch(1));
             Assert.Equal(PresetMismatchCheckResult.I_12, presets.CheckMismatch(0));
         }
+
+        [Fact]
+        public void PresetWithoutBrightnessSendsNoBrightness()
+        {
+            Assert.Equal(IntelligentPresetInfo.NO_VALUE, new IntelligentPresetInfo { Pan = 1000, Tilt = -500, Zoom = 4000 }.ToControlCameraParameter().AEBrightness);
+            Assert.Equal(10, new IntelligentPresetInfo { Brightness = 5 }.ToControlCameraParameter().AEBrightness);
+        }
     }
 }
