@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PORTHOS2;
 using Selnevel.Intelligent.Image;
+using Selnevel.Intelligent.View;
 using Selnevel.Tests.Porthos;
 using Xunit;
 
@@ -47,6 +48,16 @@ namespace Selnevel.Tests.Intelligent
             jpeg[63] = 0x02;
             Assert.Equal(CheckAPP0Result.VodInitializing, JpegDataParser.CheckJpegSegmentAPP0(jpeg));
             Assert.Equal(CheckAPP0Result.ParseError, JpegDataParser.CheckJpegSegmentAPP0(new byte[] { 0xFF, 0xD8 }));
+        }
+
+        [Fact]
+        public void BlockRowsStartAtMultiplesOfTheBlockHeight()
+        {
+            // 16x8 pixels in 2x2 blocks of 8x4: the second block row starts at pixel row 4.
+            var draw = new DrawBlockService(16, 8, 2, 2) { Image = new byte[16 * 8 * 3] };
+            var rgb = new RGB { B = 200 };
+            draw.FillRect(0, 1, 1, 1, ref rgb);
+            Assert.Equal(50, draw.Image[4 * 16 * 3]);
         }
     }
 }
