@@ -105,9 +105,7 @@ namespace Selnevel.Intelligent
                     }
 
                     int blockOffsetX = j * blockWidth * 3;
-                    // Uses blockWidth for the vertical step, which only matches because blocks are
-                    // square (8x8).
-                    int blockOffsetY = i * blockWidth * imageWidth * 3;
+                    int blockOffsetY = i * blockHeight * imageWidth * 3;
                     int pointArrangeCount = 0;
 
                     int index;
