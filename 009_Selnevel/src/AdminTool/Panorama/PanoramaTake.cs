@@ -1076,8 +1076,7 @@ namespace Selnevel.AdminTool.Panorama
         }
 
         /// <summary>
-        /// Moves rect by the block's top-left corner, then grows it by the block's width and height
-        /// on each side.
+        /// Sets rect to the block's top-left corner and the block's width and height.
         /// </summary>
         public bool GetFrameData(int id,ref System.Drawing.Rectangle rect)
         {
@@ -1087,8 +1086,7 @@ namespace Selnevel.AdminTool.Panorama
                 return (false);
             }
 
-            rect.Offset(scheduleData.Pos.Left, scheduleData.Pos.Top);
-            rect.Inflate(scheduleData.Pos.Width(), scheduleData.Pos.Height());
+            rect = new System.Drawing.Rectangle(scheduleData.Pos.Left, scheduleData.Pos.Top, scheduleData.Pos.Width(), scheduleData.Pos.Height());
             return (true);
         }
 
