@@ -90,6 +90,19 @@ namespace Selnevel.Tests.Record
         }
 
         [Fact]
+        public void DownloadsAStreamRecordingToAFileAndBuffer()
+        {
+            camera.AddRecording("S", "S1.mp4", Day, "h264", new byte[] { 9, 8, 7 });
+            var communicator = new CameraCommunicator(Connection());
+            byte[] data = null;
+
+            communicator.Lock();
+            Assert.True(communicator.GetFileData(BaseMovieData.RecType.STRM, "S1.mp4", Path.Combine(folder, "S1.mp4"), ref data));
+            Assert.Equal(new byte[] { 9, 8, 7 }, data);
+            communicator.Unlock();
+        }
+
+        [Fact]
         public void FailedFetchesTellWhy()
         {
             camera.AddRecording("E", "E1.jpg", Day, "jpeg", new byte[] { 0xFF, 0xD8 });
