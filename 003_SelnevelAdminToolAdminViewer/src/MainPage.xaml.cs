@@ -95,7 +95,7 @@ namespace Selnevel.AdminTool.AdminViewer
         /// Set EULA Agreement Confirmation
         /// </summary>
         /// <param name="value">Login Control&apos;s AgreeEULA</param>
-        // [AdminViewer002]#2 Set the EULA property.
+        // Set the EULA property.
         private bool isAgreeEULA
         {
             set

@@ -600,7 +600,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                             Control_Slider_Zoom.Maximum = this.Height - 5.5;
 
                             /*# シーンスキャンのような打って変わって動きが無いモードでは .min と .max の値が同じで送られてくる。
-                             * # その場合、 E+W ボタンと ズームスライダーを無効にする。- ワイド最大、テレ最大にする ⇒ DigitalPTZ 対応 sbx8964
+                             * # その場合、 E+W ボタンと ズームスライダーを無効にする。- ワイド最大、テレ最大にする ⇒ DigitalPTZ 対応
                              * # 負の値は無いと思われるが念の為*/
                             if (currentCameraInformation.ZoomMin == currentCameraInformation.ZoomMax)
                             {
