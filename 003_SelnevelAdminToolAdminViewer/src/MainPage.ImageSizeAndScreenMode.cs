@@ -20,7 +20,7 @@ using Microsoft.Win32;
 
 namespace Selnevel.AdminTool.AdminViewer
 {
-    #region MainPage [Partial definition 4] - Initializing, AdminSoft Functions, Input & Event Management Functions
+    #region MainPage - Initializing, AdminSoft Functions, Input & Event Management Functions
 
     public partial class MainPage : Page, System.Windows.Markup.IComponentConnector
     {
