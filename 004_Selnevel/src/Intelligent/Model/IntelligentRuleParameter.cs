@@ -2256,8 +2256,8 @@ namespace Selnevel.Intelligent.Model
             regionCoveredMin = 0;           // No.1//region,regionCoveredMin             // Detection Ratio
             objectCoveredMin = 0;           // No.2//region,dispMinVal               // Overlap Ratio
             objectSizeMin = 0;              // No.3//pixel block point             // Area of rule(No longer used)
-            existenceTimeMin = 0;           // No.4//parameters,existenceTimeMin        // Time Threshold(No longer used)
-            appearanceRatioMin = 0;         // No.5//parameters,detectMinValue       // Overlap ratio(No longer used)
+            existenceTimeMin = EXISTENCE_TIME_MIN_PRESENCE;           // No.4//parameters,existenceTimeMin        // Time Threshold(No longer used)
+            appearanceRatioMin = APPEARANCE_RATIO_MIN_PRESENCE;         // No.5//parameters,detectMinValue       // Overlap ratio(No longer used)
             overlayRatioMin = OVERLAY_RATIO_SIZE_PRESENCE;      // No.6//pixel block point             // Overlay Ratio
             fopft = FOPFT_DEFAULT;                     // For Tamper Detection Setting
             priority = 0;                            // For Area Priority Setting
@@ -2273,7 +2273,7 @@ namespace Selnevel.Intelligent.Model
             objectCoveredMin = 0;                       // No.2//region,dispMinVal          // Overlap Ratio(No longer used)
             objectSizeMin = 0;                          // No.3//pixel block point        // Area of rule(No longer used)
             existenceTimeMin = EXISTENCE_TIME_MIN_ABANDONED;   // No.4//parameters,existenceTimeMin    // Time Threshold
-            appearanceRatioMin = 50;                    // No.5//parameters,detectMinValue  // Overlap ratio
+            appearanceRatioMin = APPEARANCE_RATIO_MIN;                    // No.5//parameters,detectMinValue  // Overlap ratio
             overlayRatioMin = OVERLAY_RATIO_SIZE_PRESENCE;              // No.6//pixel block point        // Overlay Ratio(No longer used)
             fopft = FOPFT_DEFAULT;                              // For Tamper Detection Setting
             priority = 0;                                    // For Area Priority Setting
@@ -2290,8 +2290,8 @@ namespace Selnevel.Intelligent.Model
             // constants.
             regionCoveredMin = 7000;                    // No.1//region,regionCoveredMin         // Detection Ratio                  // Area of rule
             objectCoveredMin = 3000;                    // No.2//region,dispMinVal           // Overlap Ratio
-            fopft = 0;                                  // For Tamper Detection Setting
-            objectSizeMin = 0;                          // No.3//pixel block point         // Area of rule(No longer used)
+            fopft = FOPFT_DEFAULT;                                  // For Tamper Detection Setting
+            objectSizeMin = OBJECT_SIZE_MIN_REMOVAL;                          // No.3//pixel block point         // Area of rule(No longer used)
             existenceTimeMin = EXISTENCE_TIME_MIN_REMOVAL;      // No.4//parameters,existenceTimeMin     // Time Threshold
             appearanceRatioMin = APPEARANCE_RATIO_MIN;              // No.5//parameters,detectMinValue   // Overlap ratio(No longer used)
             overlayRatioMin = OVERLAY_RATIO_SIZE_DEFAULT;           // No.6//pixel block point         // Overlay Ratio
