@@ -3292,17 +3292,17 @@ namespace Selnevel.Intelligent
 			
 			// In case of Line, opacity = 50 it's.
 			if (IntelligentSettingToolValue.DrawMode.Line == drawMode) {
-				brush.Opacity = 0.5;
+				brush.Opacity = RULE_REGION_SHAPE_STROKE_OPACITY;
 				shape.Stroke = brush;
 				
 				//Line thickness
-				shape.StrokeThickness = 5;
-				shape.StrokeMiterLimit = 1;
+				shape.StrokeThickness = RULE_REGION_SHAPE_STROKE_THICKNESS;
+				shape.StrokeMiterLimit = RULE_REGION_SHAPE_STROKE_MITER_LIMIT;
 				return;
 			}
 			
 			// In case of polygon, opacity = 30 it's.
-			brush.Opacity = 0.3;
+			brush.Opacity = RULE_REGION_SHAPE_FILL_OPACITY;
 			shape.Stroke = brush;
 			shape.Fill = brush;
 		}
