@@ -54,7 +54,7 @@ namespace Selnevel.AdminTool.AdminViewer
                 // used only when loading returns null. WPF searches merged dictionaries from last
                 // to first, so a key defined in more than one of the three dictionaries resolves
                 // to the one added latest.
-                ResourceDictionary mergedthemes = (ResourceDictionary)ResourceLoader.LoadResource("AdminViewerResources.resources.dll", "AdminViewerResources.baml");
+                ResourceDictionary mergedthemes = ResourceLoader.LoadResource("AdminViewerResources.resources.dll", "AdminViewerResources.baml");
                 if (mergedthemes != null)
                 {
                     ((App)Application.Current).Resources.MergedDictionaries.Add(mergedthemes);
@@ -77,7 +77,7 @@ namespace Selnevel.AdminTool.AdminViewer
 
                 // The common dictionaries are merged after the viewer dictionary, so on a
                 // duplicate key they take precedence over it.
-                mergedthemes = (ResourceDictionary)ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
+                mergedthemes = ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
                 if (mergedthemes != null)
                 {
                     ((App)Application.Current).Resources.MergedDictionaries.Add(mergedthemes);
@@ -89,7 +89,7 @@ namespace Selnevel.AdminTool.AdminViewer
                 
                 // This is the last dictionary merged, so its keys take precedence over the two
                 // dictionaries added before it.
-                mergedthemes = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+                mergedthemes = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
                 if (mergedthemes != null)
                 {
                     ((App)Application.Current).Resources.MergedDictionaries.Add(mergedthemes);

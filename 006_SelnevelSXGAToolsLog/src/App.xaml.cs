@@ -101,7 +101,7 @@ namespace Selnevel.SXGATools.Log
             isSSLChecked = String.IsNullOrEmpty(Selnevel.Common.NetWork.XbapFTHelper.GetHostName());
 
             ResourceDictionary resDictFromDll;
-            resDictFromDll = (ResourceDictionary)ResourceLoader.LoadResource("log.resources.dll", "LogResources.baml");
+            resDictFromDll = ResourceLoader.LoadResource("log.resources.dll", "LogResources.baml");
             if (resDictFromDll != null)
             {
                 this.Resources.MergedDictionaries.Add(resDictFromDll);
@@ -117,7 +117,7 @@ namespace Selnevel.SXGATools.Log
                 this.Resources.MergedDictionaries.Add(resDict);
             }
 
-            resDictFromDll = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            resDictFromDll = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (resDictFromDll != null)
             {
                 this.Resources.MergedDictionaries.Add(resDictFromDll);

@@ -192,7 +192,7 @@ namespace Selnevel.RecordedVideoUtility
             // not supported.
             WindowLayout.SetWindowOption(); 
             //Load DLL  Resource.baml
-            ResourceDictionary restDictLoaded = (ResourceDictionary)ResourceLoader.LoadResource("record.resources.dll", "RecordedVideoUtilityResources.baml");
+            ResourceDictionary restDictLoaded = ResourceLoader.LoadResource("record.resources.dll", "RecordedVideoUtilityResources.baml");
             if (restDictLoaded != null)
             {
                 Resources.MergedDictionaries.Add(restDictLoaded);
@@ -214,7 +214,7 @@ namespace Selnevel.RecordedVideoUtility
 
 
             //Common
-            restDictLoaded = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            restDictLoaded = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (restDictLoaded != null)
             {
                 Resources.MergedDictionaries.Add(restDictLoaded);

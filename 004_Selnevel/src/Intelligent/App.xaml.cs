@@ -173,7 +173,7 @@ namespace Selnevel.Intelligent
             }
 
             // リソースファイルの読み込み
-            System.Windows.ResourceDictionary res = (System.Windows.ResourceDictionary)ResourceLoader.LoadResource("intelligent.resources.dll", "IntelligentSettingToolResources.baml");
+            System.Windows.ResourceDictionary res = ResourceLoader.LoadResource("intelligent.resources.dll", "IntelligentSettingToolResources.baml");
             if (res != null)
             {
                 Resources.MergedDictionaries.Add(res);
@@ -187,7 +187,7 @@ namespace Selnevel.Intelligent
                 Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/Intelligent;component/IntelligentSettingToolResources.xaml", UriKind.Absolute) });
             }
 
-            res = (System.Windows.ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            res = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (res != null)
             {
                 Resources.MergedDictionaries.Add(res);

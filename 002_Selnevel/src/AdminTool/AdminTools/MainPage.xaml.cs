@@ -1234,7 +1234,7 @@ namespace Selnevel.AdminTool.AdminTools
                 ((App)Application.Current).DisplayCulture = this.GetModeInSupportedLanguage(langMode);
                 // NumericUpDownControlなどのベース言語を設定する。
                 Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(((App)Application.Current).DisplayCulture == ViewLanguage.ZH ? ViewLanguage.ZH_HANS : ((App)Application.Current).DisplayCulture);
-                ResourceDictionary resource = (ResourceDictionary)ResourceLoader.LoadResource("AdminToolsResources.resources.dll", "AdminToolsResources.baml");
+                ResourceDictionary resource = ResourceLoader.LoadResource("AdminToolsResources.resources.dll", "AdminToolsResources.baml");
                 if (resource != null)
                 {
                     ((App)Application.Current).Resources.MergedDictionaries.Add(resource);
@@ -1251,7 +1251,7 @@ namespace Selnevel.AdminTool.AdminTools
                     ((App)Application.Current).Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/AdminToolsResources;component/AdminToolsResources.xaml") });
                 }
 
-                resource = (ResourceDictionary)ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
+                resource = ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
                 if (resource != null)
                 {
                     ((App)Application.Current).Resources.MergedDictionaries.Add(resource);
@@ -1262,7 +1262,7 @@ namespace Selnevel.AdminTool.AdminTools
                     ((App)Application.Current).Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/AdminCommonResources;component/AdminCommonResources.xaml") });
                 }
 
-                resource = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+                resource = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
                 if (resource != null)
                 {
                     ((App)Application.Current).Resources.MergedDictionaries.Add(resource);
