@@ -283,10 +283,10 @@ namespace Selnevel.AdminTool.AdminViewer
                               - Control_StackPanel_ViewerBottom.Margin.Bottom);
 
                         //If the height of screen is too small, it is made display size small
-                        displayHeight = (int)Math.Max(displayHeight, prevDisplayHeight);
+                        displayHeight = Math.Max(displayHeight, prevDisplayHeight);
 
                         // upperlimit of display height is based on "Large" display
-                        displayHeight = (int)Math.Min(displayHeight, (int)Control_UserControl_DisplayImageSize.ImageSizeVariableList[2].Height);
+                        displayHeight = Math.Min(displayHeight, (int)Control_UserControl_DisplayImageSize.ImageSizeVariableList[2].Height);
 
                         // calculate display width based on display height and aspect ratio
                         if(!isDefaultImageSize)
@@ -317,7 +317,7 @@ namespace Selnevel.AdminTool.AdminViewer
                         if (displayWidth + marginSum > this.ActualWidth)
                         {
                             displayWidth = (int)this.ActualWidth - marginSum;
-                            displayWidth = (int)Math.Max(displayWidth, prevDisplayWidth);
+                            displayWidth = Math.Max(displayWidth, prevDisplayWidth);
 
                             // if width has changed, recalculate height based on new width
                             if(!isDefaultImageSize)

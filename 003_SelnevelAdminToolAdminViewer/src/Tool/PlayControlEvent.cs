@@ -323,7 +323,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(INTERVAL_KEY_NAME);
                     // Default interval is 400 ms. Values below -1 are clamped to -1, which
                     // disables throttling.
-                    _performInterval = (int)Math.Max((value != null && value is int ? (int)value : 400), -1);
+                    _performInterval = Math.Max((value != null && value is int ? (int)value : 400), -1);
                 }
                 return _performInterval;
             }
@@ -397,7 +397,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(PAN_ANGLE_SPEED_LOW_FASTEST_KEY_NAME);
                     // Default is 50. The Max with 1 keeps the value at least 1, so a zero or
                     // negative registry value cannot stop the camera.
-                    _panProportionallyAngleSpeedLowFastest = (int)Math.Max((value != null && value is int ? (int)value : 50), 1);
+                    _panProportionallyAngleSpeedLowFastest = Math.Max((value != null && value is int ? (int)value : 50), 1);
                 }
                 return _panProportionallyAngleSpeedLowFastest;
             }
@@ -410,7 +410,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 if (_panProportionallyAngleSpeedMiddleFastest == int.MinValue)
                 {
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(PAN_ANGLE_SPEED_MIDDLE_FASTEST_KEY_NAME);
-                    _panProportionallyAngleSpeedMiddleFastest = (int)Math.Max((value != null && value is int ? (int)value : SPEED_STEPS_DEFAULT), 1);
+                    _panProportionallyAngleSpeedMiddleFastest = Math.Max((value != null && value is int ? (int)value : SPEED_STEPS_DEFAULT), 1);
                 }
                 return _panProportionallyAngleSpeedMiddleFastest;
             }
@@ -423,7 +423,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 if (_panProportionallyAngleSpeedHighFastest == int.MinValue)
                 {
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(PAN_ANGLE_SPEED_HIGH_FASTEST_KEY_NAME);
-                    _panProportionallyAngleSpeedHighFastest = (int)Math.Max((value != null && value is int ? (int)value : 200), 1);
+                    _panProportionallyAngleSpeedHighFastest = Math.Max((value != null && value is int ? (int)value : 200), 1);
                 }
                 return _panProportionallyAngleSpeedHighFastest;
             }
@@ -436,7 +436,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 if (_tiltProportionallyAngleSpeedLowFastest == int.MinValue)
                 {
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(TILT_ANGLE_SPEED_LOW_FASTEST_KEY_NAME);
-                    _tiltProportionallyAngleSpeedLowFastest = (int)Math.Max((value != null && value is int ? (int)value : 50), 1);
+                    _tiltProportionallyAngleSpeedLowFastest = Math.Max((value != null && value is int ? (int)value : 50), 1);
                 }
                 return _tiltProportionallyAngleSpeedLowFastest;
             }
@@ -449,7 +449,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 if (_tiltProportionallyAngleSpeedMiddleFastest == int.MinValue)
                 {
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(TILT_ANGLE_SPEED_MIDDLE_FASTEST_KEY_NAME);
-                    _tiltProportionallyAngleSpeedMiddleFastest = (int)Math.Max((value != null && value is int ? (int)value : SPEED_STEPS_DEFAULT), 1);
+                    _tiltProportionallyAngleSpeedMiddleFastest = Math.Max((value != null && value is int ? (int)value : SPEED_STEPS_DEFAULT), 1);
                 }
                 return _tiltProportionallyAngleSpeedMiddleFastest;
             }
@@ -462,7 +462,7 @@ namespace Selnevel.AdminTool.AdminViewer.Tool
                 if (_tiltProportionallyAngleSpeedHighFastest == int.MinValue)
                 {
                     object value = RegistryControlForVBAdminTools.ReadRegistryValue(TILT_ANGLE_SPEED_HIGH_FASTEST_KEY_NAME);
-                    _tiltProportionallyAngleSpeedHighFastest = (int)Math.Max((value != null && value is int ? (int)value : 200), 1);
+                    _tiltProportionallyAngleSpeedHighFastest = Math.Max((value != null && value is int ? (int)value : 200), 1);
                 }
                 return _tiltProportionallyAngleSpeedHighFastest;
             }
