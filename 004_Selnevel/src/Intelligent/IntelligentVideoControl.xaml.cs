@@ -181,13 +181,13 @@ namespace Selnevel.Intelligent
 				{
 					IntelligentThumb delThumb = pointThumbCollection[pointThumbCollection.Count - 1];
 					CanvasManager.RemoveElement(delThumb);
-					pointThumbCollection.RemoveAt((int)(pointThumbCollection.Count - 1));
+					pointThumbCollection.RemoveAt(pointThumbCollection.Count - 1);
 					
 					Style thumbStyletmp = (Style)Application.Current.FindResource("Control_Style_PolyThumb");
 					IntelligentThumb pttmp = new IntelligentThumb(thumbStyletmp, delThumb.GetPosition(),
 					                                              viewerWidth, viewerHeight);
 																	  
-					AddThumb(pttmp, pointThumbCollection[(int)(pointThumbCollection.Count - 1)]);
+					AddThumb(pttmp, pointThumbCollection[pointThumbCollection.Count - 1]);
 				}
 				// CreateがThumbに追加(同じクラスの中のメソッド)呼び出し
 				AddThumb(pt, previousThumb);
@@ -1399,7 +1399,7 @@ namespace Selnevel.Intelligent
 		{
 			if (this.Dispatcher.Thread != Thread.CurrentThread)
 			{	// Operate in this thread
-				return (Cursor)this.Dispatcher.Invoke(new Func<Cursor>(GetCursor));
+				return this.Dispatcher.Invoke(new Func<Cursor>(GetCursor));
 			}
 			
 			return this.Control_Canvas_PreviewImage.Cursor;

@@ -1770,7 +1770,7 @@ namespace Selnevel.Intelligent.Model
         {
             // The track size is limited to TRACKSIZE_MAX (3000). How lower values are handled
             // depends on UtilConverter.RoundValueMax.
-            this.TrackSize = (int)UtilConverter.RoundValueMax(TRACKSIZE_MAX, this.TrackSize);
+            this.TrackSize = UtilConverter.RoundValueMax(TRACKSIZE_MAX, this.TrackSize);
             return;
         }
 
