@@ -18,7 +18,7 @@ public class FOP_Util
 		uint val = 0;
 		for ( ; length > 0; length-- )
 		{
-			val = ( uint )( ( val << 8 ) | data[ start++ ] );
+			val = ( val << 8 ) | data[ start++ ];
 		}
 		return val;
 	}

@@ -35,7 +35,7 @@ namespace PORTHOS2
                 dpparm2.CDPPMDataPolyBase polygons = new dpparm2.CDPPMDataPolyBase();
 
                 // Setup Polygon Poly_Lengths
-                polygons.PolyLengths = (uint)poly_Lengths;
+                polygons.PolyLengths = poly_Lengths;
 
                 // Setup Polygon Poly_XY's
                 for (Int32 i = 0; i < poly_XY.Length; i++)
@@ -44,7 +44,7 @@ namespace PORTHOS2
                 }
 
                 // Setup Polygon Poly Fills
-                polygons.PolyFills = (uint)poly_Fills;
+                polygons.PolyFills = poly_Fills;
 
                 // Initialize shapes
                 shapesBool = new bool[shapes.Length];
@@ -59,12 +59,12 @@ namespace PORTHOS2
                 // The buffer size picks the grid. 80x60 needs 4800 / 8 = 600 bytes and 60x34
                 // needs 2040 / 8 = 255 bytes; any smaller buffer selects 40x30, which fills 150
                 // bytes.
-                if (shapes.Length < (int)(_bitmapWidth * _bitmapHeight) / 8)
+                if (shapes.Length < (_bitmapWidth * _bitmapHeight) / 8)
                 {
                     _bitmapWidth = 60;
                     _bitmapHeight = 34;
                 }
-                if (shapes.Length < (int)(_bitmapWidth * _bitmapHeight) / 8)
+                if (shapes.Length < (_bitmapWidth * _bitmapHeight) / 8)
                 {
                     _bitmapWidth = 40;
                     _bitmapHeight = 30;

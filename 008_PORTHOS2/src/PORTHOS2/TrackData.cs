@@ -125,23 +125,23 @@ namespace PORTHOS2
 			// The subtraction is unsigned, so when Width/2 is larger than CenX it wraps around.
 			// Cast to int, that wrapped value comes out negative, and the next line then clamps it
 			// to 0. For example, CenX 10 with Width 40 gives -10, which becomes 0.
-			int l_XMin =  (int)( CenX - (uint)( Width / 2 ) );
+			int l_XMin =  (int)( CenX - ( Width / 2 ) );
 			if ( 0 > l_XMin ) { l_XMin = 0; }
 			// The 480 and 270 limits are half of the 960 by 540 size named above.
 			if ( 480 < l_XMin ) { l_XMin = 480; }
 			XMin = (uint)l_XMin;
 
-			int l_YMin = (int)( CenY - (uint)( Height / 2 ) );
+			int l_YMin = (int)( CenY - ( Height / 2 ) );
 			if ( 0 > l_YMin ) { l_YMin = 0; }
 			if ( 270 < l_YMin ) { l_YMin = 270; }
 			YMin = (uint)l_YMin;
 
-			int l_XMax = (int)( CenX + (uint)( Width / 2 ) );
+			int l_XMax = (int)( CenX + ( Width / 2 ) );
 			if ( 0 > l_XMax ) { l_XMax = 0; }
 			if ( 480 < l_XMax ) { l_XMax = 480; }
 			XMax = (uint)l_XMax;
 
-			int l_YMax = (int)( CenY + (uint)( Height / 2 ) );
+			int l_YMax = (int)( CenY + ( Height / 2 ) );
 			if ( 0 > l_YMax ) { l_YMax = 0; }
 			if ( 270 < l_YMax ) { l_YMax = 270; }
 			YMax = (uint)l_YMax;
@@ -152,24 +152,24 @@ namespace PORTHOS2
 		/// </summary>
 		public void SetTrackCoord( uint validXMin, uint validYMin, uint validXMax, uint validYMax )
 		{
-			int l_XMin = (int)( CenX - ( uint )( Width / 2 ) );
+			int l_XMin = (int)( CenX - ( Width / 2 ) );
 			// A negative value from the wrap is compared as a long against the uint bound, so it
 			// is clamped to validXMin.
 			if ( l_XMin < validXMin ) { l_XMin = (int)validXMin; }
 			if ( l_XMin > validXMax ) { l_XMin = (int)validXMax; }
 			XMin = ( uint )l_XMin;
 
-			int l_YMin = ( int )( CenY - ( uint )( Height / 2 ) );
+			int l_YMin = ( int )( CenY - ( Height / 2 ) );
 			if ( l_YMin < validYMin ) { l_YMin = ( int )validYMin; }
 			if ( l_YMin > validYMax ) { l_YMin = ( int )validYMax; }
 			YMin = ( uint )l_YMin;
 
-			int l_XMax = ( int )( CenX + ( uint )( Width / 2 ) );
+			int l_XMax = ( int )( CenX + ( Width / 2 ) );
 			if ( l_XMax < validXMin ) { l_XMax = ( int )validXMin; }
 			if ( l_XMax > validXMax ) { l_XMax = ( int )validXMax; }
 			XMax = ( uint )l_XMax;
 
-			int l_YMax = ( int )( CenY + ( uint )( Height / 2 ) );
+			int l_YMax = ( int )( CenY + ( Height / 2 ) );
 			if ( l_YMax < validYMin ) { l_YMax = ( int )validYMin; }
 			if ( l_YMax > validYMax ) { l_YMax = ( int )validYMax; }
 			YMax = ( uint )l_YMax;
