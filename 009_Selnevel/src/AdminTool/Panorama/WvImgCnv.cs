@@ -40,7 +40,7 @@ namespace Selnevel.AdminTool.Panorama
 
             int left_pixel = (int)((double)img_left / rate + 0.5);
             int right_pixel = (int)((double)img_right / rate + 0.5);
-            newStep = (int)(bmpbuff.PixelWidth + left_pixel + right_pixel);
+            newStep = bmpbuff.PixelWidth + left_pixel + right_pixel;
 
             step = newStep * depth;
             imgPix = new byte[(int)(newStep * wh * depth)];
@@ -55,7 +55,7 @@ namespace Selnevel.AdminTool.Panorama
             k = 0;
             while (j < bmpbuff.PixelHeight)
             {
-                Buffer.BlockCopy(temp, k, imgPix, i, depth * (int)bmpbuff.PixelWidth);
+                Buffer.BlockCopy(temp, k, imgPix, i, depth * bmpbuff.PixelWidth);
                 j++;
                 i += step;
                 k += bmpbuff.PixelWidth * depth;
@@ -92,7 +92,7 @@ namespace Selnevel.AdminTool.Panorama
             j = 0;
             // The right border is filled from the same first pixels of the row in forward order,
             // which makes each row repeat sideways instead of mirroring.
-            i = img_top * step + (left_pixel + (int)bmpbuff.PixelWidth) * depth;
+            i = img_top * step + (left_pixel + bmpbuff.PixelWidth) * depth;
             k = img_top * step + left_pixel * depth;
             while (j < bmpbuff.PixelHeight)
             {
@@ -161,9 +161,9 @@ namespace Selnevel.AdminTool.Panorama
                 j += step;
             }
 
-            WriteableBitmap dest = new WriteableBitmap((int)newStep, (int)wh, bmpbuff.DpiX, bmpbuff.DpiY, bmpbuff.Format, bmpbuff.Palette);
-            Int32Rect rect = new Int32Rect(0, 0, (int)newStep, (int)wh);
-            dest.WritePixels(rect, newImgPix, (int)(newStep * depth), 0);
+            WriteableBitmap dest = new WriteableBitmap(newStep, (int)wh, bmpbuff.DpiX, bmpbuff.DpiY, bmpbuff.Format, bmpbuff.Palette);
+            Int32Rect rect = new Int32Rect(0, 0, newStep, (int)wh);
+            dest.WritePixels(rect, newImgPix, newStep * depth, 0);
             bmpbuff = dest;
 
 
