@@ -961,8 +961,8 @@ namespace Selnevel.AdminTool.Preset
 
             // The gains fall back to the default level unless the mode is manual, so that
             // IsInputEffectiveValue sees defaults in the simple setting.
-            this.CurrentPresetPTZInfo.WhiteBalanceRGain = (int)PTZInfo.DEFAULT_GAIN_LEVEL;
-            this.CurrentPresetPTZInfo.WhiteBalanceBGain = (int)PTZInfo.DEFAULT_GAIN_LEVEL;
+            this.CurrentPresetPTZInfo.WhiteBalanceRGain = PTZInfo.DEFAULT_GAIN_LEVEL;
+            this.CurrentPresetPTZInfo.WhiteBalanceBGain = PTZInfo.DEFAULT_GAIN_LEVEL;
             switch (this.currentCameraParameter.WhiteBlance)
             {
                 case ControlCameraParameter.WhiteBalanceMode.manual:
