@@ -740,8 +740,7 @@ namespace Selnevel.AdminTool.Mask
         private static int Sin1000(int deg100)
         {
             // This uses sin(x) = cos(90-x), so any angle accepted by Cos1000 works here.
-            int ret = Cos1000(9000 - deg100);
-            return ret;
+            return Cos1000(9000 - deg100);
         }
 
         /// <summary>
