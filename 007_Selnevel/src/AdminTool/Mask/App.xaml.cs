@@ -299,7 +299,6 @@ namespace Selnevel.AdminTool.Mask
                         break;
 
                     case LaunchModeOnRegistry.LaunchMode.MESSAGE_DEBUG:
-                        // 2014年1月20日_通信失敗原因判別対応_No.004 開始
                         if (MainWindow != null)
                         {
                             string[] messageNoTemp = new string[0];
@@ -310,7 +309,6 @@ namespace Selnevel.AdminTool.Mask
                             messageDebug.ShowMessage += MaskMessageBox.ShowMessage;
                             ((NavigationWindow)MainWindow).NavigationService.Navigate(messageDebug);
                         }
-                        // 2014年1月20日_通信失敗原因判別対応_No.004 完了
                         return;
 
                     default:

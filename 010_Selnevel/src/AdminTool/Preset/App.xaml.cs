@@ -134,7 +134,6 @@ namespace Selnevel.AdminTool.Preset {
 
             if (!isSetLanguage)
             {
-                /* 2013/03/06 VB1.0 M1 比較いただきました課題 1366899 対応 ----- Start ----- */
                 string language = LanguageModeOnRegistry.GetLanguageData();
                 if (!string.IsNullOrEmpty(language))
                 {
@@ -145,7 +144,6 @@ namespace Selnevel.AdminTool.Preset {
                     }
                     Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(language);
                 }
-                /* 2013/03/06 VB1.0 M1 比較いただきました課題 1366899 対応 -----  End  ----- */
             }
             #endregion ##### Set Language #####
 
@@ -452,13 +450,11 @@ namespace Selnevel.AdminTool.Preset {
             }
             if ((null != this.MainWindow)) {
                 this.MainWindow.IsEnabled = false;
-                /* 2013/03/06 VB1.0 M1 比較いただきました課題 1366536 対応 ----- Start ----- */
                 if (this.MainWindow.Content is MainPage)
                 {
                     //オーバーレイ表示を表示されないようにする
                     ((MainPage)this.MainWindow.Content).Control_CommonControl_VideoCtrl.IsVisualizedImage = false;
                 }
-                /* 2013/03/06 VB1.0 M1 比較いただきました課題 1366536 対応 -----  End  ----- */
             }
             this.CloseCameraServer();
             #endregion ##### ApplicationDisabled #####
