@@ -118,7 +118,7 @@ namespace Selnevel.AdminTool.AdminViewer
             }
             //初期化メッセージ
 
-            ResourceDictionary resource = (ResourceDictionary)ResourceLoader.LoadResource("AdminViewerResources.resources.dll", "AdminViewerResources.baml");
+            ResourceDictionary resource = ResourceLoader.LoadResource("AdminViewerResources.resources.dll", "AdminViewerResources.baml");
             if (resource != null)
             {
                 this.Resources.MergedDictionaries.Add(resource);
@@ -136,7 +136,7 @@ namespace Selnevel.AdminTool.AdminViewer
                 });
             }
 
-            resource = (ResourceDictionary)ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
+            resource = ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
             if (resource != null)
             {
                 this.Resources.MergedDictionaries.Add(resource);
@@ -149,7 +149,7 @@ namespace Selnevel.AdminTool.AdminViewer
                 });
             }
 
-            resource = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            resource = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (resource != null)
             {
                 this.Resources.MergedDictionaries.Add(resource);

@@ -135,7 +135,7 @@ namespace Selnevel.AdminTool.AdminTools
                 isSSLChecked = BrowserInteropHelper.Source.IsFile;
             }
             // Text message language
-            ResourceDictionary source = (ResourceDictionary)ResourceLoader.LoadResource("AdminToolsResources.resources.dll", "AdminToolsResources.baml");
+            ResourceDictionary source = ResourceLoader.LoadResource("AdminToolsResources.resources.dll", "AdminToolsResources.baml");
             if (source != null)
             {
                 this.Resources.MergedDictionaries.Add(source);
@@ -147,7 +147,7 @@ namespace Selnevel.AdminTool.AdminTools
                 }
                 this.Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/AdminToolsResources;component/AdminToolsResources.xaml") });
             }
-            source = (ResourceDictionary)ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
+            source = ResourceLoader.LoadResource("AdminCommonResources.resources.dll", "AdminCommonResources.baml");
             if (source != null)
             {
                 this.Resources.MergedDictionaries.Add(source);
@@ -156,7 +156,7 @@ namespace Selnevel.AdminTool.AdminTools
             {
                 this.Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/AdminCommonResources;component/AdminCommonResources.xaml") });
             }
-            source = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            source = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (source != null)
             {
                 this.Resources.MergedDictionaries.Add(source);

@@ -243,7 +243,7 @@ namespace Selnevel.AdminTool.Mask
 
 
             // Load language resources from a satellite Resource DLL.
-            ResourceDictionary language = (ResourceDictionary)ResourceLoader.LoadResource("mask.resources.dll", "MaskResources.baml");
+            ResourceDictionary language = ResourceLoader.LoadResource("mask.resources.dll", "MaskResources.baml");
             if (language != null)
             {
                 this.Resources.MergedDictionaries.Add(language);
@@ -263,7 +263,7 @@ namespace Selnevel.AdminTool.Mask
 
             // 共通部品(Style,etc.)のリソースをロードする
             // Load common styles
-            language = (ResourceDictionary)ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            language = ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (language != null)
             {
                 this.Resources.MergedDictionaries.Add(language);

@@ -152,7 +152,7 @@ namespace Selnevel.AdminTool.Panorama
 
             #region Set Resource
 
-            ResourceDictionary d = (ResourceDictionary)Common.Tools.ResourceLoader.LoadResource("panorama.resources.dll", "PanoramaResources.baml");
+            ResourceDictionary d = Common.Tools.ResourceLoader.LoadResource("panorama.resources.dll", "PanoramaResources.baml");
             if (d != null)
             {
                 Resources.MergedDictionaries.Add(d);
@@ -166,7 +166,7 @@ namespace Selnevel.AdminTool.Panorama
                 Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/Panorama;component/PanoramaResources.xaml") });
             }
 
-            d = (ResourceDictionary)Common.Tools.ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
+            d = Common.Tools.ResourceLoader.LoadResource("Common.resources.dll", "CommonResources.baml");
             if (d != null)
             {
                 Resources.MergedDictionaries.Add(d);
