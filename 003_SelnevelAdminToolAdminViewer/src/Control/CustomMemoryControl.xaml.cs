@@ -258,10 +258,12 @@ namespace Selnevel.AdminTool.AdminViewer.Control
 
             if (this.ControlCamera != null)
             {
-                this.ControlCamera(false, setParameter);
-                // The running number is recorded only when a handler is attached. With no handler
-                // the buttons stay disabled, because no completion can match the sentinel.
+                // The running number is recorded only when a handler is attached, and before the
+                // command is sent, so a completion that arrives during the call still matches it.
+                // With no handler the buttons stay disabled, because no completion can match the
+                // sentinel.
                 this.runCustomMemoryNo = customMemoryNo;
+                this.ControlCamera(false, setParameter);
             }
         }
 
