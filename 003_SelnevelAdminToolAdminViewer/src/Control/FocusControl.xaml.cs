@@ -130,7 +130,7 @@ namespace Selnevel.AdminTool.AdminViewer.Control
                         }
                         catch
                         {
-                            currentFocusMode = this.Control_RadioButton_Auto.Visibility == Visibility.Visible ? ControlCameraParameter.FocusMode.Auto : ControlCameraParameter.FocusMode.Manual_Focus;
+                            currentFocusMode = this.Dispatcher.Invoke(() => this.Control_RadioButton_Auto.Visibility) == Visibility.Visible ? ControlCameraParameter.FocusMode.Auto : ControlCameraParameter.FocusMode.Manual_Focus;
                         }
                         isCameraInfoChanged = true;
                         break;
