@@ -40,20 +40,18 @@ namespace Selnevel.Intelligent
         public IntelligentThumb(Point position, double width, double height)
             : this()
         {
-            // SetPosition runs before the viewer size is set, so the start point is clamped
-            // against the default 960x540.
-            this.SetPosition(position);
             this.viewerWidth = width;
             this.viewerHeight = height;
+            this.SetPosition(position);
         }
 
         public IntelligentThumb(Style style, Point position, double width, double height)
             : this()
         {
             this.Style = style;
-            this.SetPosition(position);
             this.viewerWidth = width;
             this.viewerHeight = height;
+            this.SetPosition(position);
         }
 
         public void SetPosition(Point value)

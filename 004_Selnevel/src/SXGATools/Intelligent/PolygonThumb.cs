@@ -53,15 +53,15 @@ namespace Selnevel.SXGATools.Intelligent
         }
 
         /// <summary>
-        /// SetPosition runs before width and height are stored, so the first clamp uses the current
-        /// bounds. By default those are 640x480, not the values passed in.
+        /// Width and height are stored before SetPosition, so the first clamp uses the values
+        /// passed in.
         /// </summary>
         public PolygonThumb(Point position, double width, double height)
             : this()
         {
-            this.SetPosition(position);
             this.viewerWidth = width;
             this.viewerHeight = height;
+            this.SetPosition(position);
         }
 
         /// <summary>
