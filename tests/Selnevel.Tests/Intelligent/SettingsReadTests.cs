@@ -69,5 +69,24 @@ namespace Selnevel.Tests.Intelligent
             Assert.True(Admin().Open());
             Assert.Equal(AdminSetManager.Code.Busy, Next());
         }
+
+        class Reader : IntelligentAdmin
+        {
+            public Reader() : base(new ConnectionData()) { }
+
+            public bool Read(string output, ref int offset)
+            {
+                string field, value;
+                return GetStringValue(output, out field, out value, ref offset);
+            }
+        }
+
+        [Fact]
+        public void AReplyCutAfterAnItemNameEndsTheRead()
+        {
+            // Reading on from the same place would add the same empty item twice, and Add throws.
+            int offset = "Return=0\n".Length;
+            Assert.False(new Reader().Read("Return=0\nValra00", ref offset));
+        }
     }
 }

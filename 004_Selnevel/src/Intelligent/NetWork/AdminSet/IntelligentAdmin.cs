@@ -256,10 +256,8 @@ namespace Selnevel.Intelligent.NetWork.AdminSet
                         value = (lfIndex >= 0) ? HttpUtility.UrlDecode(output.Substring(eqIndex + 1, lfIndex - eqIndex - 1)) : string.Empty;
 
                         offset = lfIndex;
+                        return true;
                     }
-                    // true is also returned when no '=' follows, with an empty field and offset
-                    // unchanged, so the caller loops again from the same place.
-                    return true;
                 }
             }
             catch
